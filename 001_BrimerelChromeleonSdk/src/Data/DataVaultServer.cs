@@ -1,0 +1,76 @@
+using Dionex.Chromeleon.Data;
+
+using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Data.Collections;
+using Brimerel.Chromeleon.Sdk.Interfaces.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;
+using Brimerel.Chromeleon.Sdk.Interfaces.Data;
+using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
+
+namespace Brimerel.Chromeleon.Sdk.Data
+{
+    /// <summary>
+    /// Wraps a data source host as the root of the item tree; it has no parent.
+    /// </summary>
+    internal class DataVaultServer : ParentItem<IDataSourceHost>, IDataVaultServer
+    {
+        /// <summary>
+        /// Held weakly so the adapted list can be collected when no caller keeps it; it is rebuilt
+        /// on the next access.
+        /// </summary>
+        private WeakReference<IReadOnlyList<IDataVault>> m_DataSourcesAdapter;
+
+        public DataVaultServer(IDataSourceHost adaptee)
+        {
+            Initialize(adaptee);
+        }
+
+        public override IParentItem Parent
+        {
+            get 
+            {
+                return null;
+            }
+        }
+
+        protected override void ResetAdapters()
+        {
+            base.ResetAdapters();
+            m_DataSourcesAdapter = null;
+        }
+
+        public System.Collections.Generic.IEnumerable<string> AlternativeNames
+        {
+            get
+            {
+                return Adaptee.AlternativeNames;
+            }
+        }
+
+        public IReadOnlyList<IDataVault> DataVaults
+        {
+            get
+            {
+                // IsAlive is checked first, but the target can still be collected before Target is
+                // read, so callers can receive null.
+                if (m_DataSourcesAdapter == null ||
+                    !m_DataSourcesAdapter.IsAlive)
+                {
+                    m_DataSourcesAdapter =
+                        new WeakReference<IReadOnlyList<IDataVault>>(
+                            new ReadOnlyItemList<IDataSourceList, IDataSource, IDataVault>(Adaptee.DataSources));
+                }
+
+                return m_DataSourcesAdapter.Target;
+            }
+        }
+        
+        public bool IsLocalHost 
+        {
+            get
+            {
+                return Adaptee.IsLocalHost;
+            }
+        }
+    }
+}

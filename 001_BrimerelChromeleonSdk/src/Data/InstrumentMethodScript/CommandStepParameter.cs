@@ -1,0 +1,48 @@
+using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
+using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Symbols;
+using ICmCommandStep = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ICommandStepNode;
+using ICmCommandStepParameter = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ICommandStepParameter;
+using ICmExpression = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IExpression;
+using ICmParameter = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IParameter;
+using ICmParameterSet = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IParameterSet;
+
+namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
+{
+    /// <summary>
+    /// Adapts one parameter of a command step, pairing its symbol with its value expression.
+    /// </summary>
+    internal class CommandStepParameter : ScriptAdapterItem<ICmCommandStepParameter>, IStepParameter
+    {
+        Expression m_Expression;
+        #region CMStepParameter
+        public CommandStepParameter(ScriptContext context, ICmCommandStepParameter adaptee)
+            : base(context, adaptee)
+        {          
+        }
+
+        public IParameter Parameter
+        {
+            get
+            {
+                return Context.Symbols.GetSymbolAdapter<IParameter>(Adaptee.Symbol);
+            }
+        }
+
+        /// <summary>
+        /// The Expression wrapper is built on first access and kept, so later calls return the same
+        /// instance.
+        /// </summary>
+        public IExpression Expression
+        {
+            get
+            {
+                if (m_Expression == null)
+                {
+                    m_Expression = new Expression(Context, Adaptee.Expression);
+                }
+                return m_Expression;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces;
+using Brimerel.Chromeleon.Sdk.Common;
+
+namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
+{
+	/// <summary>
+	/// Base for script adapters; the context is shared by all adapters of one script and routes
+	/// changes through it.
+	/// </summary>
+	internal class ScriptAdapterItem<T> : AdapterItem<T>
+	{
+		protected ScriptAdapterItem(ScriptContext context, T adaptee)
+		{
+			this.Context = context;
+			this.Adaptee = adaptee;
+		}
+
+		internal ScriptContext Context { get; private set; }
+
+		/// <summary>
+		/// Script edits are run through the context rather than directly on the adaptee.
+		/// </summary>
+		public void PerfomScriptAction(Action action)
+		{
+            this.Context.PerfomScriptAction(action);
+		}
+
+        public void PerfomExpressionAction(Action action)
+        {
+            this.Context.PerfomExpressionAction(action);
+        }
+
+	    public override string ToString()
+	    {
+	        // Falls back to the default object text when there is no adaptee.
+	        if (this.Adaptee != null)
+	        {
+	            return Adaptee.ToString();
+	        }
+	        return base.ToString();
+	    }
+	}
+}

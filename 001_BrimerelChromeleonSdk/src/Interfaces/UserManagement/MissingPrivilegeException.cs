@@ -1,0 +1,47 @@
+using System;
+
+namespace Brimerel.Chromeleon.Sdk.Interfaces.UserManagement
+{
+	/// <summary>
+	/// The current user does not have the right (privilege) to perform a certain operation.
+	/// </summary>
+	public class MissingPrivilegeException : UserManagementException
+	{
+		/// <summary>
+		/// Stays empty, not null, for every constructor except the one taking privilegeId.
+		/// </summary>
+		readonly string m_AffectedPrivilegeId = String.Empty;
+
+		public MissingPrivilegeException()
+		{
+		}
+
+		public MissingPrivilegeException(string message)
+			: base(message)
+		{
+		}
+
+        public MissingPrivilegeException(string message, string privilegeId)
+            : base(message)
+        {
+            // Stored as given, so a null privilegeId yields a null AffectedPrivilegeId.
+            m_AffectedPrivilegeId = privilegeId;
+        }
+
+		public MissingPrivilegeException(string message, Exception inner)
+			: base(message, inner)
+		{
+		}
+
+		/// <summary>
+		/// The privilege ID that the current user does not have.
+		/// </summary>
+		public string AffectedPrivilegeId
+		{
+			get
+			{
+				return m_AffectedPrivilegeId;
+			}
+		}
+	}
+}

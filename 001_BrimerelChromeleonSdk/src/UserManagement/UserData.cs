@@ -1,0 +1,65 @@
+using System;
+using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
+
+namespace Brimerel.Chromeleon.Sdk.UserManagement
+{
+    /// <summary>
+    /// Read-only adapter over the user management user record.
+    /// </summary>
+    internal class UserData : AdapterItem<Mivotor.Chromeleon.Common.UserManagement.Data.UserData>, IUserData
+    {
+        public UserData(Mivotor.Chromeleon.Common.UserManagement.Data.UserData adaptee)
+            : base(adaptee)
+        {
+        }
+
+        public string FullName
+        {
+            get
+            {
+                return Adaptee.FullName;
+            }
+        }
+
+        public string JobTitle
+        {
+            get
+            {
+                return Adaptee.JobTitle;
+            }
+        }
+
+        public bool IsRetired
+        {
+            get
+            {
+                return Adaptee.IsRetired;
+            }
+        }
+
+        public bool IsInteractive
+        {
+            get
+            {
+                return Adaptee.IsInteractive;
+            }
+        }
+
+        public Guid Id
+        {
+            get
+            {
+                return Adaptee.Id;
+            }
+        }
+        public string Name
+        {
+            get
+            {
+                return Adaptee.Name;
+            }
+        }
+    }
+}

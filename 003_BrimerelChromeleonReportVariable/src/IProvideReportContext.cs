@@ -1,0 +1,12 @@
+using Mivotor.Common.ReportFormula;
+
+namespace Brimerel.Chromeleon.ReportVariablesView
+{
+	/// <summary>
+	/// Gives views the report object that component lists are filled from.
+	/// </summary>
+	public interface IProvideReportContext
+	{
+		IReportObject ReportContext { get; }
+	}
+}
