@@ -1,0 +1,6 @@
+#!/usr/bin/env bash
+# Builds everything in Brimerel.sln and runs the tests under Mono.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build Brimerel.sln -nologo -v q
+mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/Brimerel.Tests.dll -noshadow
