@@ -1,5 +1,5 @@
 using System;
-using Mivotor.Chromeleon.UserInterface.InstrumentControls;
+using Dionex.Chromeleon.UserInterface.InstrumentControls;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;

@@ -16,7 +16,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 	/// <summary>
 	/// Implementation of the <seealso cref="IComponent"/> interface
 	/// </summary>
-	internal class Component : NotificationAdapterItem<Mivotor.Chromeleon.Data.IComponent>, IComponent, ISupportCustomFields
+	internal class Component : NotificationAdapterItem<Dionex.Chromeleon.Data.IComponent>, IComponent, ISupportCustomFields
 	{
 		/// <summary>
 		/// Gives each component the shared concentration level definitions and custom field
@@ -24,7 +24,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		/// </summary>
 		internal ComponentList ComponentList { get; private set; }
 
-		public Component(Collections.ComponentList componentList, Mivotor.Chromeleon.Data.IComponent adaptee)
+		public Component(Collections.ComponentList componentList, Dionex.Chromeleon.Data.IComponent adaptee)
 			: base(adaptee)
 		{
 			ComponentList = componentList;

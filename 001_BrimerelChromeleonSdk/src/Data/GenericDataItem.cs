@@ -1,4 +1,4 @@
-using Mivotor.Chromeleon.Data;
+using Dionex.Chromeleon.Data;
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {

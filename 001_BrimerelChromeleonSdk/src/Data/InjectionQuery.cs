@@ -1,23 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Common;
-using Mivotor.Chromeleon.Common.InjectionQuery;
+using Dionex.Chromeleon.Data;
+using Dionex.Chromeleon.Common;
+using Dionex.Chromeleon.Common.InjectionQuery;
 using Brimerel.Chromeleon.Sdk.Data.Collections;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using IAssociatedFile = Mivotor.Chromeleon.Data.IAssociatedFile;
-using IDataPresentationLayout = Mivotor.Chromeleon.Data.IDataPresentationLayout;
+using IAssociatedFile = Dionex.Chromeleon.Data.IAssociatedFile;
+using IDataPresentationLayout = Dionex.Chromeleon.Data.IDataPresentationLayout;
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {
   using Brimerel.Chromeleon.Sdk.Common;
 
   /// <summary>
-  /// Adapter class used to wrap Mivotor.Chromeleon.Data.IInjectionQueryDataItem
+  /// Adapter class used to wrap Dionex.Chromeleon.Data.IInjectionQueryDataItem
   /// </summary>
   internal class InjectionQuery :
     ParentItem<IInjectionQueryDataItem>, IInjectionQuery
@@ -31,7 +31,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     WeakReference<ChildCollectionObserver<IReportDefinitionList, IReportDefinition, IReportTemplate>> m_ReportTemplates;
 
     // For executing this injection query
-    Mivotor.Chromeleon.Data.InjectionQuery m_Query;
+    Dionex.Chromeleon.Data.InjectionQuery m_Query;
 
     #endregion
 
@@ -168,7 +168,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
       // so running a query against another vault does not alter the saved query.
       var query = new InjectionQueryDataItem("temp", xmlData);
 
-      IEnumerable<Mivotor.Chromeleon.Data.IInjection> chromInjections =
+      IEnumerable<Dionex.Chromeleon.Data.IInjection> chromInjections =
         Query.Execute(query, internalSource);
 
       // Select is lazy: each injection is wrapped only as the caller enumerates. Items that are
@@ -300,14 +300,14 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
     #region Protected Members
 
-    // Property for lazy initialization raw Mivotor.Chromeleon.Data.InjectionQuery
-    private Mivotor.Chromeleon.Data.InjectionQuery Query
+    // Property for lazy initialization raw Dionex.Chromeleon.Data.InjectionQuery
+    private Dionex.Chromeleon.Data.InjectionQuery Query
     {
       get
       {
         // Created on first Execute and reused for every later call on this wrapper.
         if (m_Query == null)
-          m_Query = new Mivotor.Chromeleon.Data.InjectionQuery();
+          m_Query = new Dionex.Chromeleon.Data.InjectionQuery();
 
         return m_Query;
       }

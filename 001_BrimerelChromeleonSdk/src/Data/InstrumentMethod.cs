@@ -42,7 +42,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
   /// </remarks>
   /// <seealso cref="InstrumentMethodCollection" />
   internal class InstrumentMethod :
-    DataItem<Mivotor.Chromeleon.Data.IInstrumentMethod>,
+    DataItem<Dionex.Chromeleon.Data.IInstrumentMethod>,
     IInstrumentMethod
   {
     #region members
@@ -60,7 +60,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// </summary>
     /// <param name="adaptee">
     /// </param>
-    public InstrumentMethod(Mivotor.Chromeleon.Data.IInstrumentMethod adaptee)
+    public InstrumentMethod(Dionex.Chromeleon.Data.IInstrumentMethod adaptee)
     {
       Initialize(adaptee);
     }
@@ -94,11 +94,11 @@ namespace Brimerel.Chromeleon.Sdk.Data
       var script = new InstrumentMethodScript.Script(scriptContext);
       // The stored method takes the new script's underlying method object and the instrument's
       // ApplicationUri. The second argument is empty.
-      var adaptee = new Mivotor.Chromeleon.Data.InstrumentMethod(
+      var adaptee = new Dionex.Chromeleon.Data.InstrumentMethod(
         name,
         string.Empty,
         instrument.ApplicationUri,
-        script.Adaptee as Mivotor.Chromeleon.InstrumentMethod.Interfaces.IMethod);
+        script.Adaptee as Dionex.Chromeleon.InstrumentMethod.Interfaces.IMethod);
 
       // m_Script is assigned before Initialize, so the Script getter returns this script instead
       // of building one from Adaptee.Method.
@@ -291,15 +291,15 @@ namespace Brimerel.Chromeleon.Sdk.Data
     {
       try
       {
-        var instrumentMethod = (Adaptee as Mivotor.Chromeleon.Data.InstrumentMethod);
+        var instrumentMethod = (Adaptee as Dionex.Chromeleon.Data.InstrumentMethod);
 
-        var dataWriter = new Mivotor.Common.Serialization.CmDataWriter();
+        var dataWriter = new Dionex.Common.Serialization.CmDataWriter();
         // The method is serialized under the element name "InstrumentMethod". An import has to
         // read the same member name.
         dataWriter.Target.WriteObject(SerializationMemberName, instrumentMethod);
         dataWriter.XmlDocument.WriteTo(xmlWriter);
       }
-      catch (Mivotor.Common.Serialization.CmSerializationException ex)
+      catch (Dionex.Common.Serialization.CmSerializationException ex)
       {
         // Only serialization failures are wrapped. The message carries the method URL and the
         // original exception, and the exception is logged before it is thrown.
@@ -323,10 +323,10 @@ namespace Brimerel.Chromeleon.Sdk.Data
       }
 
       var instrumentMethodReport =
-        new Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.InstrumentMethod.
+        new Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.InstrumentMethod.
         InstrumentMethodReport(Adaptee, instrumentMethodReportSettings.Adaptee);
 
-      Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.TextReportWriter.WriteReport(
+      Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.TextReportWriter.WriteReport(
         writer,
         reportSettings.Adaptee,
         instrumentMethodReport);
@@ -418,7 +418,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     private void ApplySymbols(IInstrument instrument)
     {
       // The cast assumes the instrument adapter exposes the client instrument as its Adaptee.
-      var instrumentAdapter = instrument as IAdapterItem<Mivotor.Chromeleon.Instruments.Client.IInstrument>;
+      var instrumentAdapter = instrument as IAdapterItem<Dionex.Chromeleon.Instruments.Client.IInstrument>;
       var symbolTable = instrumentAdapter.Adaptee.SymbolTable;
 
       if (symbolTable == null)

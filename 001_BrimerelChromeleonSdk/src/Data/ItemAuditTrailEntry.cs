@@ -2,7 +2,7 @@ using System;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using IDataItemAuditTrailEntry = Mivotor.Chromeleon.Data.IItemAuditTrailEntry;
+using IDataItemAuditTrailEntry = Dionex.Chromeleon.Data.IItemAuditTrailEntry;
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.Chromeleon.Data;
+using Dionex.Chromeleon.Data;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
@@ -17,7 +17,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
   /// Exposes a library spectrum both as spectrum metadata and as its own data-point list. The list
   /// members delegate to one shared DataPointList.
   /// </summary>
-  internal class LibrarySpectrum : DataItem<Mivotor.Chromeleon.Data.ILibrarySpectrum>, Interfaces.Data.ILibrarySpectrum, Interfaces.Data.ISelfContainedSpectrum, ISpectrum
+  internal class LibrarySpectrum : DataItem<Dionex.Chromeleon.Data.ILibrarySpectrum>, Interfaces.Data.ILibrarySpectrum, Interfaces.Data.ISelfContainedSpectrum, ISpectrum
   {
     #region Member variables
     
@@ -30,7 +30,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
     #region Constructors and Destructor
 
-    public LibrarySpectrum(Mivotor.Chromeleon.Data.ILibrarySpectrum adaptee)
+    public LibrarySpectrum(Dionex.Chromeleon.Data.ILibrarySpectrum adaptee)
     {
       Initialize(adaptee);
     }

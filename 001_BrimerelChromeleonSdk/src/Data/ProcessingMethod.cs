@@ -16,14 +16,14 @@ namespace Brimerel.Chromeleon.Sdk.Data
   /// Implementation of <see cref="IProcessingMethod"/> .
   /// </summary>
   internal class ProcessingMethod :
-    DataItem<Mivotor.Chromeleon.Data.IProcessingMethod>,
+    DataItem<Dionex.Chromeleon.Data.IProcessingMethod>,
     IProcessingMethod
   {
     /// <summary>
     /// Initializes a new instance of the <see cref="ProcessingMethod"/> class.
     /// </summary>
     /// <param name="adaptee">The adaptee.</param>
-    public ProcessingMethod(Mivotor.Chromeleon.Data.IProcessingMethod adaptee)
+    public ProcessingMethod(Dionex.Chromeleon.Data.IProcessingMethod adaptee)
     {
       Initialize(adaptee);
     }

@@ -4,7 +4,7 @@ using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
 using Brimerel.Chromeleon.Sdk.UserManagement;
 using System;
 using System.Runtime.CompilerServices;
-using chromPort = Mivotor.Chromeleon.Data;
+using chromPort = Dionex.Chromeleon.Data;
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {
@@ -12,7 +12,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
   /// The internally declared <see cref="IRedirectInfo"/> adapter class.
   /// </summary>
   /// <seealso cref="Brimerel.Chromeleon.Sdk.Interfaces.Data.IRedirectInfo"/>
-  /// <seealso cref="Mivotor.Chromeleon.Data.IDataItem"/>
+  /// <seealso cref="Dionex.Chromeleon.Data.IDataItem"/>
   /// <seealso cref="Brimerel.Chromeleon.Sdk.Common.AdapterItem{T}"/>
   internal class RedirectInfo : AdapterItem<chromPort.IRedirectInfo>, IRedirectInfo
   {

@@ -8,14 +8,14 @@ namespace Brimerel.Chromeleon.Sdk.Data
 	/// Represents a spectrum derived from measurement data.
 	/// A reference spectrum is a source spectrum whose composition is much greater than that of all other source spectra.
 	/// </summary>
-	internal class ReferenceSpectrum : DataItem<Mivotor.Chromeleon.Data.IReferenceSpectrum>, Interfaces.Data.IReferenceSpectrum
+	internal class ReferenceSpectrum : DataItem<Dionex.Chromeleon.Data.IReferenceSpectrum>, Interfaces.Data.IReferenceSpectrum
 	{
 		private Sdk.RawData.Axis m_ScanAxisAdapter;
 		private Sdk.RawData.Axis m_SignalAxisAdapter;
 		private Sdk.RawData.Collections.DataPointList m_DataPointListAdapter;
 		private Sdk.RawData.Collections.AdditionalMetadata m_AdditionalMetadata;
 
-		public ReferenceSpectrum(Mivotor.Chromeleon.Data.IReferenceSpectrum adaptee)
+		public ReferenceSpectrum(Dionex.Chromeleon.Data.IReferenceSpectrum adaptee)
 		{
 			Initialize(adaptee);
 		}

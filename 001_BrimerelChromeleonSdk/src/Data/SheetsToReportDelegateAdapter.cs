@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Mivotor.Chromeleon.Data;
+using Dionex.Chromeleon.Data;
 using Brimerel.Chromeleon.Sdk.Utilities;
 
 namespace Brimerel.Chromeleon.Sdk.Data

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using chromPort = Mivotor.Chromeleon.Data;
+using chromPort = Dionex.Chromeleon.Data;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.RawData;
@@ -108,7 +108,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
       // The export call is handed to PerformExportAction as a delegate, so the file is written
       // only when that helper invokes it.
       RawDataExtensions.PerformExportAction(
-        () => Mivotor.Chromeleon.Functionality.Exporting.RawDataTextExport.
+        () => Dionex.Chromeleon.Functionality.Exporting.RawDataTextExport.
                  ExportSpectralFieldToFile(cmInjection, Adaptee.Name, fileName));
     }
 

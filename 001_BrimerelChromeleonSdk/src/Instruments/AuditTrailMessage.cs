@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using chromPort = Mivotor.Chromeleon.Instruments.Client;
+using chromPort = Dionex.Chromeleon.Instruments.Client;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Instruments;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
@@ -11,7 +11,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
   /// <summary>
   /// The internally implemented <see cref="IAuditTrailMessage"/> adapter class.
   /// </summary>
-  /// <seealso cref="Mivotor.Chromeleon.Instruments.Client.IInstrumentLogItem" />
+  /// <seealso cref="Dionex.Chromeleon.Instruments.Client.IInstrumentLogItem" />
   /// <seealso cref="Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IAuditTrailMessage"/>
   /// <seealso cref="Brimerel.Chromeleon.Sdk.Common.AdapterItem{T}"/>
   [SuppressMessage("Microsoft.Design", "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable", Justification = "Implementation is synchronized, SuppressReason: OSMetric(12)")]

@@ -1,5 +1,5 @@
-using Mivotor.Common.LogicUtil.TrayLayout;
-using chrom = Mivotor;
+using Dionex.Common.LogicUtil.TrayLayout;
+using chrom = Dionex;
 
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;

@@ -10,9 +10,9 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
     /// Read-only view of one ready check result; every property reads the adaptee live with no
     /// caching.
     /// </summary>
-    internal class ReadyCheckResultItem : AdapterItem<Mivotor.Chromeleon.Instruments.Server.ReadyCheckResultItem>, IReadyCheckResultItem
+    internal class ReadyCheckResultItem : AdapterItem<Dionex.Chromeleon.Instruments.Server.ReadyCheckResultItem>, IReadyCheckResultItem
     {
-        public ReadyCheckResultItem( Mivotor.Chromeleon.Instruments.Server.ReadyCheckResultItem adaptee )
+        public ReadyCheckResultItem( Dionex.Chromeleon.Instruments.Server.ReadyCheckResultItem adaptee )
         : base( adaptee )
         {
         }

@@ -10,9 +10,9 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
     /// Wraps the server's ready check results; the item wrappers are built on first access and then
     /// reused.
     /// </summary>
-    internal class ReadyCheckResults : AdapterItem<Mivotor.Chromeleon.Instruments.Server.ReadyCheckResults>, IReadyCheckResults
+    internal class ReadyCheckResults : AdapterItem<Dionex.Chromeleon.Instruments.Server.ReadyCheckResults>, IReadyCheckResults
     {
-        public ReadyCheckResults( Mivotor.Chromeleon.Instruments.Server.ReadyCheckResults adaptee )
+        public ReadyCheckResults( Dionex.Chromeleon.Instruments.Server.ReadyCheckResults adaptee )
         : base( adaptee )
         {
         }

@@ -102,5 +102,59 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
                 return ResourceManager.GetString("WrongArchitecture", resourceCulture);
             }
         }
+        /// <summary>
+        ///   Looks up a localized string similar to The type of the custom field is not supported..
+        /// </summary>
+        internal static string CustomFieldTypeNotSupported {
+            get {
+                return ResourceManager.GetString("CustomFieldTypeNotSupported", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The custom field cannot be updated with a definition of another type..
+        /// </summary>
+        internal static string CustomFieldUpdateDifferentType {
+            get {
+                return ResourceManager.GetString("CustomFieldUpdateDifferentType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A custom string variable can hold at most {0} characters..
+        /// </summary>
+        internal static string CustomStringVariableLengthViolation {
+            get {
+                return ResourceManager.GetString("CustomStringVariableLengthViolation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The field definition context is invalid..
+        /// </summary>
+        internal static string InvalidFieldDefinitionContext {
+            get {
+                return ResourceManager.GetString("InvalidFieldDefinitionContext", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The value could not be validated..
+        /// </summary>
+        internal static string ValidationUnknownError {
+            get {
+                return ResourceManager.GetString("ValidationUnknownError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The value is out of range..
+        /// </summary>
+        internal static string ValueOutOfRange {
+            get {
+                return ResourceManager.GetString("ValueOutOfRange", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Mivotor.Chromeleon.Common.DataTypes;
+using Dionex.Chromeleon.Common.DataTypes;
 
 namespace Brimerel.Chromeleon.Sdk.Types
 {

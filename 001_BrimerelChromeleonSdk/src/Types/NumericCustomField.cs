@@ -1,15 +1,16 @@
 using log4net;
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Data;
+using Dionex.Chromeleon.Common.DataTypes;
+using Dionex.Chromeleon.Data;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using ITypeNumeric = Mivotor.Chromeleon.Common.DataTypes.ITypeNumeric;
+using ITypeNumeric = Dionex.Chromeleon.Common.DataTypes.ITypeNumeric;
+using INumericValue = Dionex.Chromeleon.Common.DataTypes.INumericValue;
 
 namespace Brimerel.Chromeleon.Sdk.Types
 {

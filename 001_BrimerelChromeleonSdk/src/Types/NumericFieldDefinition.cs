@@ -1,10 +1,10 @@
 using System;
-using Mivotor.Chromeleon.Data;
+using Dionex.Chromeleon.Data;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using ICustomField = Mivotor.Chromeleon.Data.ICustomField;
+using ICustomField = Dionex.Chromeleon.Data.ICustomField;
 
 namespace Brimerel.Chromeleon.Sdk.Types
 {

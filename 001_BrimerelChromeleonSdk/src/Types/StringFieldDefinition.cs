@@ -5,6 +5,7 @@ using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
+using ICustomField = Dionex.Chromeleon.Data.ICustomField;
 
 namespace Brimerel.Chromeleon.Sdk.Types
 {

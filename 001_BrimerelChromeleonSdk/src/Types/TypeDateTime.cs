@@ -11,7 +11,7 @@ namespace Brimerel.Chromeleon.Sdk.Types
     /// Generic type adapter for IDateTime.
     /// </summary>
     internal class TypeDateTime : AdapterItem<Dionex.Chromeleon.Common.DataTypes.ITypeDateTime>,
-                                          Interfaces.Types.ITypeDateTime
+                                          Interfaces.Types.ITypeDateTime, Interfaces.Types.ITypeAdapter
     {
         private Range<DateTime> m_RangeAdapter;
         private Collections.DiscreteValueCollection<DateTime> m_DiscreteValueAdapter;

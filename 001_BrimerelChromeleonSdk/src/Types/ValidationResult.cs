@@ -16,7 +16,7 @@ namespace Brimerel.Chromeleon.Sdk.Types
             Error = adaptee.Error.GetSdkWrapper();
             // The unknown error always gets the SDK's own message instead of the platform text.
             ErrorMessage = Error != ValidationError.Unknown ? adaptee.ErrorMessage : Resources.ValidationUnknownError;
-            Success = Error == ValidationError.Success;
+            Success = Error == ValidationError.None;
         }
 
         private ValidationResult()

@@ -36,7 +36,7 @@ namespace Brimerel.Chromeleon.Sdk.UserInterface
         {
             // The dialog is constructed inside this scope and the scope is disposed before the
             // caller uses it, so only construction runs under the activation context.
-            using (new Mivotor.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
+            using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
                 return new Internal.UserInterface.PrintDialog(sequence);
             }
@@ -44,7 +44,7 @@ namespace Brimerel.Chromeleon.Sdk.UserInterface
 
         public IExportDialog CreateExportDialog(ISequence sequence)
         {
-            using (new Mivotor.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
+            using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
                 return new Internal.UserInterface.ExportDialog(sequence);
             }
@@ -52,7 +52,7 @@ namespace Brimerel.Chromeleon.Sdk.UserInterface
 
         public IElectronicReportDialog CreateElectronicReportDialog(ISequence sequence)
         {
-            using (new Mivotor.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
+            using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
                 return new Internal.UserInterface.ElectronicReportDialog(sequence);
             }

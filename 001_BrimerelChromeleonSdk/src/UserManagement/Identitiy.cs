@@ -1,5 +1,5 @@
 using System;
-using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Dionex.Chromeleon.Common.UserManagement.Data;
 using Brimerel.Chromeleon.Sdk.Common;
 
 namespace Brimerel.Chromeleon.Sdk.UserManagement

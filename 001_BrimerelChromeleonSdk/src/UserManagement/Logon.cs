@@ -6,12 +6,12 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Cryptography;
 using ProtoBuf;
-using Mivotor.Chromeleon.Common.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Core;
-using Mivotor.Chromeleon.Common.UserManagement.Logon;
-using Mivotor.Chromeleon.UserManager.UserInterface;
+using Dionex.Chromeleon.Common.Core;
+using Dionex.Chromeleon.Common.UserManagement.Core;
+using Dionex.Chromeleon.Common.UserManagement.Logon;
+using Dionex.Chromeleon.UserManager.UserInterface;
 using log4net;
-using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Dionex.Chromeleon.Common.UserManagement.Data;
 
 namespace Brimerel.Chromeleon.Sdk.UserManagement
 {
@@ -159,7 +159,7 @@ namespace Brimerel.Chromeleon.Sdk.UserManagement
                 () =>
                 {
                     s_Logger.Debug("User interface is used to do user logon");
-                    Mivotor.Chromeleon.UserManager.UserInterface.UserInterface.DoLogonDialog();
+                    Dionex.Chromeleon.UserManager.UserInterface.UserInterface.DoLogonDialog();
                 });
         }
 
@@ -190,7 +190,7 @@ namespace Brimerel.Chromeleon.Sdk.UserManagement
                 // system logon is used.
                 if(LogonData.IsUserModeEnabled)
                 {
-                    Mivotor.Chromeleon.Common.UserManagement.Data.Role roleToLogon = null;
+                    Dionex.Chromeleon.Common.UserManagement.Data.Role roleToLogon = null;
 
                     var applicationName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
                     var applicationVersion =

@@ -1,5 +1,5 @@
 using System;
-using Mivotor.Chromeleon.Common.UserManagement.Data;
+using Dionex.Chromeleon.Common.UserManagement.Data;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
 
@@ -8,9 +8,9 @@ namespace Brimerel.Chromeleon.Sdk.UserManagement
     /// <summary>
     /// Read-only adapter over the user management user record.
     /// </summary>
-    internal class UserData : AdapterItem<Mivotor.Chromeleon.Common.UserManagement.Data.UserData>, IUserData
+    internal class UserData : AdapterItem<Dionex.Chromeleon.Common.UserManagement.Data.UserData>, IUserData
     {
-        public UserData(Mivotor.Chromeleon.Common.UserManagement.Data.UserData adaptee)
+        public UserData(Dionex.Chromeleon.Common.UserManagement.Data.UserData adaptee)
             : base(adaptee)
         {
         }

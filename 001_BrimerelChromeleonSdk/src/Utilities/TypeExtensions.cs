@@ -5,9 +5,9 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
     using System.Linq;
     using Dionex.Chromeleon.Common.DataTypes;
     using Dionex.Chromeleon.Data;
-    using StructureMap;
     using Brimerel.Chromeleon.Sdk.Common;
     using Brimerel.Chromeleon.Sdk.Interfaces.Common;
+    using Brimerel.Chromeleon.Sdk.Interfaces.Data;
     using Brimerel.Chromeleon.Sdk.Interfaces.Types;
     using Brimerel.Chromeleon.Sdk.Properties;
     using Brimerel.Chromeleon.Sdk.Types;
@@ -16,6 +16,12 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
     using ITypeNumeric = Dionex.Chromeleon.Common.DataTypes.ITypeNumeric;
     using ITypeString = Dionex.Chromeleon.Common.DataTypes.ITypeString;
     using ITypeDateTime = Dionex.Chromeleon.Common.DataTypes.ITypeDateTime;
+    using NumericValue = Dionex.Chromeleon.Common.DataTypes.NumericValue;
+    using StringValue = Dionex.Chromeleon.Common.DataTypes.StringValue;
+    using DateTimeValue = Dionex.Chromeleon.Common.DataTypes.DateTimeValue;
+    using TypeNumeric = Dionex.Chromeleon.Common.DataTypes.TypeNumeric;
+    using TypeString = Dionex.Chromeleon.Common.DataTypes.TypeString;
+    using TypeDateTime = Dionex.Chromeleon.Common.DataTypes.TypeDateTime;
     using ICustomField = Brimerel.Chromeleon.Sdk.Interfaces.Types.ICustomField;
 
     /// <summary>
@@ -570,7 +576,7 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
         /// type equality, so a class implementing IInjection is not recognised; only
         /// typeof(IInjection) itself is.
         /// </summary>
-        public static FieldDefinitionContext TryGetFieldDefinitionContext(Type type)
+        public static FieldDefinitionContext TryGetFieldDefinitionContext(this Type type)
         {
             if (type == null)
             {

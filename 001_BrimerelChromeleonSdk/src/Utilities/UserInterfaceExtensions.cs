@@ -1,10 +1,10 @@
 using System;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserInterface;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker;
+using Dionex.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using log4net;
-using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Common.UserManagement.Core;
-using ObjectPickerView = Mivotor.Chromeleon.UserInterface.CommonControls.ObjectPicker.ObjectPickerView;
+using Dionex.Chromeleon.Data;
+using Dionex.Chromeleon.Common.UserManagement.Core;
+using ObjectPickerView = Dionex.Chromeleon.UserInterface.CommonControls.ObjectPicker.ObjectPickerView;
 
 namespace Brimerel.Chromeleon.Sdk.Utilities
 {

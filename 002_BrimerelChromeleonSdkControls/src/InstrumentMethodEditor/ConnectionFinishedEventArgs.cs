@@ -1,5 +1,5 @@
 using System;
-using Cm = Mivotor.Chromeleon.InstrumentMethodEditor;
+using Cm = Dionex.Chromeleon.InstrumentMethodEditor;
 
 namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 {

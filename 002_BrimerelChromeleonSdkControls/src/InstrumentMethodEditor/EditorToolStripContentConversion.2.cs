@@ -2,7 +2,7 @@ using System;
 
 using Brimerel.Chromeleon.Sdk.Common;
 
-using CmEditorToolStripContent = Mivotor.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent;
+using CmEditorToolStripContent = Dionex.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent;
 
 namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 {
@@ -87,13 +87,13 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         {
             switch(sdkContent)
             {
-            case Mivotor.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.InstrumentSelector:
+            case Dionex.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.InstrumentSelector:
                 return EditorToolStripContent.InstrumentSelector;
-            case Mivotor.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.ReadyCheck:
+            case Dionex.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.ReadyCheck:
                 return EditorToolStripContent.ReadyCheck;
-            case Mivotor.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.ScriptCommands:
+            case Dionex.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.ScriptCommands:
                 return EditorToolStripContent.ScriptEditorCommands;
-            case Mivotor.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.ViewCommands:
+            case Dionex.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.ViewCommands:
                 return EditorToolStripContent.ViewCommands;
             }
             // Members without an SDK counterpart contribute None.
@@ -105,12 +105,12 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 
     internal class InstrumentMethodValidationResult: IInstrumentMethodValidationResult
     {
-        public InstrumentMethodValidationResult(Mivotor.Chromeleon.InstrumentMethod.Interfaces.PageValidationException adaptee)
+        public InstrumentMethodValidationResult(Dionex.Chromeleon.InstrumentMethod.Interfaces.PageValidationException adaptee)
         {
             Adaptee = adaptee;
         }
 
-        private Mivotor.Chromeleon.InstrumentMethod.Interfaces.PageValidationException Adaptee { get; set; }
+        private Dionex.Chromeleon.InstrumentMethod.Interfaces.PageValidationException Adaptee { get; set; }
 
         public bool Success
         {

@@ -1,4 +1,4 @@
-using Cm = Mivotor.Chromeleon.InstrumentMethodEditor.Editor;
+using Cm = Dionex.Chromeleon.InstrumentMethodEditor.Editor;
 
 namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 {

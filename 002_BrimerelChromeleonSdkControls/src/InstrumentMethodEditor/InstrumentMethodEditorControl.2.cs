@@ -7,8 +7,8 @@ using System.Windows.Forms;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 
-using IAdapterItem = Brimerel.Chromeleon.Sdk.Common.IAdapterItem<Mivotor.Chromeleon.Data.IInstrumentMethod>;
-using CmEditorViewGroup = Mivotor.Chromeleon.InstrumentMethodEditor.Editor.EditorViewGroupId;
+using IAdapterItem = Brimerel.Chromeleon.Sdk.Common.IAdapterItem<Dionex.Chromeleon.Data.IInstrumentMethod>;
+using CmEditorViewGroup = Dionex.Chromeleon.InstrumentMethodEditor.Editor.EditorViewGroupId;
 
 namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 {
@@ -53,7 +53,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         ///   Gets or sets the content of the editor's tool strip as flagged enumeration.
         /// </summary>
         [Editor(
-            typeof(Mivotor.Common.Controls.FlaggedEnumTypeEditor),
+            typeof(Dionex.Common.Controls.FlaggedEnumTypeEditor),
             typeof(System.Drawing.Design.UITypeEditor))]
         public EditorToolStripContent ToolStripContent
         {
@@ -231,7 +231,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 
         private void OnCmEditorControlConnectionFinished(
             object sender,
-            Mivotor.Chromeleon.InstrumentMethodEditor.ConnectionFinishedEventArgs e)
+            Dionex.Chromeleon.InstrumentMethodEditor.ConnectionFinishedEventArgs e)
         {
             // Same local-copy pattern as RaiseModifiedChanged. The CM arguments are translated
             // into SDK arguments for subscribers.
@@ -240,7 +240,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
                 handler(this, new ConnectionFinishedEventArgs(e));
         }
 
-        private Mivotor.Chromeleon.Data.IInstrumentMethod InstrumentMethodAdaptee
+        private Dionex.Chromeleon.Data.IInstrumentMethod InstrumentMethodAdaptee
         {
             get
             {
@@ -290,7 +290,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstrumentMethodEditorControl));
-            this.m_CmEditorControl = new Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InstrumentMethodEditorControl();
+            this.m_CmEditorControl = new Dionex.Chromeleon.InstrumentMethodEditor.Editor.InstrumentMethodEditorControl();
             this.SuspendLayout();
             // 
             // m_CmEditorControl
@@ -309,7 +309,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         }
         #endregion
 
-        private Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InstrumentMethodEditorControl m_CmEditorControl;
+        private Dionex.Chromeleon.InstrumentMethodEditor.Editor.InstrumentMethodEditorControl m_CmEditorControl;
 
         #endregion
     }
@@ -323,7 +323,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         /// Reason conversion throws for CM values it does not know. ErrorMessage is copied
         /// unchanged.
         /// </summary>
-        internal ConnectionFinishedEventArgs(Mivotor.Chromeleon.InstrumentMethodEditor.ConnectionFinishedEventArgs adaptee)
+        internal ConnectionFinishedEventArgs(Dionex.Chromeleon.InstrumentMethodEditor.ConnectionFinishedEventArgs adaptee)
         {
             this.Reason = FromCmHost(adaptee.Reason);
             this.ErrorMessage = adaptee.ErrorMessage;
@@ -342,15 +342,15 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         #region Implementation
 
         private static ConnectionFinishReason FromCmHost(
-            Mivotor.Chromeleon.InstrumentMethodEditor.ConnectionFinishReason cmReason)
+            Dionex.Chromeleon.InstrumentMethodEditor.ConnectionFinishReason cmReason)
         {
             switch (cmReason)
             {
-            case Mivotor.Chromeleon.InstrumentMethodEditor.ConnectionFinishReason.Cancelled:
+            case Dionex.Chromeleon.InstrumentMethodEditor.ConnectionFinishReason.Cancelled:
                 return InstrumentMethodEditor.ConnectionFinishReason.Cancelled;
-            case Mivotor.Chromeleon.InstrumentMethodEditor.ConnectionFinishReason.Failed:
+            case Dionex.Chromeleon.InstrumentMethodEditor.ConnectionFinishReason.Failed:
                 return InstrumentMethodEditor.ConnectionFinishReason.Failed;
-            case Mivotor.Chromeleon.InstrumentMethodEditor.ConnectionFinishReason.Success:
+            case Dionex.Chromeleon.InstrumentMethodEditor.ConnectionFinishReason.Success:
                 return InstrumentMethodEditor.ConnectionFinishReason.Success;
             // Any CM reason other than these three throws NotSupportedException instead of being
             // guessed.

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.InstrumentMethodEditor;
-using Mivotor.Chromeleon.InstrumentMethodEditor.Editor;
-using Mivotor.Common.Controls;
+using Dionex.Chromeleon.InstrumentMethodEditor;
+using Dionex.Chromeleon.InstrumentMethodEditor.Editor;
+using Dionex.Common.Controls;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 
@@ -146,7 +146,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
       RaiseModifiedChanged();
     }
 
-    private void OnCmEditorControlConnectionFinished(object sender, Mivotor.Chromeleon.InstrumentMethodEditor.ConnectionFinishedEventArgs e)
+    private void OnCmEditorControlConnectionFinished(object sender, Dionex.Chromeleon.InstrumentMethodEditor.ConnectionFinishedEventArgs e)
     {
       if (ConnectionFinished != null)
       {
@@ -156,7 +156,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
       }
     }
 
-    private Mivotor.Chromeleon.Data.IInstrumentMethod InstrumentMethodAdaptee
+    private Dionex.Chromeleon.Data.IInstrumentMethod InstrumentMethodAdaptee
     {
       get
       {
@@ -166,7 +166,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         }
         // The method must implement IAdapterItem for the internal method type; any other
         // implementation throws InvalidCastException here. Null yields null.
-        return ((IAdapterItem<Mivotor.Chromeleon.Data.IInstrumentMethod>)m_InstrumentMethod).Adaptee;
+        return ((IAdapterItem<Dionex.Chromeleon.Data.IInstrumentMethod>)m_InstrumentMethod).Adaptee;
       }
     }
 
@@ -193,7 +193,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
     private void InitializeComponent()
     {
       System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstrumentMethodEditorControl));
-      this.m_CmEditorControl = new Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InstrumentMethodEditorControl();
+      this.m_CmEditorControl = new Dionex.Chromeleon.InstrumentMethodEditor.Editor.InstrumentMethodEditorControl();
       this.SuspendLayout();
       // 
       // m_CmEditorControl
@@ -211,6 +211,6 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
       this.ResumeLayout(false);
     }
 
-    private Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InstrumentMethodEditorControl m_CmEditorControl;
+    private Dionex.Chromeleon.InstrumentMethodEditor.Editor.InstrumentMethodEditorControl m_CmEditorControl;
   }
 }

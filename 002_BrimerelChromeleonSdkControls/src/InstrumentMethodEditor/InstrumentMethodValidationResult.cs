@@ -1,4 +1,4 @@
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces;
 using System.Windows.Forms;
 
 namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor

@@ -7,8 +7,8 @@ using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 
-using CmWizardState = Mivotor.Chromeleon.InstrumentMethodEditor.WizardState;
-using CmWizardFinishOption = Mivotor.Chromeleon.InstrumentMethodEditor.InstrumentMethodWizardFinishOptions;
+using CmWizardState = Dionex.Chromeleon.InstrumentMethodEditor.WizardState;
+using CmWizardFinishOption = Dionex.Chromeleon.InstrumentMethodEditor.InstrumentMethodWizardFinishOptions;
 
 namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 {
@@ -151,7 +151,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         private void InitializeRealComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstrumentMethodWizardControl));
-            m_WizardControl = new Mivotor.Chromeleon.InstrumentMethodEditor.InstrumentMethodWizardControl();
+            m_WizardControl = new Dionex.Chromeleon.InstrumentMethodEditor.InstrumentMethodWizardControl();
             SuspendLayout();
             // 
             // m_WizardControl
@@ -213,7 +213,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
             throw new NotSupportedException("Unsupported CM wizard state.");
         }
 
-        private Mivotor.Chromeleon.InstrumentMethodEditor.InstrumentMethodWizardFinishOptions
+        private Dionex.Chromeleon.InstrumentMethodEditor.InstrumentMethodWizardFinishOptions
             FinishOptionToCm(InstrumentMethodWizardFinishOption sdkOption)
         {
             switch (sdkOption)
@@ -272,7 +272,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         }
         #endregion
 
-        private Mivotor.Chromeleon.InstrumentMethodEditor.InstrumentMethodWizardControl m_WizardControl;
+        private Dionex.Chromeleon.InstrumentMethodEditor.InstrumentMethodWizardControl m_WizardControl;
         private System.Windows.Forms.Label m_DummyLabel;
 
         #endregion

@@ -41,13 +41,13 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         {
             // Every property delegates to the adaptee, so defaults are whatever the CM options
             // type starts with, and the wrapper holds no state of its own.
-            Adaptee = new Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions();
+            Adaptee = new Dionex.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions();
         }
 
         /// <summary>
         /// Wraps an existing adaptee without copying it. Clone uses this constructor.
         /// </summary>
-        private InteractiveInstrumentConnectionOptions(Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions adaptee)
+        private InteractiveInstrumentConnectionOptions(Dionex.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions adaptee)
         {
             Adaptee = adaptee;
         }
@@ -146,7 +146,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         {
             // How deep the copy goes depends on the CM Clone. Only the wrapper around the adaptee
             // is newly created here.
-            var adaptee = Adaptee.Clone() as Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions;
+            var adaptee = Adaptee.Clone() as Dionex.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions;
             return new InteractiveInstrumentConnectionOptions(adaptee);
         }
 
@@ -158,7 +158,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         /// Internal so that SetInstrumentMethod can hand the CM options directly to the CM editor.
         /// It is set only by the constructors.
         /// </summary>
-        internal Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions Adaptee
+        internal Dionex.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions Adaptee
         {
             get;
             private set;

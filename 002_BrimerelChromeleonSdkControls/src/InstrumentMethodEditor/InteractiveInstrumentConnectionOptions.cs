@@ -1,5 +1,5 @@
 using System;
-using CmInteractiveOptions = Mivotor.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions;
+using CmInteractiveOptions = Dionex.Chromeleon.InstrumentMethodEditor.Editor.InteractiveInstrumentConnectionOptions;
 
 namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.InstrumentViews;
+using Dionex.Chromeleon.InstrumentViews;
 using Brimerel.Chromeleon.Sdk.Common;
 
 namespace Brimerel.Chromeleon.SdkControls.Instruments

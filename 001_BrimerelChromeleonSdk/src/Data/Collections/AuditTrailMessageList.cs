@@ -12,7 +12,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
     /// <summary>
     /// Represents a custom Chromeleon 7 collection containing AuditTrailMessages.
     /// </summary>
-    internal class AuditTrailMessageList : AdapterItem<Mivotor.Chromeleon.Data.AuditTrailMessageList>, IReadOnlyList<IAuditTrailMessage>
+    internal class AuditTrailMessageList : AdapterItem<Dionex.Chromeleon.Data.AuditTrailMessageList>, IReadOnlyList<IAuditTrailMessage>
     {
         #region Member Variables
 
@@ -26,7 +26,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 
         #region Ctor
 
-        public AuditTrailMessageList(Mivotor.Chromeleon.Data.AuditTrailMessageList adaptee) : base(adaptee)
+        public AuditTrailMessageList(Dionex.Chromeleon.Data.AuditTrailMessageList adaptee) : base(adaptee)
         {
         }
 

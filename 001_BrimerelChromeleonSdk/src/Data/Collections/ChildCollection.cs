@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Linq.Expressions;
-using Mivotor.Chromeleon.Data.Common;
+using Dionex.Chromeleon.Data.Common;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Common.Events;
 using Brimerel.Chromeleon.Sdk.Common.Utilities;
@@ -23,7 +23,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 	/// first, raises changing events, changes the adaptee, and then raises changed events to both
 	/// the list listeners and the per-type observers.
 	/// </summary>
-	internal class ChildCollection : AdapterItem<Mivotor.Chromeleon.Data.IChildCollection>, IChildCollection
+	internal class ChildCollection : AdapterItem<Dionex.Chromeleon.Data.IChildCollection>, IChildCollection
 	{
 		private static readonly log4net.ILog s_Logger = log4net.LogManager.GetLogger(typeof(ChildCollection));
 
@@ -37,7 +37,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 
 		internal ItemFactory Factory { get; set; }
 
-		public ChildCollection(Mivotor.Chromeleon.Data.IChildCollection adaptee, Mivotor.Chromeleon.Data.IParentItem parentItem) : base(adaptee)
+		public ChildCollection(Dionex.Chromeleon.Data.IChildCollection adaptee, Dionex.Chromeleon.Data.IParentItem parentItem) : base(adaptee)
 		{
 			Parent = parentItem.GetSdkWrapper() as IParentItem;
 			IItemFactory factory = (CmSdk.GetItemFactory());
@@ -60,7 +60,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			IDataItem dataItemSender = sender as IDataItem;
 			if (dataItemSender != null)
 			{
-				Mivotor.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(dataItemSender);
+				Dionex.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(dataItemSender);
 				// The index is looked up again for each event, because the item's position can
 				// change after it was hooked.
 				int affectedIndex = Adaptee.IndexOf(itemAdaptee);
@@ -81,7 +81,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			IDataItem dataItemSender = sender as IDataItem;
 			if (dataItemSender != null)
 			{
-				Mivotor.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(dataItemSender);
+				Dionex.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(dataItemSender);
 				int affectedIndex = Adaptee.IndexOf(itemAdaptee);
 				NotifyObserverListChanging(itemAdaptee.GetType(), ObserverNotification.Modify, affectedIndex);
 
@@ -232,14 +232,14 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 		/// </summary>
 		internal int CountBeforeCollection(Type type)
 		{
-			Mivotor.Chromeleon.Data.ChildCollection adaptee = Adaptee as Mivotor.Chromeleon.Data.ChildCollection;
+			Dionex.Chromeleon.Data.ChildCollection adaptee = Adaptee as Dionex.Chromeleon.Data.ChildCollection;
 			if (adaptee == null)
 				throw new SdkException(Resources.InternalError);
 
-			Mivotor.Chromeleon.Data.ItemList limitList = adaptee.GetList(type, Mivotor.Chromeleon.Data.ParentChildRelationType.Static);
+			Dionex.Chromeleon.Data.ItemList limitList = adaptee.GetList(type, Dionex.Chromeleon.Data.ParentChildRelationType.Static);
 
 			int runningTotal = 0;
-			foreach (Mivotor.Chromeleon.Data.ItemList list in adaptee.Lists)
+			foreach (Dionex.Chromeleon.Data.ItemList list in adaptee.Lists)
 			{
 				if (list == limitList)
 				{
@@ -254,11 +254,11 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 
 		internal int CountCollection(Type type)
 		{
-			Mivotor.Chromeleon.Data.ChildCollection adaptee = Adaptee as Mivotor.Chromeleon.Data.ChildCollection;
+			Dionex.Chromeleon.Data.ChildCollection adaptee = Adaptee as Dionex.Chromeleon.Data.ChildCollection;
 			if (adaptee == null)
 				throw new SdkException(Resources.InternalError);
 
-			Mivotor.Chromeleon.Data.ItemList limitList = adaptee.GetList(type, Mivotor.Chromeleon.Data.ParentChildRelationType.Static);
+			Dionex.Chromeleon.Data.ItemList limitList = adaptee.GetList(type, Dionex.Chromeleon.Data.ParentChildRelationType.Static);
 			return limitList.Count;
 		}
 
@@ -316,7 +316,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			CheckTargetPrivilege(affectedItem, operation);
 		}
 
-		protected virtual Mivotor.Chromeleon.Data.IDataItem GetItemAdaptee(IDataItem adapter)
+		protected virtual Dionex.Chromeleon.Data.IDataItem GetItemAdaptee(IDataItem adapter)
 		{
 			IDataItemAdapter itemAdapter = adapter as IDataItemAdapter;
 			if (itemAdapter == null)
@@ -325,7 +325,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			return itemAdapter.Adaptee;
 		}
 
-		protected virtual IDataItem GetItemAdapter(Mivotor.Chromeleon.Data.IDataItem adaptee)
+		protected virtual IDataItem GetItemAdapter(Dionex.Chromeleon.Data.IDataItem adaptee)
 		{
 			IDataItem dataAdapter = adaptee.GetSdkWrapper();
 			HookPropertyNotification(dataAdapter);
@@ -428,7 +428,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 
 				ISupportPropertyNotification notificationItem = item as ISupportPropertyNotification;
 
-				Mivotor.Chromeleon.Data.IParentItem parent = parentAdapter.Adaptee as Mivotor.Chromeleon.Data.IParentItem;
+				Dionex.Chromeleon.Data.IParentItem parent = parentAdapter.Adaptee as Dionex.Chromeleon.Data.IParentItem;
 				// The count is taken before the copy or move, so it is the flat index the new item
 				// is expected to take at the end of the list.
 				int count = Count;
@@ -441,11 +441,11 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 				switch (operation)
 				{
 					case AddOperation.CopyAllVersions:
-						itemAdapter.Adaptee.CopyTo(parent, name, Mivotor.Chromeleon.Data.CopyOptions.CopyDataPlusDescendants);
+						itemAdapter.Adaptee.CopyTo(parent, name, Dionex.Chromeleon.Data.CopyOptions.CopyDataPlusDescendants);
 						break;
 
 					case AddOperation.CopyCurrentVersion:
-						itemAdapter.Adaptee.CopyTo(parent, name, Mivotor.Chromeleon.Data.CopyOptions.CopyCurrentOnly);
+						itemAdapter.Adaptee.CopyTo(parent, name, Dionex.Chromeleon.Data.CopyOptions.CopyCurrentOnly);
 						break;
 
 					case AddOperation.Move:
@@ -509,7 +509,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 						RaisePropertyChanging(DataItemExtensions.GetPropertyName(() => item.Parent));
 				}
 
-				Mivotor.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(item);
+				Dionex.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(item);
 				Adaptee.Insert(index, itemAdaptee);
 				// The item is hooked after it is in the list, so its own change events report a
 				// valid index.
@@ -585,7 +585,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 				IDataItem adapter = null;
 				DataItemExtensions.PerformAction(delegate
 				{
-						Mivotor.Chromeleon.Data.IDataItem itemAdaptee = Adaptee[index];
+						Dionex.Chromeleon.Data.IDataItem itemAdaptee = Adaptee[index];
 						adapter = GetItemAdapter(itemAdaptee);
 				});
 				return adapter;
@@ -634,7 +634,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 				OnListChanging(new DataItemListChangingEventArgs(ListChangingType.ItemAdding, index, value));
 				NotifyObserverListChanging(value.GetAdapteeType(), ObserverNotification.Insert, index);
 
-				Mivotor.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(value);
+				Dionex.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(value);
 				DataItemExtensions.PerformAction(() => Adaptee[index] = itemAdaptee);
 				HookPropertyNotification(value);
 
@@ -684,7 +684,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			NotifyObserverListChanging(item.GetAdapteeType(), ObserverNotification.Add, count);
 			OnListChanging(new DataItemListChangingEventArgs(ListChangingType.ItemAdding, count, item));
 
-			Mivotor.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(item);
+			Dionex.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(item);
 			DataItemExtensions.PerformAction(() => Adaptee.Add(itemAdaptee));
 			HookPropertyNotification(item);
 
@@ -702,8 +702,8 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			DataItemExtensions.PerformAction(delegate
 			{
 				//Make sure that we are able to get the wrapper objects before the events are raised.
-				List<Mivotor.Chromeleon.Data.IDataItem> itemAdapteeList = Adaptee.ToList();
-				foreach (Mivotor.Chromeleon.Data.IDataItem itemAdaptee in Adaptee)
+				List<Dionex.Chromeleon.Data.IDataItem> itemAdapteeList = Adaptee.ToList();
+				foreach (Dionex.Chromeleon.Data.IDataItem itemAdaptee in Adaptee)
 				{
 					IDataItem adapter = GetItemAdapter(itemAdaptee);
 
@@ -726,7 +726,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 
 				Adaptee.Clear();
 
-				foreach (Mivotor.Chromeleon.Data.IDataItem itemAdaptee in itemAdapteeList)
+				foreach (Dionex.Chromeleon.Data.IDataItem itemAdaptee in itemAdapteeList)
 				{
 					IDataItem adapter = GetItemAdapter(itemAdaptee);
 					UnHookPropertyNotification(adapter);
@@ -754,7 +754,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			bool result = false;
 			DataItemExtensions.PerformAction(delegate
 			{
-				Mivotor.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(item);
+				Dionex.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(item);
 				result = Adaptee.Contains(itemAdaptee);
 			});
 			return result;
@@ -797,7 +797,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			bool result = false;
 			DataItemExtensions.PerformAction(delegate
 			{
-				Mivotor.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(item);
+				Dionex.Chromeleon.Data.IDataItem itemAdaptee = GetItemAdaptee(item);
 				// The index is read before the removal, since it cannot be found once the item is
 				// gone. It is -1 when the item is not in the list, and the changing events are
 				// still raised with that index.
@@ -846,7 +846,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 		{
 			// Each item is wrapped and hooked as it is enumerated, so enumerating also subscribes
 			// this collection to item changes.
-			foreach (Mivotor.Chromeleon.Data.IDataItem itemAdaptee in Adaptee)
+			foreach (Dionex.Chromeleon.Data.IDataItem itemAdaptee in Adaptee)
 			{
 				IDataItem adapter = GetItemAdapter(itemAdaptee);
 				yield return adapter;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Mivotor.Common.Utilities;
+using Dionex.Common.Utilities;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;
@@ -17,10 +17,10 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 	/// </summary>
 	internal class ChildCollectionObserver<TAdaptee, TItemAdaptee, TItemAdapter> : AdapterItem<TAdaptee>, IChildCollectionObserver, IList<TItemAdapter>, IListNotifications
 		where TAdaptee : IList<TItemAdaptee>
-		where TItemAdaptee : class, Mivotor.Chromeleon.Data.IDataItem
+		where TItemAdaptee : class, Dionex.Chromeleon.Data.IDataItem
 		where TItemAdapter : class, IDataItem
 	{
-		public ChildCollectionObserver(TAdaptee adaptee, Mivotor.Chromeleon.Data.IParentItem parent, ChildCollection childCollection)
+		public ChildCollectionObserver(TAdaptee adaptee, Dionex.Chromeleon.Data.IParentItem parent, ChildCollection childCollection)
 			: base(adaptee)
 		{
 			ChildCollection = childCollection;

@@ -20,7 +20,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
     /// <summary>
     /// Chromeleon 7.2 implementation of IComponentList.
     /// </summary>
-    internal sealed class ComponentList : NotificationAdapterItem<Mivotor.Chromeleon.Data.IComponentList>, IComponentList, ICustomFieldCollectionsProvider
+    internal sealed class ComponentList : NotificationAdapterItem<Dionex.Chromeleon.Data.IComponentList>, IComponentList, ICustomFieldCollectionsProvider
     {
         #region Private fields
 
@@ -39,7 +39,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
         /// </summary>
         /// <param name="processingMethod"></param>
         /// <param name="adaptee"></param>
-        public ComponentList(IProcessingMethod processingMethod, Mivotor.Chromeleon.Data.IComponentList adaptee)
+        public ComponentList(IProcessingMethod processingMethod, Dionex.Chromeleon.Data.IComponentList adaptee)
             : base(adaptee)
         {
             ProcessingMethod = processingMethod;
@@ -58,7 +58,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
         {
             try
             {
-                Mivotor.Chromeleon.Data.CustomFieldCollectionEventArgs args = e as Mivotor.Chromeleon.Data.CustomFieldCollectionEventArgs;
+                Dionex.Chromeleon.Data.CustomFieldCollectionEventArgs args = e as Dionex.Chromeleon.Data.CustomFieldCollectionEventArgs;
                 if (args != null && args.PropertyDescriptor != null)
                 {
                     // Enumerating builds the component cache if it has not been built yet.
@@ -121,7 +121,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
                 if (m_CachedList == null)
                 {
                     m_CachedList = new List<IComponent>();
-                    foreach (Mivotor.Chromeleon.Data.IComponent adapteeComponent in Adaptee)
+                    foreach (Dionex.Chromeleon.Data.IComponent adapteeComponent in Adaptee)
                     {
                         var wrapper = new Component(this, adapteeComponent);
                         wrapper.PropertyChanging += OnComponentPropertyChanging;
@@ -167,11 +167,11 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
         /// </summary>
         /// <param name="adaptee">The adaptee item in Chromeleon 7.</param>
         /// <returns>Returns an SDK wrapper object for the item from teh adaptee.</returns>
-        internal IComponent GetSdkWrapper(Mivotor.Chromeleon.Data.IComponent adaptee)
+        internal IComponent GetSdkWrapper(Dionex.Chromeleon.Data.IComponent adaptee)
         {
             // Reads the field, not CachedList, so it returns null when the cache has never been
             // built. It also returns null when no wrapper holds this adaptee.
-            return m_CachedList.FirstOrDefault((c) => ((c as IAdapterItem<Mivotor.Chromeleon.Data.IComponent>).Adaptee == adaptee));
+            return m_CachedList.FirstOrDefault((c) => ((c as IAdapterItem<Dionex.Chromeleon.Data.IComponent>).Adaptee == adaptee));
         }
 
         #region IDataInterface members
@@ -236,7 +236,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
                     // InvalidCastException. The hook is registered only once, naming
                     // CustomFieldDefinitions, the property NotifyPropertyChanging checks for the
                     // privilege.
-                    m_CustomFieldDefinitionCollectionAdapter = new FieldDefinitionCollection(((Mivotor.Chromeleon.Data.IPeakIdentificationList)Adaptee).CustomFieldCollection, this, (FieldDefinitionContext.Component));
+                    m_CustomFieldDefinitionCollectionAdapter = new FieldDefinitionCollection(((Dionex.Chromeleon.Data.IPeakIdentificationList)Adaptee).CustomFieldCollection, this, (FieldDefinitionContext.Component));
                     HookChildListNotification(m_CustomFieldDefinitionCollectionAdapter, () => CustomFieldDefinitions);
                 }
                 return m_CustomFieldDefinitionCollectionAdapter;

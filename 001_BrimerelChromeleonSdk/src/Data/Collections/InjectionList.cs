@@ -16,12 +16,12 @@ using Brimerel.Chromeleon.Sdk.Utilities;
 
 namespace Brimerel.Chromeleon.Sdk.Data.Collections
 {
-	internal class InjectionList : ChildCollectionObserver<Mivotor.Chromeleon.Data.IInjectionList, Mivotor.Chromeleon.Data.IInjection, IInjection>, IInjectionList, ICustomFieldCollectionsProvider, IPropertyNotifications
+	internal class InjectionList : ChildCollectionObserver<Dionex.Chromeleon.Data.IInjectionList, Dionex.Chromeleon.Data.IInjection, IInjection>, IInjectionList, ICustomFieldCollectionsProvider, IPropertyNotifications
 	{
 		private FieldDefinitionCollection m_CustomFieldDefinitionAdapter;
 		private readonly NotificationHelper m_NotificationHelper = new NotificationHelper();
 
-		public InjectionList(Mivotor.Chromeleon.Data.IInjectionList adaptee, Mivotor.Chromeleon.Data.IParentItem parentItem, ChildCollection collection)
+		public InjectionList(Dionex.Chromeleon.Data.IInjectionList adaptee, Dionex.Chromeleon.Data.IParentItem parentItem, ChildCollection collection)
 			: base(adaptee, parentItem, collection)
 		{
 			m_NotificationHelper.PropertyChanging += OnNotificationHelperPropertyChanging;
@@ -66,7 +66,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			var adapter = dataVault as IDataItemAdapter;
 			if (adapter == null)
 				throw new SdkException(Resources.InternalError);
-			var dataSource = adapter.Adaptee as Mivotor.Chromeleon.Data.IDataSource;
+			var dataSource = adapter.Adaptee as Dionex.Chromeleon.Data.IDataSource;
 			if (dataSource == null)
 				throw new SdkException(Resources.InternalError);
 

@@ -14,7 +14,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
   /// <summary>
   /// Item audit trail list implementation.
   /// </summary>
-  internal class ItemAuditTrailList : AdapterItem<ReadOnlyCollection<Mivotor.Chromeleon.Data.IItemAuditTrailEntry>>,
+  internal class ItemAuditTrailList : AdapterItem<ReadOnlyCollection<Dionex.Chromeleon.Data.IItemAuditTrailEntry>>,
                                       IReadOnlyList<IItemAuditTrailEntry>
   {
     /// <summary>
@@ -22,7 +22,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
     /// </summary>
     private readonly ItemCache<int, IItemAuditTrailEntry> m_Cache = new ItemCache<int, IItemAuditTrailEntry>();
 
-    public ItemAuditTrailList(ReadOnlyCollection<Mivotor.Chromeleon.Data.IItemAuditTrailEntry> adaptee)
+    public ItemAuditTrailList(ReadOnlyCollection<Dionex.Chromeleon.Data.IItemAuditTrailEntry> adaptee)
       : base(adaptee)
     {
     }
@@ -134,7 +134,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
         /// </summary>
         /// <param name="entry">A non-null adapter instance.</param>
         /// <returns>The adaptee object from this instance or null if invalid.</returns>
-        private static Mivotor.Chromeleon.Data.IItemAuditTrailEntry GetAdaptee(IItemAuditTrailEntry entry)
+        private static Dionex.Chromeleon.Data.IItemAuditTrailEntry GetAdaptee(IItemAuditTrailEntry entry)
         {
             // Returns null for any implementation that is not this assembly's wrapper.
             var adapter = entry as ItemAuditTrailEntry;
@@ -146,7 +146,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
         /// </summary>
         /// <param name="entry">The API item.</param>
         /// <returns>A valid adapter.</returns>
-        private IItemAuditTrailEntry GetAdapter(Mivotor.Chromeleon.Data.IItemAuditTrailEntry entry)
+        private IItemAuditTrailEntry GetAdapter(Dionex.Chromeleon.Data.IItemAuditTrailEntry entry)
         {
             IItemAuditTrailEntry value;
             // Two entries with the same Number share whichever wrapper was cached first. For

@@ -1,4 +1,4 @@
-using Mivotor.Chromeleon.Data;
+using Dionex.Chromeleon.Data;
 using System.Collections;
 using System.Collections.Generic;
 using Brimerel.Chromeleon.Sdk.Common;
@@ -19,7 +19,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 	/// <typeparam name="TItemAdapter">SDK wrappers for the items in the item list.</typeparam>
 	internal class ReadOnlyItemList<TAdaptee, TItemAdaptee, TItemAdapter> : AdapterItem<TAdaptee>, IReadOnlyList<TItemAdapter>
 		where TAdaptee : IItemList<TItemAdaptee>
-		where TItemAdaptee: class, Mivotor.Chromeleon.Data.IDataItem
+		where TItemAdaptee: class, Dionex.Chromeleon.Data.IDataItem
 		where TItemAdapter: class, Brimerel.Chromeleon.Sdk.Interfaces.Data.IDataItem
 	{
 		/// <summary>

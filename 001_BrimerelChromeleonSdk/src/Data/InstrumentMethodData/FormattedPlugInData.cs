@@ -1,4 +1,4 @@
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces.FormattedData;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces.FormattedData;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodData;
 

@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Xml.Linq;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces.DataBlocks;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces.FormattedData;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces.DataBlocks;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces.FormattedData;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodData;
 

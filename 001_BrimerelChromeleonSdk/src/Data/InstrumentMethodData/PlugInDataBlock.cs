@@ -1,15 +1,15 @@
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces.DataBlocks;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces.DataBlocks;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodData;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodData
 {
-	internal class PlugInDataBlock : AdapterItem<Mivotor.Chromeleon.InstrumentMethod.Interfaces.DataBlocks.IPlugInDataBlock>, Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodData.IPlugInDataBlock
+	internal class PlugInDataBlock : AdapterItem<Dionex.Chromeleon.InstrumentMethod.Interfaces.DataBlocks.IPlugInDataBlock>, Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodData.IPlugInDataBlock
 	{
 		private readonly PlugInDataBlockId m_Id;
 		private IFormattedPlugInData m_FormattedData;
 
-		public PlugInDataBlock(Mivotor.Chromeleon.InstrumentMethod.Interfaces.DataBlocks.IPlugInDataBlock adaptee)
+		public PlugInDataBlock(Dionex.Chromeleon.InstrumentMethod.Interfaces.DataBlocks.IPlugInDataBlock adaptee)
 			: base(adaptee)
 		{
 			// Unlike the legacy block, the id is built directly from the adaptee's own data block

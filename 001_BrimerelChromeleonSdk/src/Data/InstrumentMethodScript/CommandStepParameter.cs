@@ -1,10 +1,10 @@
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Symbols;
-using ICmCommandStep = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ICommandStepNode;
-using ICmCommandStepParameter = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ICommandStepParameter;
-using ICmExpression = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IExpression;
-using ICmParameter = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IParameter;
-using ICmParameterSet = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IParameterSet;
+using ICmCommandStep = Dionex.Chromeleon.InstrumentMethod.Interfaces.ICommandStepNode;
+using ICmCommandStepParameter = Dionex.Chromeleon.InstrumentMethod.Interfaces.ICommandStepParameter;
+using ICmExpression = Dionex.Chromeleon.InstrumentMethod.Interfaces.IExpression;
+using ICmParameter = Dionex.Chromeleon.InstrumentMethod.Interfaces.IParameter;
+using ICmParameterSet = Dionex.Chromeleon.InstrumentMethod.Interfaces.IParameterSet;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

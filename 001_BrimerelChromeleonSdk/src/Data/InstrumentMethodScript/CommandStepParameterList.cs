@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
-using ICmCommandStepParameter = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ICommandStepParameter;
-using ICmCommandStepParameterCollection = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ICommandStepParameterCollection;
+using ICmCommandStepParameter = Dionex.Chromeleon.InstrumentMethod.Interfaces.ICommandStepParameter;
+using ICmCommandStepParameterCollection = Dionex.Chromeleon.InstrumentMethod.Interfaces.ICommandStepParameterCollection;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

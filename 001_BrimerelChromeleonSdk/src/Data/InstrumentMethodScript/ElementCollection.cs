@@ -4,7 +4,7 @@ using System.Linq;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Properties;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

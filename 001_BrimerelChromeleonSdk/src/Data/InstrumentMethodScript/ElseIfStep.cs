@@ -1,6 +1,6 @@
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Symbols;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

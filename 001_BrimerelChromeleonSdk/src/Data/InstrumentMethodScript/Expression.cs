@@ -2,11 +2,11 @@ using System;
 using Brimerel.Chromeleon.Sdk.Common.Symbols;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common.Symbols;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
-using CmExpressionParseOptions = Mivotor.Chromeleon.Common.Symbols.Expressions.ExpressionParseOptions;
-using CmExpressionFormatOptions = Mivotor.Chromeleon.Common.Symbols.Expressions.ExpressionFormatOptions;
-using ExpressionException = Mivotor.Chromeleon.Common.Symbols.Expressions.ExpressionException;
-using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+using CmExpressionParseOptions = Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionParseOptions;
+using CmExpressionFormatOptions = Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionFormatOptions;
+using ExpressionException = Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionException;
+using Dionex.Chromeleon.Common.DataTypes;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

@@ -1,5 +1,5 @@
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
-using CmExpressionException = Mivotor.Chromeleon.Common.Symbols.Expressions.ExpressionException;
+using CmExpressionException = Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionException;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Symbols;
 

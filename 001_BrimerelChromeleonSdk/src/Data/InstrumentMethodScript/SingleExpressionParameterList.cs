@@ -10,14 +10,14 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
     /// Presents one value expression as a parameter list holding exactly one parameter, reachable
     /// under a single name.
     /// </summary>
-    internal class SingleExpressionParameterList : ScriptAdapterItem<Mivotor.Chromeleon.InstrumentMethod.Interfaces.IValueExpression>,
+    internal class SingleExpressionParameterList : ScriptAdapterItem<Dionex.Chromeleon.InstrumentMethod.Interfaces.IValueExpression>,
         IStepParameterList
     {
         private string m_ParameterName;
         private StepParameter m_Parameter;
 
 
-        public SingleExpressionParameterList(ScriptContext context, string parameterName, Mivotor.Chromeleon.InstrumentMethod.Interfaces.IValueExpression adaptee)
+        public SingleExpressionParameterList(ScriptContext context, string parameterName, Dionex.Chromeleon.InstrumentMethod.Interfaces.IValueExpression adaptee)
             : base(context, adaptee)
         {
             m_ParameterName = parameterName;

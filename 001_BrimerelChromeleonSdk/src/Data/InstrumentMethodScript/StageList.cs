@@ -4,16 +4,16 @@ using System.Collections.Generic;
 using System.Linq;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using ICmCommandStepNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ICommandStepNode;
-using ICmConditionNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IConditionNode;
-using ICmExpression = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IExpression;
-using ICmMethodNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IMethodNode;
-using ICmPulseNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IPulseNode;
-using ICmStageNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IStageNode;
-using ICmStepNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IStepNode;
-using ICmSyntaxNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNode;
-using ICmSyntaxNodeCollection = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNodeCollection;
-using ICmTimeStepNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
+using ICmCommandStepNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ICommandStepNode;
+using ICmConditionNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IConditionNode;
+using ICmExpression = Dionex.Chromeleon.InstrumentMethod.Interfaces.IExpression;
+using ICmMethodNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IMethodNode;
+using ICmPulseNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IPulseNode;
+using ICmStageNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IStageNode;
+using ICmStepNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IStepNode;
+using ICmSyntaxNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNode;
+using ICmSyntaxNodeCollection = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNodeCollection;
+using ICmTimeStepNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

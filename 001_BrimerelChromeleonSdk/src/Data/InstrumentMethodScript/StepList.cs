@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
-using ICmSyntaxNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNode;
-using ICmSyntaxNodeCollection = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNodeCollection;
+using ICmSyntaxNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNode;
+using ICmSyntaxNodeCollection = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNodeCollection;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

@@ -1,11 +1,11 @@
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using ICmSingleExpressionStep = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ISingleExpressionStepNode;
-using ICmTimeStep = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
-using ICmValueExpression = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IValueExpression;
+using ICmSingleExpressionStep = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISingleExpressionStepNode;
+using ICmTimeStep = Dionex.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
+using ICmValueExpression = Dionex.Chromeleon.InstrumentMethod.Interfaces.IValueExpression;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Symbols;
-using ICmExpression = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IExpression;
+using ICmExpression = Dionex.Chromeleon.InstrumentMethod.Interfaces.IExpression;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

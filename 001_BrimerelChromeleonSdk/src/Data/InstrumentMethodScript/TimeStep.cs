@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
-using ICmTimeStepNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
+using ICmTimeStepNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

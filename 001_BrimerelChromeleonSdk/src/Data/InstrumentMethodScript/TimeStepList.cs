@@ -3,9 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
-using ICmSyntaxNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNode;
-using ICmSyntaxNodeCollection = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNodeCollection;
-using ICmTimeStepNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
+using ICmSyntaxNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNode;
+using ICmSyntaxNodeCollection = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNodeCollection;
+using ICmTimeStepNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

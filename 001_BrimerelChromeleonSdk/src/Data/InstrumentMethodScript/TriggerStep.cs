@@ -1,8 +1,8 @@
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using ICmSingleExpressionStep = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ISingleExpressionStepNode;
-using ICmTimeStep = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
-using ICmTriggerNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.ITriggerNode;
+using ICmSingleExpressionStep = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISingleExpressionStepNode;
+using ICmTimeStep = Dionex.Chromeleon.InstrumentMethod.Interfaces.ITimeStepNode;
+using ICmTriggerNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ITriggerNode;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

@@ -1,5 +1,5 @@
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
-using ICmUnresolvedStepNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IUnresolvedStepNode;
+using ICmUnresolvedStepNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IUnresolvedStepNode;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

@@ -1,6 +1,6 @@
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
+using Dionex.Chromeleon.InstrumentMethod.Interfaces;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
-using ICmWhileNode = Mivotor.Chromeleon.InstrumentMethod.Interfaces.IWhileNode;
+using ICmWhileNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IWhileNode;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
-using Mivotor.Chromeleon.Instruments.Client;
-using chromPort = Mivotor.Chromeleon.Instruments.Client;
-using Mivotor.Common.Utilities;
+using Dionex.Chromeleon.Instruments.Client;
+using chromPort = Dionex.Chromeleon.Instruments.Client;
+using Dionex.Common.Utilities;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Common.Collections;
 using Brimerel.Chromeleon.Sdk.Instruments;
@@ -21,7 +21,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Collections
   /// <summary>
   /// The internally implemented <see cref="IAuditTrailMessages"/> adapter class.
   /// </summary>
-  /// <seealso cref="Mivotor.Chromeleon.Instruments.Client.IInstrumentLogItem" />
+  /// <seealso cref="Dionex.Chromeleon.Instruments.Client.IInstrumentLogItem" />
   /// <seealso cref="Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Collections.IAuditTrailMessages"/>
   /// <seealso cref="Brimerel.Chromeleon.Sdk.Common.AdapterItem{T}"/>
   [SuppressMessage("Microsoft.Design", "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable", Justification = "Implementation is synchronized, SuppressReason: OSMetric(17)")]

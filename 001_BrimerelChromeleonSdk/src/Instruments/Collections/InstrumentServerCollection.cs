@@ -3,8 +3,8 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Collections
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using ChromeleonIf = Mivotor.Chromeleon.Instruments.Client.IInstrumentServer;
-    using Mivotor.Common.Utilities;
+    using ChromeleonIf = Dionex.Chromeleon.Instruments.Client.IInstrumentServer;
+    using Dionex.Common.Utilities;
     using Brimerel.Chromeleon.Sdk.Common;
     using Brimerel.Chromeleon.Sdk.Interfaces.Common;
     using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;

@@ -6,8 +6,8 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Collections
     using System.Linq;
     using System.Threading;
     using log4net;
-    using ChromeleonIf = Mivotor.Chromeleon.Instruments.Client.ISequenceQueueUiItem;
-    using Mivotor.Common.Utilities;
+    using ChromeleonIf = Dionex.Chromeleon.Instruments.Client.ISequenceQueueUiItem;
+    using Dionex.Common.Utilities;
     using Brimerel.Chromeleon.Sdk.Common;
     using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
     using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Collections;
@@ -37,7 +37,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Collections
         /// <summary>
         ///     Creates a new instance
         /// </summary>
-        public SequenceQueue( SafeBindingList<ChromeleonIf> adaptee, Mivotor.Chromeleon.Instruments.Client.IInstrument instrument )
+        public SequenceQueue( SafeBindingList<ChromeleonIf> adaptee, Dionex.Chromeleon.Instruments.Client.IInstrument instrument )
             : base( adaptee )
         {
             Instrument = instrument;
@@ -49,7 +49,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Collections
 
         #region Private Properties
 
-        internal Mivotor.Chromeleon.Instruments.Client.IInstrument Instrument
+        internal Dionex.Chromeleon.Instruments.Client.IInstrument Instrument
         {
             get;
             private set;

@@ -1,5 +1,5 @@
-using Mivotor.Chromeleon.Common.Helpers;
-using Mivotor.Common.Utilities;
+using Dionex.Chromeleon.Common.Helpers;
+using Dionex.Common.Utilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,7 +16,7 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Queue;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
 using Brimerel.Chromeleon.Sdk.Instruments.Collections;
-using QueueControlPropertyNames = Mivotor.Chromeleon.Instruments.Client.QueueControlPropertyNames;
+using QueueControlPropertyNames = Dionex.Chromeleon.Instruments.Client.QueueControlPropertyNames;
 
 namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
 {
@@ -25,7 +25,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
     /// blocks a task until the queue or a property shows the requested result, or until the token
     /// is cancelled. The synchronous wrappers cancel that token when their timeout runs out.
     /// </summary>
-    internal class QueueControl : AdapterItem<Mivotor.Chromeleon.Instruments.Client.IQueueControl>, IQueueControl, INotifyPropertyChanged
+    internal class QueueControl : AdapterItem<Dionex.Chromeleon.Instruments.Client.IQueueControl>, IQueueControl, INotifyPropertyChanged
     {
         /// <summary>
         /// Timeout for the blocking wrappers, in seconds: 8000 seconds is 2 hours, 13 minutes and
@@ -52,7 +52,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
         /// </summary>
         /// <param name="adaptee">The adaptee - QueueControl.</param>
         /// <param name="instrument">The instrument.</param>
-        public QueueControl(Mivotor.Chromeleon.Instruments.Client.IQueueControl adaptee, Mivotor.Chromeleon.Instruments.Client.IInstrument instrument) : base(adaptee)
+        public QueueControl(Dionex.Chromeleon.Instruments.Client.IQueueControl adaptee, Dionex.Chromeleon.Instruments.Client.IInstrument instrument) : base(adaptee)
         {
             SubscribeInternal();
             Instrument = instrument;
@@ -70,7 +70,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
         /// <value>
         /// The instrument.
         /// </value>
-        protected Mivotor.Chromeleon.Instruments.Client.IInstrument Instrument { get; private set; }
+        protected Dionex.Chromeleon.Instruments.Client.IInstrument Instrument { get; private set; }
 
         /// <summary>
         /// Occurs when an injection run was stopped or finished normally.
@@ -909,7 +909,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
                                 //must be subscribed before SetEmergencyMethod
                                 this.PropertySynchronization += handler;
 
-                                Mivotor.Chromeleon.Instruments.Server.EmergencyMethod emergencyMethod = new Mivotor.Chromeleon.Instruments.Server.EmergencyMethod(instrumentMethod);
+                                Dionex.Chromeleon.Instruments.Server.EmergencyMethod emergencyMethod = new Dionex.Chromeleon.Instruments.Server.EmergencyMethod(instrumentMethod);
 
                                 results = new ReadyCheckResults(Adaptee.SetEmergencyMethod(emergencyMethod));
 
@@ -1015,8 +1015,8 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
         /// Handles the InjectionStarted event of the Adaptee control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
-        /// <param name="e">The <see cref="Mivotor.Chromeleon.Instruments.Client.InjectionChangedEventArgs"/> instance containing the event data.</param>
-        private void OnAdapteeInjectionStarted(object sender, Mivotor.Chromeleon.Instruments.Client.InjectionChangedEventArgs e)
+        /// <param name="e">The <see cref="Dionex.Chromeleon.Instruments.Client.InjectionChangedEventArgs"/> instance containing the event data.</param>
+        private void OnAdapteeInjectionStarted(object sender, Dionex.Chromeleon.Instruments.Client.InjectionChangedEventArgs e)
         {
             var args = new InjectionChangedEventArgs(e.InjectionUri);
             // The delegate is copied to a local so a handler removed between the null check and
@@ -1033,8 +1033,8 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
         /// Handles the InjectionEnded event of the Adaptee control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
-        /// <param name="e">The <see cref="Mivotor.Chromeleon.Instruments.Client.InjectionChangedEventArgs"/> instance containing the event data.</param>
-        private void OnAdapteeInjectionEnded(object sender, Mivotor.Chromeleon.Instruments.Client.InjectionChangedEventArgs e)
+        /// <param name="e">The <see cref="Dionex.Chromeleon.Instruments.Client.InjectionChangedEventArgs"/> instance containing the event data.</param>
+        private void OnAdapteeInjectionEnded(object sender, Dionex.Chromeleon.Instruments.Client.InjectionChangedEventArgs e)
         {
             var args = new InjectionChangedEventArgs(e.InjectionUri);
             // The delegate is copied to a local so a handler removed between the null check and

@@ -1,4 +1,4 @@
-using Mivotor.Chromeleon.Common.DataTypes;
+using Dionex.Chromeleon.Common.DataTypes;
 
 namespace Brimerel.Chromeleon.Sdk.Interfaces.Types
 {

@@ -9,6 +9,7 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types.Collections;
+using IConcentrationLevelCollection = Brimerel.Chromeleon.Sdk.Interfaces.Types.Collections.IConcentrationLevelCollection;
 
 namespace Brimerel.Chromeleon.Sdk.Types.Collections
 {

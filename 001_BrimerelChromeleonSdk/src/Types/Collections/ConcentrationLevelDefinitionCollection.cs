@@ -9,10 +9,11 @@ using Brimerel.Chromeleon.Sdk.Data.Collections;
 
 using System.ComponentModel;
 
-using Mivotor.Chromeleon.Data;
+using Dionex.Chromeleon.Data;
 using Brimerel.Chromeleon.Sdk.Types;
 
-using ICustomField = Mivotor.Chromeleon.Data.ICustomField;
+using ICustomField = Dionex.Chromeleon.Data.ICustomField;
+using IConcentrationLevelCollection = Dionex.Chromeleon.Data.IConcentrationLevelCollection;
 
 namespace Brimerel.Chromeleon.Sdk.Types.Collections
 {

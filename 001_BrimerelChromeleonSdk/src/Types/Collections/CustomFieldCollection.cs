@@ -12,10 +12,14 @@ using Brimerel.Chromeleon.Sdk.Data.Collections;
 using Brimerel.Chromeleon.Sdk.Types;
 using Brimerel.Chromeleon.Sdk.Properties;
 
-using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Common.DataTypes;
+using Dionex.Chromeleon.Data;
+using Dionex.Chromeleon.Common.DataTypes;
 
 using ICustomField = Brimerel.Chromeleon.Sdk.Interfaces.Types.ICustomField;
+using ICustomFieldCollection = Brimerel.Chromeleon.Sdk.Interfaces.Types.Collections.ICustomFieldCollection;
+using ITypeNumeric = Dionex.Chromeleon.Common.DataTypes.ITypeNumeric;
+using ITypeString = Dionex.Chromeleon.Common.DataTypes.ITypeString;
+using ITypeDateTime = Dionex.Chromeleon.Common.DataTypes.ITypeDateTime;
 
 namespace Brimerel.Chromeleon.Sdk.Types.Collections
 {

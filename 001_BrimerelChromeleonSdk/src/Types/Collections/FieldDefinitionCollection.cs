@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Mivotor.Chromeleon.Common.DataTypes;
-using Mivotor.Chromeleon.Data;
+using Dionex.Chromeleon.Common.DataTypes;
+using Dionex.Chromeleon.Data;
 using Brimerel.Chromeleon.Sdk.Data.Collections;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;
@@ -13,11 +13,11 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types.Collections;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
-using ICustomField = Mivotor.Chromeleon.Data.ICustomField;
-using ICustomFieldCollection = Mivotor.Chromeleon.Data.ICustomFieldCollection;
-using ITypeNumeric = Mivotor.Chromeleon.Common.DataTypes.ITypeNumeric;
-using ITypeString = Mivotor.Chromeleon.Common.DataTypes.ITypeString;
-using ITypeDateTime = Mivotor.Chromeleon.Common.DataTypes.ITypeDateTime;
+using ICustomField = Dionex.Chromeleon.Data.ICustomField;
+using ICustomFieldCollection = Dionex.Chromeleon.Data.ICustomFieldCollection;
+using ITypeNumeric = Dionex.Chromeleon.Common.DataTypes.ITypeNumeric;
+using ITypeString = Dionex.Chromeleon.Common.DataTypes.ITypeString;
+using ITypeDateTime = Dionex.Chromeleon.Common.DataTypes.ITypeDateTime;
 
 namespace Brimerel.Chromeleon.Sdk.Types.Collections
 {

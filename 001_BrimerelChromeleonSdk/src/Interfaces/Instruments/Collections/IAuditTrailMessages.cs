@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;
 
 namespace Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Collections

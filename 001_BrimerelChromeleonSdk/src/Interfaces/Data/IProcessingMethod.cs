@@ -1,0 +1,10 @@
+namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
+{
+    /// <summary>
+    /// A processing method with its components.
+    /// </summary>
+    public interface IProcessingMethod : IParentItem
+    {
+        IComponentList Components { get; }
+    }
+}
