@@ -56,9 +56,10 @@ namespace Brimerel.Chromeleon.Sdk.Common
 
     /// <summary>
     /// {0} is filled with this assembly's own version, so the implementation assembly must carry
-    /// exactly the same version or the type lookup fails.
+    /// exactly the same version or the type lookup fails. The SDK is one assembly that holds the
+    /// implementation too.
     /// </summary>
-    private const string BootStrapType = @"Brimerel.Chromeleon.Sdk.Common.Bootstrap, Brimerel.Chromeleon.Sdk.Implementation, Version={0}, Culture=neutral, PublicKeyToken=f1413f165c7768f2";
+    private const string BootStrapType = @"Brimerel.Chromeleon.Sdk.Common.Bootstrap, Brimerel.Chromeleon.Sdk, Version={0}, Culture=neutral";
     private const string ChromeleonSubKey = @"Software\Mivotor\Chromeleon\7";
     private const string InstDirKey = "InstDir";
     private const string InternalLogRepositoryName = "Mivotor.Chromeleon";

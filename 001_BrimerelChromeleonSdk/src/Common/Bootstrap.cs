@@ -1,0 +1,59 @@
+namespace Brimerel.Chromeleon.Sdk.Common
+{
+  using Autofac;
+  using Brimerel.Chromeleon.Sdk.Interfaces.Types;
+  using Brimerel.Chromeleon.Sdk.Types;
+
+  /// <summary>
+  /// Builds the SDK's service registrations. CmSdkScope finds this type by name and calls
+  /// PrepareService when the first service is resolved.
+  /// </summary>
+  internal static class Bootstrap
+  {
+    #region Methods
+
+    /// <summary>
+    /// The setup may be null; when given, its registration action runs before the SDK's own
+    /// registrations.
+    /// </summary>
+    public static ContainerBuilder PrepareService(CmServiceSetup cmServiceSetup)
+    {
+      var builder = new ContainerBuilder();
+
+      if (cmServiceSetup != null)
+      {
+        cmServiceSetup.CmServiceRegistration(new ServiceRegistration(builder));
+      }
+
+      builder.RegisterType<TypeFactory>().As<ITypeFactory>().SingleInstance();
+      builder.RegisterType<UnitConverter>().As<IUnitConverter>().SingleInstance();
+
+      return builder;
+    }
+
+    #endregion
+
+    /// <summary>
+    /// Hands the setup action singleton registrations only.
+    /// </summary>
+    private class ServiceRegistration : ICmServiceRegistration
+    {
+      private readonly ContainerBuilder m_ContainerBuilder;
+
+      public ServiceRegistration(ContainerBuilder containerBuilder)
+      {
+        m_ContainerBuilder = containerBuilder;
+      }
+
+      public void RegisterSingleton<T>(T impl) where T : class
+      {
+        m_ContainerBuilder.RegisterInstance(impl).As<T>().SingleInstance();
+      }
+
+      public void RegisterSingleton<T1, T2, Timpl>() where Timpl : T1, T2
+      {
+        m_ContainerBuilder.RegisterType<Timpl>().As<T1>().As<T2>().SingleInstance();
+      }
+    }
+  }
+}
