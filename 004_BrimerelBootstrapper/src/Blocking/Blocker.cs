@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Windows;
 
-using ChromeleonBa;
+using static ChromeleonBa;
 
 using Brimerel.Bootstrapper.Interfaces;
 

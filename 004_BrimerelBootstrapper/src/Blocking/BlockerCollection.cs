@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Brimerel.Bootstrapper.Interfaces;
-using ChromeleonBa;
+using static ChromeleonBa;
 
 
 namespace Brimerel.Bootstrapper.Blocking
@@ -10,10 +10,11 @@ namespace Brimerel.Bootstrapper.Blocking
     internal class BlockerCollection : IBlockerCollection
     {
         /// <summary>
-        /// One list per severity, so indexing by any of these four never throws.
+        /// One list per severity, so indexing by any of these five never throws.
         /// </summary>
         private readonly Dictionary<BlockerSeverity, List<IBlocker>> m_Blockers = new Dictionary<BlockerSeverity, List<IBlocker>>
         {
+            {BlockerSeverity.Critical, new List<IBlocker>()},
             {BlockerSeverity.Error, new List<IBlocker>()},
             {BlockerSeverity.Fatal, new List<IBlocker>()},
             {BlockerSeverity.Information, new List<IBlocker>()},
@@ -24,10 +25,10 @@ namespace Brimerel.Bootstrapper.Blocking
         private Dictionary<BlockerSeverity, List<IBlocker>> Blockers { get { return this.m_Blockers; } }
         public bool HasBlockers { get { return ( HasFatalErrors || HasErrors || HasInformation || HasWarnings ); } }
         /// <summary>
-        /// Fatal blockers always count as errors; Error blockers count only when blockers are not
-        /// being ignored.
+        /// Fatal blockers always count as errors; Critical and Error blockers count only when
+        /// blockers are not being ignored.
         /// </summary>
-        public bool HasErrors { get { return ( HasFatalErrors || ( !AreBlockersIgnorable && HasBlockersOf( BlockerSeverity.Error ) ) ); } }
+        public bool HasErrors { get { return ( HasFatalErrors || ( !AreBlockersIgnorable && ( HasBlockersOf( BlockerSeverity.Critical ) || HasBlockersOf( BlockerSeverity.Error ) ) ) ); } }
         public bool HasFatalErrors { get { return HasBlockersOf( BlockerSeverity.Fatal ); } }
         public bool HasInformation { get { return HasBlockersOf( BlockerSeverity.Information ); } }
         public bool HasWarnings { get { return HasBlockersOf( BlockerSeverity.Warning ); } }

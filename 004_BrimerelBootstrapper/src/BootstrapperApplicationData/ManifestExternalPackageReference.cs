@@ -2,7 +2,7 @@ using System;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using System.Xml.Serialization;
 using Brimerel.Bootstrapper.Utilities;
-using ChromeleonBa;
+using static ChromeleonBa;
 
 namespace Brimerel.Bootstrapper.BootstrapperApplicationData
 {

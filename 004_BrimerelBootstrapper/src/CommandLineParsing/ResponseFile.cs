@@ -79,7 +79,7 @@ namespace Brimerel.Bootstrapper.CommandLineParsing
                         throw new ArgumentException(LocalizationHelper.FormatLocalized(Resources.InvalidComponentNameInResponseFile, component.Name));
                     }
                     else if ((component.RequestState != RequestState.Absent)
-                        && (component.RequestState != RequestState.Local))
+                        && (component.RequestState != RequestState.Present))
                     {
                         ChromeleonBa.Logger.LogError(string.Format("[ResponseFile] {0}: Invalid request state: {1}'", component.RequestState, component.Name));
 

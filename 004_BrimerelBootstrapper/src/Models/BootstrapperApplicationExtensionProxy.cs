@@ -40,7 +40,7 @@ namespace Brimerel.Bootstrapper.Models
           Logger.LogError("[BootstrapperApplicationExtension]", exception);
           // The failure is reported as a fatal blocker instead of being rethrown, and the empty
           // proxy keeps the hooks callable.
-          ChromeleonBa.Burn.Blockers.Add(new Blocker(BlockerSeverity.Fatal, LocalizationHelper.FormatLocalized(Resources.BlockerBaExtension, exception.Message), resolvedWithAbortOperation: false));
+          ChromeleonBa.Burn.Blockers.Add(new Blocker(BlockerSeverity.Fatal, LocalizationHelper.FormatLocalized(Resources.BlockerBaExtension, exception.Message), userResolvable: false));
           s_Instance = new BootstrapperApplicationExtensionProxy();
         }
 
@@ -93,7 +93,7 @@ namespace Brimerel.Bootstrapper.Models
         // Same handling as in Instance: log, add a fatal blocker, and fall back to the empty
         // proxy.
         Logger.LogError("[BootstrapperApplicationExtension]", exception);
-        ChromeleonBa.Burn.Blockers.Add(new Blocker(BlockerSeverity.Fatal, LocalizationHelper.FormatLocalized(Resources.BlockerBaExtension, exception.Message), resolvedWithAbortOperation: false));
+        ChromeleonBa.Burn.Blockers.Add(new Blocker(BlockerSeverity.Fatal, LocalizationHelper.FormatLocalized(Resources.BlockerBaExtension, exception.Message), userResolvable: false));
         return new BootstrapperApplicationExtensionProxy();
       }
     }

@@ -9,7 +9,7 @@ namespace Brimerel.Bootstrapper.Models
     using System.Linq;
     using System.Windows;
     using System.Xml.Serialization;
-    using ChromeleonBa.Burn;
+    using static ChromeleonBa;
     using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
     using Brimerel.Bootstrapper.CommandLineParsing;
     using Brimerel.Bootstrapper.Properties;
@@ -242,8 +242,8 @@ namespace Brimerel.Bootstrapper.Models
         {
             try
             {
-                var folder = Variables.GetFormattedString("BaPostInstallationResultsFolder");
-                var fileName = Variables.GetFormattedString("BaPostInstallationResultsFileName");
+                var folder = Burn.Variables.GetFormattedString("BaPostInstallationResultsFolder");
+                var fileName = Burn.Variables.GetFormattedString("BaPostInstallationResultsFileName");
 
                 // A missing results folder or file name is only a warning. Without a results file,
                 // no package messages are added.

@@ -1,6 +1,6 @@
 namespace Brimerel.Bootstrapper.Models
 {
-    using ChromeleonBa;
+    using static ChromeleonBa;
     using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
     using System;
     using System.Collections.Generic;

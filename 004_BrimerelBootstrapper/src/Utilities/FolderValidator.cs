@@ -4,7 +4,7 @@ namespace Brimerel.Bootstrapper.Utilities
     using System.Globalization;
     using System.IO;
 
-    using ChromeleonBa;
+    using static ChromeleonBa;
 
     using Properties;
 

@@ -4,7 +4,7 @@ namespace Brimerel.Bootstrapper.Utilities
     using System.IO;
     using System.Linq;
 
-    using ChromeleonBa;
+    using static ChromeleonBa;
 
     using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 

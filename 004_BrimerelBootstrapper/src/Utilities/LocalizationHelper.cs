@@ -2,7 +2,7 @@ namespace Brimerel.Bootstrapper.Utilities
 {
     using System;
 
-    using ChromeleonBa;
+    using static ChromeleonBa;
 
     /// <summary>
     /// A helper for localization.
@@ -15,7 +15,7 @@ namespace Brimerel.Bootstrapper.Utilities
         /// <param name="stringResource">String resource to be formatted</param>
         /// <param name="args">Optional parameters for the format string</param>
         /// <returns>A localized display string</returns>
-        internal static string FormatLocalized(string stringResource, params object[] args)
+        internal static string FormatLocalized(this string stringResource, params object[] args)
         {
             // Never throws for a malformed resource or a mismatch between placeholders and
             // arguments. In those cases the raw resource text is returned instead.

@@ -5,7 +5,7 @@ namespace Brimerel.Bootstrapper.Utilities
     using System.Linq;
     using System.Text.RegularExpressions;
 
-    using ChromeleonBa;
+    using static ChromeleonBa;
 
     using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 

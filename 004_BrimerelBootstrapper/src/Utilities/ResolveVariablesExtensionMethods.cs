@@ -1,6 +1,6 @@
 namespace Brimerel.Bootstrapper.Utilities
 {
-    using ChromeleonBa;
+    using static ChromeleonBa;
 
     /// <summary>
     /// Extension methods of string.

@@ -907,7 +907,7 @@ namespace Brimerel.Bootstrapper.ViewModels
                Burn.State.PlanAction = LaunchAction.Repair;
                return;
 
-            case RelatedOperation.RemovePatch:
+            case RelatedOperation.Remove:
                // Unlike Repair, this keeps going through the switch. Both end the method here.
                Burn.State.PlanAction = LaunchAction.Uninstall;
                break;

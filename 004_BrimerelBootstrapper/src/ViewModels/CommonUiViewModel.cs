@@ -28,7 +28,7 @@ using Brimerel.Bootstrapper.WpfHelper.Mvvm;
 
 namespace Brimerel.Bootstrapper.ViewModels
 {
-    using System.IO;
+    using ErrorEventArgs = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ErrorEventArgs;
 
     public class CommonUiViewModel : BootstrapperApplicationViewModel
     {

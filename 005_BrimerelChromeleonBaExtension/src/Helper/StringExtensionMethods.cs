@@ -14,7 +14,7 @@ namespace Brimerel.Chromeleon.BaExtension.Helper
         internal static bool IsMatch(this string first, string second)
         {
             // Ordinal comparison, so culture does not affect the result; two nulls compare equal.
-            return string.Equals(first, second, System.StringComparison.Ordinal);
+            return string.Equals(first, second, global::System.StringComparison.Ordinal);
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Brimerel.Chromeleon.BaExtension.Helper
         internal static bool IsMatchIgnoreCase(this string first, string second)
         {
             // Ordinal ignore-case avoids culture-specific casing rules; two nulls compare equal.
-            return string.Equals(first, second, System.StringComparison.OrdinalIgnoreCase);
+            return string.Equals(first, second, global::System.StringComparison.OrdinalIgnoreCase);
         }
     }
 }

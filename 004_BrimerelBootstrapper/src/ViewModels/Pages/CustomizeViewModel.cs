@@ -132,9 +132,9 @@ namespace Brimerel.Bootstrapper.ViewModels.Pages
         {
             get
             {
-                // Back goes to Start when the bundle is already present, and to Welcome on a first
+                // Back goes to Maintenance when the bundle is already present, and to Welcome on a first
                 // install.
-                return this.m_GoToStartPageCommand ?? (this.m_GoToStartPageCommand = new DelegateCommand(() => this.CommonUiViewModel.GoToPage(Burn.IsBundlePresent ? Page.Start : Page.Welcome)));
+                return this.m_GoToStartPageCommand ?? (this.m_GoToStartPageCommand = new DelegateCommand(() => this.CommonUiViewModel.GoToPage(Burn.IsBundlePresent ? Page.Maintenance : Page.Welcome)));
             }
         }
 
