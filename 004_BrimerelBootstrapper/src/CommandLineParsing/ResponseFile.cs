@@ -66,7 +66,7 @@ namespace Brimerel.Bootstrapper.CommandLineParsing
             ChromeleonBa.Burn.Variables.SetString("BaPostInstallationTasks", commandLine.ConfigurationTasks.ToString());
 
             // Components are validated after tasks. The name must equal a selectable item's short
-            // name and the state must be Absent or Local; failures go to Errors.
+            // name and the state must be Absent or Present; failures go to Errors.
             foreach (Component component in Components)
             {
                 try
