@@ -732,7 +732,7 @@ namespace Brimerel.Bootstrapper.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A property is given more than once: .
+        ///   Looks up a localized string similar to A property is given more than once.
         /// </summary>
         internal static string MultipleMatchesForOverride {
             get {
@@ -741,7 +741,7 @@ namespace Brimerel.Bootstrapper.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A switch is given more than once: .
+        ///   Looks up a localized string similar to A switch is given more than once.
         /// </summary>
         internal static string MultipleMatchesForSwitch {
             get {
