@@ -23,8 +23,10 @@ namespace Brimerel.Bootstrapper.Utilities
             get
             {
                 // The root of the system folder, e.g. C:\ when the system folder is
-                // C:\Windows\System32.
-                string systemPath = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+                // C:\Windows\System32. Mono on Linux has no system folder: there the root of the
+                // temp folder stands for it.
+                string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+                string systemPath = Path.GetPathRoot(string.IsNullOrEmpty(systemFolder) ? Path.GetTempPath() : systemFolder);
 
                 DriveInfo systemDriveInfo = GetDriveInfoForPath(systemPath);
 
