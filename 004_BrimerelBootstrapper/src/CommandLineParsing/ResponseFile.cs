@@ -66,7 +66,7 @@ namespace Brimerel.Bootstrapper.CommandLineParsing
             ChromeleonBa.Burn.Variables.SetString("BaPostInstallationTasks", commandLine.ConfigurationTasks.ToString());
 
             // Components are validated after tasks. The name must equal a selectable item's short
-            // name and the state must be Absent or Local; failures go to Errors.
+            // name and the state must be Absent or Present; failures go to Errors.
             foreach (Component component in Components)
             {
                 try
@@ -79,7 +79,7 @@ namespace Brimerel.Bootstrapper.CommandLineParsing
                         throw new ArgumentException(LocalizationHelper.FormatLocalized(Resources.InvalidComponentNameInResponseFile, component.Name));
                     }
                     else if ((component.RequestState != RequestState.Absent)
-                        && (component.RequestState != RequestState.Local))
+                        && (component.RequestState != RequestState.Present))
                     {
                         ChromeleonBa.Logger.LogError(string.Format("[ResponseFile] {0}: Invalid request state: {1}'", component.RequestState, component.Name));
 

@@ -9,7 +9,7 @@ namespace Brimerel.Bootstrapper.Models
     using System.Linq;
     using System.Windows;
     using System.Xml.Serialization;
-    using ChromeleonBa.Burn;
+    using static ChromeleonBa;
     using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
     using Brimerel.Bootstrapper.CommandLineParsing;
     using Brimerel.Bootstrapper.Properties;
@@ -242,8 +242,8 @@ namespace Brimerel.Bootstrapper.Models
         {
             try
             {
-                var folder = Variables.GetFormattedString("BaPostInstallationResultsFolder");
-                var fileName = Variables.GetFormattedString("BaPostInstallationResultsFileName");
+                var folder = Burn.Variables.GetFormattedString("BaPostInstallationResultsFolder");
+                var fileName = Burn.Variables.GetFormattedString("BaPostInstallationResultsFileName");
 
                 // A missing results folder or file name is only a warning. Without a results file,
                 // no package messages are added.
@@ -339,7 +339,7 @@ namespace Brimerel.Bootstrapper.Models
 
                 // The plug-in's final messages are merged before ConfigurationComplete is raised,
                 // so subscribers see the complete list.
-                AddErrors(StepInstance != null ? StepInstance.ErrorMessages : Enumerable.Empty<string>());
+                AddErrors(StepInstance != null ? (IEnumerable<string>)StepInstance.ErrorMessages : Enumerable.Empty<string>());
 
                 var eventHandler = ConfigurationComplete;
                 if (eventHandler != null)
@@ -369,7 +369,7 @@ namespace Brimerel.Bootstrapper.Models
                     case "ErrorMessages":
                         // This assumes StepInstance is set, since the notification comes from it.
                         // Any failure is logged by the catch below.
-                        AddErrors(StepInstance.ErrorMessages);
+                        AddErrors((IEnumerable<string>)StepInstance.ErrorMessages);
                         break;
 
                     case "LogFileUri":

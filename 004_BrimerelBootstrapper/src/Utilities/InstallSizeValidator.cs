@@ -4,7 +4,7 @@ namespace Brimerel.Bootstrapper.Utilities
     using System.IO;
     using System.Linq;
 
-    using ChromeleonBa;
+    using static ChromeleonBa;
 
     using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
@@ -23,8 +23,10 @@ namespace Brimerel.Bootstrapper.Utilities
             get
             {
                 // The root of the system folder, e.g. C:\ when the system folder is
-                // C:\Windows\System32.
-                string systemPath = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+                // C:\Windows\System32. Mono on Linux has no system folder: there the root of the
+                // temp folder stands for it.
+                string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+                string systemPath = Path.GetPathRoot(string.IsNullOrEmpty(systemFolder) ? Path.GetTempPath() : systemFolder);
 
                 DriveInfo systemDriveInfo = GetDriveInfoForPath(systemPath);
 
