@@ -3,4 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Brimerel.sln -nologo -v q
-mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/Brimerel.Tests.dll -noshadow
+# The report-variable tests create Windows Forms controls: without a display they run under Xvfb.
+run=(mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/Brimerel.Tests.dll -noshadow)
+if [ -z "${DISPLAY:-}" ]; then run=(xvfb-run -a "${run[@]}"); fi
+"${run[@]}"

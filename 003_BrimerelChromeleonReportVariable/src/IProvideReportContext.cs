@@ -1,4 +1,4 @@
-using Mivotor.Common.ReportFormula;
+using Dionex.Common.ReportFormula;
 
 namespace Brimerel.Chromeleon.ReportVariablesView
 {

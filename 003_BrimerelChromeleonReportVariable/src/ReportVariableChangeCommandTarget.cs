@@ -1,6 +1,6 @@
 using System;
 using Brimerel.Luna.ReportLayout.Interfaces.Extensions;
-using Mivotor.Common.LogicUtil.Commands;
+using Dionex.Common.LogicUtil.Commands;
 
 namespace Brimerel.Chromeleon.ReportVariablesView
 {

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Mivotor.Common.LogicUtil.Commands;
+using Dionex.Common.LogicUtil.Commands;
 using Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.Evaluation;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
+using Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.MainWindow;
+using Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
 using Syncfusion.Windows.Forms.Tools;
 using Syncfusion.Windows.Forms.Tools.XPMenus;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
+using Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
 using Brimerel.Chromeleon.ReportVariablesView.RibbonGroups;
 using Brimerel.Luna.ReportLayout.Interfaces.Extensions;
 using Brimerel.Luna.ReportLayout.View.WinForms;

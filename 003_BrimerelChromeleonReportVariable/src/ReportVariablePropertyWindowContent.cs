@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
-using Mivotor.Common.LogicUtil.Commands;
+using Dionex.Common.LogicUtil.Commands;
 using Brimerel.Chromeleon.ReportVariablesView.PropertyPages;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
-using Mivotor.Chromeleon.Help;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
+using Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.PropertyWindow;
+using Dionex.Chromeleon.Help;
+using Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
 using Brimerel.Luna.ReportLayout.Interfaces.Extensions;
 using Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.Evaluation;
 

@@ -1,9 +1,9 @@
 using System;
-using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Chromeleon.Functionality.DataItemUtilities;
-using Mivotor.Common.ReportFormula;
+using Dionex.Chromeleon.Data;
+using Dionex.Chromeleon.Data.Utilities;
+using Dionex.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Dionex.Chromeleon.Functionality.DataItemUtilities;
+using Dionex.Common.ReportFormula;
 using Brimerel.Chromeleon.ReportVariablesView.Properties;
 using Brimerel.Luna.ReportLayout.Interfaces.Chromeleon.Interactors.ReportVariables;
 

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
+using Dionex.Chromeleon.Data.Utilities;
+using Dionex.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
 using Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.Evaluation;
 using Brimerel.Chromeleon.ReportVariablesView.Properties;
 
@@ -30,7 +30,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.Extensions
             }
         }
 
-        public static void PopulateComponents(this ComboBox comboBox, Mivotor.Common.ReportFormula.IReportObject reportContext)
+        public static void PopulateComponents(this ComboBox comboBox, Dionex.Common.ReportFormula.IReportObject reportContext, string channelText)
         {
             comboBox.Items.Clear();
 
@@ -38,9 +38,9 @@ namespace Brimerel.Chromeleon.ReportVariablesView.Extensions
 
             if (reportContext != null)
             {
-                // Component lists are filtered by the text currently shown in this box; with the
+                // Component lists are filtered by the text shown in the channel box; with the
                 // placeholder showing, components are added without a channel filter.
-                if (string.Equals(comboBox.Text, Resources.SelectedChannel, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(channelText, Resources.SelectedChannel, StringComparison.OrdinalIgnoreCase))
                 {
                     ParameterEditorControlUtilities.AddComponentNames(reportContext, comboBox);
                 }
@@ -48,9 +48,9 @@ namespace Brimerel.Chromeleon.ReportVariablesView.Extensions
                 {
                     // The localized MS quantitation name is swapped for its internal channel name
                     // before the lookup.
-                    string channelName = string.Equals(comboBox.Text, Mivotor.Chromeleon.Data.ProcessingMethod.MsQuanChannelDisplayName, StringComparison.OrdinalIgnoreCase)
+                    string channelName = string.Equals(channelText, Dionex.Chromeleon.Data.ProcessingMethod.MsQuanChannelDisplayName, StringComparison.OrdinalIgnoreCase)
                         ? @"MS_Quantitation"
-                        : comboBox.Text;
+                        : channelText;
 
                     ParameterEditorControlUtilities.AddComponentNames(reportContext, channelName, comboBox);
                 }

@@ -1,19 +1,19 @@
-using Mivotor.Common.Controls;
-using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Data.Utilities;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Utilities;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.CustomFormulaWizard;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
-using Mivotor.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
+using Dionex.Common.Controls;
+using Dionex.Chromeleon.Data;
+using Dionex.Chromeleon.Data.Utilities;
+using Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
+using Dionex.Chromeleon.Evaluation.ReportCategories.Utilities;
+using Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
+using Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.CustomFormulaWizard;
+using Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine;
+using Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame;
+using Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.CustomFormulas;
+using Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Frame.Navigator;
+using Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.ReportView;
 using Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.Evaluation;
 using Brimerel.Chromeleon.ReportVariablesView.Extensions;
-using Mivotor.Common.ReportFormula;
-using Mivotor.Common.ReportFormula.Categories;
+using Dionex.Common.ReportFormula;
+using Dionex.Common.ReportFormula.Categories;
 using Syncfusion.Windows.Forms;
 using System;
 using System.Collections.Generic;
@@ -598,7 +598,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.PropertyPages
 		private void InitComponentControl()
 		{
 			var context = CreateReportContext();
-			IEnumerable<Mivotor.Chromeleon.Data.IComponent> components;
+			IEnumerable<Dionex.Chromeleon.Data.IComponent> components;
 			// An empty channel value means no fixed channel, so components are listed without a
 			// channel filter.
 			if (string.IsNullOrEmpty(m_ComboBoxChannel.TextValue))
@@ -720,23 +720,23 @@ namespace Brimerel.Chromeleon.ReportVariablesView.PropertyPages
 		{
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ReportFormulaPage));
-			this.m_BackgroundPanel = new Mivotor.Common.Controls.SimpleBackgroundPanel();
-			this.m_FlowLayoutPanel = new Mivotor.Common.Controls.CustomFlowLayoutPanel();
-			this.m_PanelExpression = new Mivotor.Common.Controls.DoubleBufferedPanel();
+			this.m_BackgroundPanel = new Dionex.Common.Controls.SimpleBackgroundPanel();
+			this.m_FlowLayoutPanel = new Dionex.Common.Controls.CustomFlowLayoutPanel();
+			this.m_PanelExpression = new Dionex.Common.Controls.DoubleBufferedPanel();
 			this.m_ButtonCustomFormula = new Syncfusion.Windows.Forms.ButtonAdv();
-			this.m_SeparatorLineExpression = new Mivotor.Common.Controls.SeparatorLine();
-			this.m_TextBoxFormula = new Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine.FormulaTextBox();
+			this.m_SeparatorLineExpression = new Dionex.Common.Controls.SeparatorLine();
+			this.m_TextBoxFormula = new Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine.FormulaTextBox();
 			this.m_ButtonParameter = new Syncfusion.Windows.Forms.ButtonAdv();
 			this.m_ButtonHelp = new Syncfusion.Windows.Forms.ButtonAdv();
-			this.m_PanelFormat = new Mivotor.Common.Controls.DoubleBufferedPanel();
-			this.m_SeparatorLineFormat = new Mivotor.Common.Controls.SeparatorLine();
+			this.m_PanelFormat = new Dionex.Common.Controls.DoubleBufferedPanel();
+			this.m_SeparatorLineFormat = new Dionex.Common.Controls.SeparatorLine();
 			this.m_ComboBoxFormat = new Syncfusion.Windows.Forms.Tools.ComboBoxAdv();
-			this.m_PanelChannel = new Mivotor.Common.Controls.DoubleBufferedPanel();
-			this.m_SeparatorLineChannel = new Mivotor.Common.Controls.SeparatorLine();
-			this.m_ComboBoxChannel = new Mivotor.Common.Controls.SpecialCaseComboBox();
-			this.m_PanelComponent = new Mivotor.Common.Controls.DoubleBufferedPanel();
-			this.m_SeparatorLineComponent = new Mivotor.Common.Controls.SeparatorLine();
-			this.m_ComboBoxComponent = new Mivotor.Common.Controls.SpecialCaseComboBox();
+			this.m_PanelChannel = new Dionex.Common.Controls.DoubleBufferedPanel();
+			this.m_SeparatorLineChannel = new Dionex.Common.Controls.SeparatorLine();
+			this.m_ComboBoxChannel = new Dionex.Common.Controls.SpecialCaseComboBox();
+			this.m_PanelComponent = new Dionex.Common.Controls.DoubleBufferedPanel();
+			this.m_SeparatorLineComponent = new Dionex.Common.Controls.SeparatorLine();
+			this.m_ComboBoxComponent = new Dionex.Common.Controls.SpecialCaseComboBox();
 			this.m_LabelHeader = new System.Windows.Forms.Label();
 			this.m_BackgroundPanel.SuspendLayout();
 			this.m_FlowLayoutPanel.SuspendLayout();
@@ -944,7 +944,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.PropertyPages
 		private DoubleBufferedPanel m_PanelExpression;
 		private ButtonAdv m_ButtonCustomFormula;
 		private SeparatorLine m_SeparatorLineExpression;
-		private Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine.FormulaTextBox m_TextBoxFormula;
+		private Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine.FormulaTextBox m_TextBoxFormula;
 		private ButtonAdv m_ButtonParameter;
 		private ButtonAdv m_ButtonHelp;
 		private DoubleBufferedPanel m_PanelFormat;

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine;
+using Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine;
 using Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.Evaluation;
 using Brimerel.Chromeleon.ReportVariablesView.Properties;
 using Brimerel.Luna.ReportLayout.Interfaces.Extensions;
@@ -21,7 +21,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.RibbonGroups
         /// caught from the start. The first update loads the formula of the current cell, or an
         /// empty formula when none applies.
         /// </summary>
-        public EditReportFormulaRibbonToolStrip(IReportVariableObjectInteractor interactor, DataEnvironment dataEnvironment, Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition.IReportingContextConverter contextConverter)
+        public EditReportFormulaRibbonToolStrip(IReportVariableObjectInteractor interactor, DataEnvironment dataEnvironment, Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition.IReportingContextConverter contextConverter)
           : base(interactor, dataEnvironment, contextConverter)
         {
             this.InitializeComponent();
@@ -30,7 +30,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.RibbonGroups
 
             // The parser localization follows the current thread's culture, so the field shows
             // formulas in that culture while the interactor keeps the invariant text.
-            m_FormulaEditField.Model.ParserLocalization = Mivotor.Common.ReportFormula.ReportFormula.CreateCurrentThreadParserLocalization();
+            m_FormulaEditField.Model.ParserLocalization = Dionex.Common.ReportFormula.ReportFormula.CreateCurrentThreadParserLocalization();
             // The field asks for its evaluation context lazily through this event, so the context
             // always reflects the current channel and component.
             m_FormulaEditField.Model.ContextUpdateRequested += this.OnContextUpdateRequested;
@@ -151,7 +151,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.RibbonGroups
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.toolStripPanelItem1 = new Syncfusion.Windows.Forms.Tools.ToolStripPanelItem();
             this.toolStripLabel1 = new System.Windows.Forms.ToolStripLabel();
-            this.m_FormulaEditField = new Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine.ToolStripFormulaTextBox();
+            this.m_FormulaEditField = new Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine.ToolStripFormulaTextBox();
             this.ribbonPanelMergeContainer.SuspendLayout();
             this.m_RibbonGroup.SuspendLayout();
             this.SuspendLayout();
@@ -243,7 +243,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.RibbonGroups
         private Syncfusion.Windows.Forms.Tools.RibbonPanelMergeContainer ribbonPanelMergeContainer;
         private Syncfusion.Windows.Forms.Tools.ToolStripEx m_RibbonGroup;
         private ToolStripLabel toolStripLabel1;
-        private Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine.ToolStripFormulaTextBox m_FormulaEditField;
+        private Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.EditLine.ToolStripFormulaTextBox m_FormulaEditField;
         private System.Windows.Forms.ToolStripButton toolStripButtonShowFormulaEditor;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private Syncfusion.Windows.Forms.Tools.ToolStripPanelItem toolStripPanelItem1;

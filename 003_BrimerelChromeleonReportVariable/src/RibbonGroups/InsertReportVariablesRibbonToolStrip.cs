@@ -3,18 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics.CodeAnalysis;
-using Mivotor.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
+using Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Chromatogram;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Component;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Injection;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.Sequence;
+using Dionex.Chromeleon.Evaluation.ReportCategories.Chromatogram;
+using Dionex.Chromeleon.Evaluation.ReportCategories.Component;
+using Dionex.Chromeleon.Evaluation.ReportCategories.Injection;
+using Dionex.Chromeleon.Evaluation.ReportCategories.Sequence;
 using Brimerel.Chromeleon.ReportLayout.RibbonUI.RibbonGroups;
-using Mivotor.Common.ReportFormula;
-using Mivotor.Common.ReportFormula.Categories;
+using Dionex.Common.ReportFormula;
+using Dionex.Common.ReportFormula.Categories;
 using Brimerel.Luna.ReportLayout.Interfaces.Extensions;
 using Brimerel.Luna.ReportProcessing.Interfaces.Chromeleon.DataAccess;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
+using Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
 using Brimerel.Luna.ReportLayout.Interfaces;
 
 namespace Brimerel.Chromeleon.ReportVariablesView.RibbonGroups
@@ -260,7 +260,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.RibbonGroups
 			}
 		}
 
-		private Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition.ReportDefinitionReportContext CreateReportContext()
+		private Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition.ReportDefinitionReportContext CreateReportContext()
 		{
 			// A new context is built from the data environment on every call. Nothing from an
 			// earlier insertion is reused.

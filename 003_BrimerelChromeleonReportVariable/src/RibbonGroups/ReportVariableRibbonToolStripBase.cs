@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
+using Dionex.Chromeleon.Data;
+using Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
 using Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.Evaluation;
 using Brimerel.Chromeleon.ReportLayout.RibbonUI;
 using Brimerel.Chromeleon.ReportLayout.RibbonUI.RibbonGroups;

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
+using Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
 using Brimerel.Chromeleon.ReportLayout.RibbonUI.RibbonGroups;
 using Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.Evaluation;
 using Brimerel.Luna.ReportLayout.Interfaces.Extensions;

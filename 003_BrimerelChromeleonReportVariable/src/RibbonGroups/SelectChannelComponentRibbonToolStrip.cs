@@ -1,9 +1,9 @@
 using System;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
-using Mivotor.Chromeleon.Data;
-using Mivotor.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
-using Mivotor.Common.ReportFormula;
+using Dionex.Chromeleon.Data;
+using Dionex.Chromeleon.Evaluation.ReportCategories.ReportDefinition;
+using Dionex.Common.ReportFormula;
 using Brimerel.Chromeleon.ReportVariablesView.Extensions;
 using Brimerel.Chromeleon.ReportVariablesView.Properties;
 using Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.Evaluation;
@@ -68,7 +68,7 @@ namespace Brimerel.Chromeleon.ReportVariablesView.RibbonGroups
       var oldIsInitializing = m_IsInitializing;
       m_IsInitializing = true;
 
-      toolStripComboBoxComponent.ComboBox.PopulateComponents(reportContext);
+      toolStripComboBoxComponent.ComboBox.PopulateComponents(reportContext, toolStripComboBoxChannel.Text);
 
       m_IsInitializing = oldIsInitializing;
     }
