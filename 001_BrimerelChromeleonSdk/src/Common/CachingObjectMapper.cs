@@ -56,6 +56,14 @@ namespace Brimerel.Chromeleon.Sdk.Common
     }
 
     /// <summary>
+    /// The adapter of an adaptee, as the adapter type that the caller knows it to be.
+    /// </summary>
+    public T GetAdapter<T>(TAdaptee adaptee) where T : class, TAdapter
+    {
+      return (T)GetAdapter(adaptee);
+    }
+
+    /// <summary>
     /// Null for an adapter that this mapper did not create.
     /// </summary>
     public TAdaptee GetAdaptee(TAdapter adapter)
