@@ -1,14 +1,19 @@
-// Example of the SDK: opens the scope, checks values against a numeric type and converts between units.
+// Example of the SDK: opens the scope, checks values against a numeric type, converts between units,
+// logs on (with --logon-form through the logon form, under Xvfb), checks privileges, uses a token and asks for a licence.
 using System;
+using System.Linq;
+using System.Windows.Forms;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Licensing;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
+using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
 
 namespace Brimerel.Chromeleon.SdkExample
 {
     internal static class Program
     {
-        private static int Main()
+        private static int Main(string[] args)
         {
             using (new CmSdkScope())
             {
@@ -40,9 +45,88 @@ namespace Brimerel.Chromeleon.SdkExample
                 {
                     Console.WriteLine("  1.5 Hour = {0} Second", result2);
                 }
+
+                LogOn(CmSdk.Logon, args.Contains("--logon-form"));
             }
             Console.WriteLine("Scope closed");
             return 0;
+        }
+
+        private static void LogOn(ILogon logon, bool withForm)
+        {
+            Console.WriteLine("Users: " + string.Join(", ", logon.AvailableUsers.Select(u => u.Name + (u.IsRetired ? " (retired)" : ""))));
+            Console.WriteLine("Roles: " + string.Join(", ", logon.AvailableRoles.Select(r => r.Name)));
+            Console.WriteLine("Org units: " + string.Join(", ", logon.AvailableOrgUnits.Select(o => o.Name)));
+            Console.WriteLine("Roles of analyst: " + string.Join(", ", logon.GetRoles("analyst").Select(r => r.Name)));
+            var analyst = logon.AvailableRoles.Single(r => r.Name == "Analyst");
+            try
+            {
+                logon.DoSilentLogon("analyst", "wrong", analyst);
+            }
+            catch (UserManagementException ex)
+            {
+                Console.WriteLine("Wrong password refused: " + ex.Message);
+            }
+
+            if (withForm)
+            {
+                // Plays the user at the logon form: fills in user and password, then presses OK.
+                var timer = new Timer { Interval = 500 };
+                timer.Tick += (s, e) =>
+                {
+                    var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible);
+                    if (form == null) return;
+                    timer.Stop();
+                    form.Controls["User"].Text = "analyst";
+                    form.Controls["Password"].Text = "analyst";
+                    ((Button)form.Controls["OK"]).PerformClick();
+                };
+                timer.Start();
+                logon.DoLogon();
+                timer.Dispose();
+            }
+            else
+            {
+                logon.DoSilentLogon("analyst", "analyst", analyst);
+            }
+            Console.WriteLine("Logged on: {0} {1}", logon.IsLoggedOn, logon.LoggedOnUserName);
+            Console.WriteLine("  may create folders: {0}, delete folders: {1}", logon.HasPrivilege("CreateFolder"), logon.HasPrivilege("DeleteFolder"));
+            foreach (var orgUnit in logon.AvailableOrgUnits)
+            {
+                Console.WriteLine("  may create folders for {0}: {1}", orgUnit.Name, logon.HasPrivilegeForOrgUnit("CreateFolder", orgUnit.Id));
+            }
+            try
+            {
+                logon.CheckPrivilege("DeleteFolder");
+            }
+            catch (MissingPrivilegeException ex)
+            {
+                Console.WriteLine("  refused: " + ex.Message);
+            }
+
+            var token = logon.CreateToken("reviewer", "reviewer", logon.AvailableRoles.Single(r => r.Name == "Reviewer"));
+            logon.PerformAuthenticatedAction(() => Console.WriteLine("With the token: {0}, may review: {1}", logon.LoggedOnUserName, logon.HasPrivilege("ReviewResults")), token);
+            logon.DestroyToken(token);
+            try
+            {
+                logon.PerformAuthenticatedAction(() => { }, token);
+            }
+            catch (TokenNotFoundException ex)
+            {
+                Console.WriteLine("Destroyed token refused: " + ex.Message);
+            }
+
+            try
+            {
+                CmSdk.GetLicenseClient().ConsumeLicense(new[] { "Compliance" });
+            }
+            catch (LicenseViolationException ex)
+            {
+                Console.WriteLine("Licence refused: " + ex.Message);
+            }
+
+            logon.DoLogoff("example done");
+            Console.WriteLine("Logged off: {0}", !logon.IsLoggedOn);
         }
 
         private static void Convert(IUnitConverter converter, string from, string to, double value)

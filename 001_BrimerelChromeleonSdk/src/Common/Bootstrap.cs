@@ -1,7 +1,10 @@
 namespace Brimerel.Chromeleon.Sdk.Common
 {
   using Autofac;
+  using Brimerel.Chromeleon.Sdk.Interfaces.Licensing;
   using Brimerel.Chromeleon.Sdk.Interfaces.Types;
+  using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
+  using Brimerel.Chromeleon.Sdk.Licensing;
   using Brimerel.Chromeleon.Sdk.Types;
 
   /// <summary>
@@ -27,6 +30,8 @@ namespace Brimerel.Chromeleon.Sdk.Common
 
       builder.RegisterType<TypeFactory>().As<ITypeFactory>().SingleInstance();
       builder.RegisterType<UnitConverter>().As<IUnitConverter>().SingleInstance();
+      builder.RegisterType<UserManagement.Logon>().As<ILogon>().SingleInstance();
+      builder.RegisterType<LicenseClient>().As<ILicenseClient>().SingleInstance();
 
       return builder;
     }

@@ -69,6 +69,18 @@ namespace Brimerel.Chromeleon.Sdk.Common
 		/// <summary>
 		/// Indicates if an SDK security scope is open
 		/// </summary>
+		/// <summary>
+		/// The licence that the scope's licence client holds; null while it holds none.
+		/// </summary>
+		internal static ILicenseInfo CurrentLicenseInfo
+		{
+			get
+			{
+				var licenseClient = GetLicenseClient() as Licensing.LicenseClient;
+				return licenseClient == null ? null : licenseClient.CurrentLicenseInfo;
+			}
+		}
+
 		internal static bool HasCurrentScope
 		{
 			get

@@ -156,5 +156,59 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The logon failed..
+        /// </summary>
+        internal static string LogonFailed {
+            get {
+                return ResourceManager.GetString("LogonFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The logon failed: the role was not found..
+        /// </summary>
+        internal static string LogonFailedRoleNotFound {
+            get {
+                return ResourceManager.GetString("LogonFailedRoleNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The user is not a member of the role {0}..
+        /// </summary>
+        internal static string NoRoleMember {
+            get {
+                return ResourceManager.GetString("NoRoleMember", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The token was not found..
+        /// </summary>
+        internal static string TokenNotFound {
+            get {
+                return ResourceManager.GetString("TokenNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Versioned data needs the compliance licence, which is not granted..
+        /// </summary>
+        internal static string ComplianceLicenseMissing {
+            get {
+                return ResourceManager.GetString("ComplianceLicenseMissing", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No licence was granted: {0}.
+        /// </summary>
+        internal static string LicenseRefused {
+            get {
+                return ResourceManager.GetString("LicenseRefused", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dionex.Chromeleon.Common.UserManagement.Logon;
 using Dionex.Chromeleon.Common.UserManagement.Data;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
@@ -59,6 +62,23 @@ namespace Brimerel.Chromeleon.Sdk.UserManagement
             get
             {
                 return Adaptee.Name;
+            }
+        }
+
+        public IEnumerable<Interfaces.UserManagement.IRole> Roles
+        {
+            get
+            {
+                return LogonData.AllRoles.Where(role => Adaptee.IsRoleMember(role.Id)).Select(role => (Interfaces.UserManagement.IRole)new Role(role)).ToList();
+            }
+        }
+
+        public Interfaces.UserManagement.IRole DefaultLogonRole
+        {
+            get
+            {
+                var role = Adaptee.DefaultRole.HasValue ? LogonData.FindRole(Adaptee.DefaultRole.Value) : null;
+                return role == null ? null : new Role(role);
             }
         }
     }

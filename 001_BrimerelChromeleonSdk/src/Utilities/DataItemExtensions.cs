@@ -1,5 +1,7 @@
 using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
+using Brimerel.Chromeleon.Sdk.Interfaces.Licensing;
 using Brimerel.Chromeleon.Sdk.Interfaces.Utilities;
 
 namespace Brimerel.Chromeleon.Sdk.Utilities
@@ -42,5 +44,19 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
             // The plural comes from the helper rather than from appending "s".
             return CmSdk.CurrentScope.GetService<IImplementationHelper>().GetItemTypePluralName(item);
         }
+
+        /// <summary>
+        /// Versioned data needs the compliance licence: throws LicenseViolationException unless the
+        /// licence is held, unexpired and grants it.
+        /// </summary>
+        internal static void CheckComplianceLicense(ILicenseInfo licenseInfo)
+        {
+            if (licenseInfo == null || licenseInfo.Expired || licenseInfo.GrantedLicense[ComplianceLicenseId] <= 0)
+            {
+                throw new LicenseViolationException(Properties.Resources.ComplianceLicenseMissing);
+            }
+        }
+
+        private const string ComplianceLicenseId = "Compliance";
     }
 }

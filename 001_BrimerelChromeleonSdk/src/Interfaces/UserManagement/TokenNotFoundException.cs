@@ -25,5 +25,10 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.UserManagement
 			: base(message, inner)
 		{
 		}
+
+		public TokenNotFoundException(Exception inner)
+			: base(Properties.Resources.TokenNotFound, inner)
+		{
+		}
 	}
 }
