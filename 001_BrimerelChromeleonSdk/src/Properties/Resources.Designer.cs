@@ -210,5 +210,14 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The current user does not have the privilege {0}..
+        /// </summary>
+        internal static string MissingPrivilege {
+            get {
+                return ResourceManager.GetString("MissingPrivilege", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -57,6 +57,15 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
             }
         }
 
+        /// <summary>
+        /// The privileged operation that adding an item to a new parent is: a move, or a copy of
+        /// one or all versions.
+        /// </summary>
+        internal static PrivilegedOperation GetPrivilegedOperation(this AddOperation operation)
+        {
+            return operation == AddOperation.Move ? PrivilegedOperation.Move : PrivilegedOperation.Copy;
+        }
+
         private const string ComplianceLicenseId = "Compliance";
     }
 }

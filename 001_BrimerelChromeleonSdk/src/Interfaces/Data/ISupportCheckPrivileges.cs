@@ -15,7 +15,8 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
     Rename,
     Lock,
     Unlock,
-    Modify
+    Modify,
+    Add
   }
 
   /// <summary>

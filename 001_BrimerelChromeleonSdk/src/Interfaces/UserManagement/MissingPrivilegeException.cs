@@ -34,6 +34,14 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.UserManagement
 		}
 
 		/// <summary>
+		/// The exception for a privilege that the current user lacks, naming it in the message.
+		/// </summary>
+		internal static MissingPrivilegeException CreateException(string privilegeId)
+		{
+			return new MissingPrivilegeException(string.Format(Properties.Resources.MissingPrivilege, privilegeId), privilegeId);
+		}
+
+		/// <summary>
 		/// The privilege ID that the current user does not have.
 		/// </summary>
 		public string AffectedPrivilegeId

@@ -50,6 +50,11 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections
     /// <summary>
     /// An item is changing in the list at the given index
     /// </summary>
-    ItemChanging
+    ItemChanging,
+
+    /// <summary>
+    /// The same as ItemChanging, under the name that some callers use
+    /// </summary>
+    ItemUpdating = ItemChanging
   }
 }
