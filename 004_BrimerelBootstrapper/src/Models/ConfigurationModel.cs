@@ -339,7 +339,7 @@ namespace Brimerel.Bootstrapper.Models
 
                 // The plug-in's final messages are merged before ConfigurationComplete is raised,
                 // so subscribers see the complete list.
-                AddErrors(StepInstance != null ? StepInstance.ErrorMessages : Enumerable.Empty<string>());
+                AddErrors((IEnumerable<string>)(StepInstance != null ? StepInstance.ErrorMessages : Enumerable.Empty<string>()));
 
                 var eventHandler = ConfigurationComplete;
                 if (eventHandler != null)
@@ -369,7 +369,7 @@ namespace Brimerel.Bootstrapper.Models
                     case "ErrorMessages":
                         // This assumes StepInstance is set, since the notification comes from it.
                         // Any failure is logged by the catch below.
-                        AddErrors(StepInstance.ErrorMessages);
+                        AddErrors((IEnumerable<string>)StepInstance.ErrorMessages);
                         break;
 
                     case "LogFileUri":

@@ -24,7 +24,9 @@ namespace Brimerel.Bootstrapper.Utilities
             {
                 // The root of the system folder, e.g. C:\ when the system folder is
                 // C:\Windows\System32.
-                string systemPath = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+                // Mono on Linux has no system folder (an empty path): the file system's root stands for it.
+                string systemFolder = Environment.GetFolderPath(Environment.SpecialFolder.System);
+                string systemPath = Path.GetPathRoot(string.IsNullOrEmpty(systemFolder) ? Path.GetTempPath() : systemFolder);
 
                 DriveInfo systemDriveInfo = GetDriveInfoForPath(systemPath);
 

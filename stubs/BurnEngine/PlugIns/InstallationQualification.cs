@@ -19,6 +19,7 @@ namespace BurnEngine.PlugIns
         public int NumberOfErrors { get; private set; }
         public int NumberOfWarnings { get; private set; }
         public Uri ReportUrl { get; private set; }
+        public bool CanCancel { get; private set; } = true;
 
         protected override string RunCore()
         {
@@ -56,6 +57,8 @@ namespace BurnEngine.PlugIns
             report.Save(reportPath);
             ReportUrl = new Uri(reportPath);
             Notify("ReportUrl");
+            CanCancel = false;
+            Notify("CanCancel");
             return NumberOfErrors > 0 ? "Error" : "Success";
         }
     }

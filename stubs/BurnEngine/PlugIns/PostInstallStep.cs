@@ -25,8 +25,6 @@ namespace BurnEngine.PlugIns
 
         public IEnumerable<string> ErrorMessages { get { return m_ErrorMessages.ToArray(); } }
 
-        public bool CanCancel { get; private set; } = true;
-
         protected bool IsCanceled { get; private set; }
 
         /// <summary>The state file's folder: the plug-ins write their files next to it.</summary>
@@ -54,8 +52,6 @@ namespace BurnEngine.PlugIns
                 AddError(exception.Message);
                 State = "Error";
             }
-            CanCancel = false;
-            Notify("CanCancel");
             Complete?.Invoke(this, EventArgs.Empty);
         }
 
