@@ -3,7 +3,7 @@
 // factory, starts it and serves its requests until it quits.
 //   BurnEngine.exe <bundle folder> [-quiet|-passive] [-uninstall|-repair|-modify|-layout] [-norestart|-forcerestart]
 //                  [-log <file>] [application switches and Name=Value ...]
-// Settings (BurnEngine.exe.config): StateFolder (the state file's folder, default: the bundle
+// Settings (BurnEngine.exe.config, or the environment variable BURNENGINE_<NAME>): StateFolder (the state file's folder, default: the bundle
 // folder), LogFolder (default: the state folder), MachineFolder (the machine's known folders,
 // default: Machine in the state folder).
 using System;
@@ -77,7 +77,7 @@ namespace BurnEngine
             string stateFolder = Setting("StateFolder", bundleFolder);
             string machineFolder = Setting("MachineFolder", Path.Combine(stateFolder, "Machine"));
             if (logPath == null)
-                logPath = Path.Combine(Setting("LogFolder", stateFolder), string.Concat((bundle.DisplayName ?? "Bundle").Where(char.IsLetterOrDigit)) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + ".log");
+                logPath = Path.Combine(Setting("LogFolder", stateFolder), string.Concat((bundle.DisplayName ?? "Bundle").Where(char.IsLetterOrDigit)) + "_" + DateTime.Now.ToString("yyyyMMddHHmmssfff", CultureInfo.InvariantCulture) + ".log");
             Directory.CreateDirectory(Path.GetDirectoryName(logPath));
 
             var state = new State(Path.Combine(stateFolder, "BurnEngineState.xml"));
@@ -125,7 +125,7 @@ namespace BurnEngine
         /// </summary>
         private static string Setting(string name, string fallback)
         {
-            string value = s_Settings.Value.Elements("add").Where(item => (string)item.Attribute("key") == name).Select(item => (string)item.Attribute("value")).FirstOrDefault();
+            string value = Environment.GetEnvironmentVariable("BURNENGINE_" + name.ToUpperInvariant()) ?? s_Settings.Value.Elements("add").Where(item => (string)item.Attribute("key") == name).Select(item => (string)item.Attribute("value")).FirstOrDefault();
             return Path.GetFullPath(string.IsNullOrWhiteSpace(value) ? fallback : value);
         }
 
