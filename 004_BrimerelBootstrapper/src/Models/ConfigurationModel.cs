@@ -339,7 +339,7 @@ namespace Brimerel.Bootstrapper.Models
 
                 // The plug-in's final messages are merged before ConfigurationComplete is raised,
                 // so subscribers see the complete list.
-                AddErrors((IEnumerable<string>)(StepInstance != null ? StepInstance.ErrorMessages : Enumerable.Empty<string>()));
+                AddErrors(StepInstance != null ? (IEnumerable<string>)StepInstance.ErrorMessages : Enumerable.Empty<string>());
 
                 var eventHandler = ConfigurationComplete;
                 if (eventHandler != null)
