@@ -48,6 +48,8 @@ namespace Brimerel.Tests.BurnEngine
             var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(RepositoryRoot, "stubs", "BurnEngine", "bin", "Debug", "BurnEngine.exe"), bundle, "-quiet", "-log", log }.Concat(arguments).Select(item => "\"" + item + "\"")))
             {
                 UseShellExecute = false,
+                // As the README's start command: the application looks for its data in the current folder first.
+                WorkingDirectory = RepositoryRoot,
             };
             start.EnvironmentVariables.Remove("BURNENGINE_STATEFOLDER");
             using (var process = Process.Start(start))
