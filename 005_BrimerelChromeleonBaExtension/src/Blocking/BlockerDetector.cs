@@ -36,10 +36,14 @@ namespace Brimerel.Chromeleon.BaExtension.Blocking
         private static void CheckFirewallService()
         {
             // A null or empty name means the OS version could not be read, so the service cannot
-            // be looked up; this is reported as its own error blocker instead of as "not running".
+            // be looked up; this, like a failure to query the service, is reported as its own error
+            // blocker instead of as "not running".
             var firewallServiceName = ServiceStatusChecker.FirewallServiceName;
+            var isServiceRunning = string.IsNullOrEmpty(firewallServiceName)
+                ? null
+                : ServiceStatusChecker.IsServiceRunning(firewallServiceName);
 
-            if (string.IsNullOrEmpty(firewallServiceName))
+            if (null == isServiceRunning)
             {
                 BootstrapperApplicationExtensionBase.Burn.Blockers.Add(
                     BootstrapperApplicationExtensionBase.Burn.Blockers.Create(
@@ -48,9 +52,7 @@ namespace Brimerel.Chromeleon.BaExtension.Blocking
                 return;
             }
 
-            // A failure to query the service also counts as not running, because IsServiceRunning
-            // returns false on any exception.
-            if (!ServiceStatusChecker.IsServiceRunning(firewallServiceName))
+            if (false == isServiceRunning)
             {
                 BootstrapperApplicationExtensionBase.Burn.Blockers.Add(
                     BootstrapperApplicationExtensionBase.Burn.Blockers.Create(
