@@ -161,8 +161,12 @@ namespace BurnEngine
             variables.Set("WixBundleOriginalSourceFolder", Folder(bundleFolder));
             variables.Set("WixBundleSourceProcessPath", Path.Combine(bundleFolder, "BootstrapperApplicationData.xml"));
             variables.Set("WixBundleSourceProcessFolder", Folder(bundleFolder));
-            variables.Set("VersionNT", new Version(os.Major, os.Minor, 0, 0));
-            variables.Set("VersionNT64", new Version(os.Major, os.Minor, 0, 0));
+            // VersionNT and VersionNT64 tell a Windows NT version: on any other system they stay unset.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                variables.Set("VersionNT", new Version(os.Major, os.Minor, 0, 0));
+                variables.Set("VersionNT64", new Version(os.Major, os.Minor, 0, 0));
+            }
             variables.Set("Privileged", 1L);
             variables.Set("RebootPending", 0L);
             variables.Set("ComputerName", Environment.MachineName);

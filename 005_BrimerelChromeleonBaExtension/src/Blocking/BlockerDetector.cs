@@ -36,14 +36,10 @@ namespace Brimerel.Chromeleon.BaExtension.Blocking
         private static void CheckFirewallService()
         {
             // A null or empty name means the OS version could not be read, so the service cannot
-            // be looked up; this, like a failure to query the service, is reported as its own error
-            // blocker instead of as "not running".
+            // be looked up; this is reported as its own error blocker instead of as "not running".
             var firewallServiceName = ServiceStatusChecker.FirewallServiceName;
-            var isServiceRunning = string.IsNullOrEmpty(firewallServiceName)
-                ? null
-                : ServiceStatusChecker.IsServiceRunning(firewallServiceName);
 
-            if (null == isServiceRunning)
+            if (string.IsNullOrEmpty(firewallServiceName))
             {
                 BootstrapperApplicationExtensionBase.Burn.Blockers.Add(
                     BootstrapperApplicationExtensionBase.Burn.Blockers.Create(
@@ -52,7 +48,9 @@ namespace Brimerel.Chromeleon.BaExtension.Blocking
                 return;
             }
 
-            if (false == isServiceRunning)
+            // A failure to query the service also counts as not running, because IsServiceRunning
+            // returns false on any exception.
+            if (!ServiceStatusChecker.IsServiceRunning(firewallServiceName))
             {
                 BootstrapperApplicationExtensionBase.Burn.Blockers.Add(
                     BootstrapperApplicationExtensionBase.Burn.Blockers.Create(

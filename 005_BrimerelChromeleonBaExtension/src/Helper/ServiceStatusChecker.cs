@@ -47,7 +47,7 @@ namespace Brimerel.Chromeleon.BaExtension.Helper
         private static ServiceControllerStatus GetServiceStatus(string serviceName)
         {
             // Throws if the service does not exist or cannot be queried; IsServiceRunning turns
-            // that into null.
+            // that into false.
             return new ServiceController(serviceName).Status;
         }
 
@@ -55,11 +55,8 @@ namespace Brimerel.Chromeleon.BaExtension.Helper
         /// Checks if the specified service is running.
         /// </summary>
         /// <param name="serviceName">Name of the service.</param>
-        /// <returns>
-        /// <see langword="True"/>, when service is running; <see langword="null"/>, if its status cannot be determined;
-        /// otherwise <see langword="false"/>.
-        /// </returns>
-        internal static bool? IsServiceRunning(string serviceName)
+        /// <returns><see langword="True"/>, when service is running; otherwise <see langword="false"/>.</returns>
+        internal static bool IsServiceRunning(string serviceName)
         {
             try
             {
@@ -69,7 +66,7 @@ namespace Brimerel.Chromeleon.BaExtension.Helper
             {
                 BootstrapperApplicationExtensionBase.Logger.LogError(
                     string.Format("Error checking status of service '{0}'", serviceName), problem);
-                return null;
+                return false;
             }
         }
     }
