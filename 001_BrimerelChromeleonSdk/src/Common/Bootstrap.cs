@@ -25,6 +25,7 @@ namespace Brimerel.Chromeleon.Sdk.Common
         cmServiceSetup.CmServiceRegistration(new ServiceRegistration(builder));
       }
 
+      builder.RegisterType<Instruments.InstrumentAccess>().As<Interfaces.Instruments.IInstrumentAccess>().SingleInstance();
       builder.RegisterType<TypeFactory>().As<ITypeFactory>().SingleInstance();
       builder.RegisterType<UnitConverter>().As<IUnitConverter>().SingleInstance();
 

@@ -344,6 +344,15 @@ namespace Brimerel.Chromeleon.Sdk.Common
 		}
 
 		/// <summary>
+		/// True on a thread that runs a Windows Forms message loop (its synchronization context is the
+		/// Windows Forms one).
+		/// </summary>
+		internal static bool IsWinFormsGuiThread()
+		{
+			return System.Threading.SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext;
+		}
+
+		/// <summary>
 		/// Internal: Enabled SDK features.
 		/// </summary>
 		private static Feature s_EnabledFeatures = (Feature)0;

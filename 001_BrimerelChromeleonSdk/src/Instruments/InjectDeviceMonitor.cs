@@ -8,6 +8,7 @@ using Dionex.Chromeleon.Common.Symbols.Interfaces;
 using Dionex.Common.LogicUtil.TrayLayout;
 
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
+using TrayRackPosition = Dionex.Common.LogicUtil.TrayLayout.RackPosition;
 
 namespace Brimerel.Chromeleon.Sdk.Instruments
 {
@@ -156,18 +157,18 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 
         private static string GetTrayDescription(IProperty property)
         {
-            return property.OnlineSymbolValue?.BindingValue;
+            return property.OnlineSymbolValue?.BindingValue as string;
         }
 
-        private static IEnumerable<RackPosition> GetRackPositions(string trayDescription)
+        private static IEnumerable<TrayRackPosition> GetRackPositions(string trayDescription)
         {
             // A null or empty description counts as no positions.
             return string.IsNullOrEmpty(trayDescription)
-                ? Enumerable.Empty<RackPosition>()
+                ? Enumerable.Empty<TrayRackPosition>()
                 : new RackDescription(trayDescription);
         }
 
-        private IEnumerable<RackPosition> GetRackPositions()
+        private IEnumerable<TrayRackPosition> GetRackPositions()
         {
             // When the device has a tray description property, the cached description is used.
             // Otherwise positions come from the device's position property, and there are none
@@ -179,7 +180,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 
             return m_InjectDevice != null
                 ? GenericSampler.GetRackPositionsFromPositionProperty(m_InjectDevice)
-                : Enumerable.Empty<RackPosition>();
+                : Enumerable.Empty<TrayRackPosition>();
         }
 
         public void Dispose()

@@ -29,9 +29,9 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
                 throw new ArgumentNullException(nameof(callBack));
             }
 
-            SymbolTable = symbols;
             m_CallBack = callBack;
             m_RackMonitors = new Dictionary<string, InjectDeviceMonitor>();
+            SymbolTable = symbols;
         }
 
         public ISymbolTable SymbolTable

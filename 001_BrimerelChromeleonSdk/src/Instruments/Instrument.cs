@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Dionex.Chromeleon.Common.DataTypes;
-using Dionex.Chromeleon.Common.LicenseCompatibility;
 using Dionex.Chromeleon.Common.Symbols.Expressions;
 using Dionex.Chromeleon.Common.Symbols.Helper;
 using Dionex.Chromeleon.Common.Symbols.Interfaces;
@@ -19,17 +18,13 @@ using Dionex.Chromeleon.Instruments.Client.Extensions;
 using Dionex.Chromeleon.Instruments.Server;
 using Dionex.Chromeleon.InstrumentMethod.Implementation;
 using Dionex.Chromeleon.InstrumentMethod.Interfaces;
-using Dionex.Chromeleon.InstrumentMethod.Symbols;
-using Dionex.Chromeleon.Methods;
 using Dionex.Common.LogicUtil.TrayLayout;
 using Dionex.Common.Utilities;
-using Dionex.EventsHelper;
 
 using log4net;
 
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Instruments.Collections;
-using Brimerel.Chromeleon.Sdk.Instruments.EventArguments;
 using Brimerel.Chromeleon.Sdk.Instruments.Queue;
 using Brimerel.Chromeleon.Sdk.Instruments.Symbols;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
@@ -41,11 +36,21 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Queue;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Symbols;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Properties;
-using Brimerel.Chromeleon.Sdk.Tools;
 using Brimerel.Chromeleon.Sdk.Types;
 using Brimerel.Chromeleon.Sdk.Utilities;
 
 using ServerReadyCheckResults = Dionex.Chromeleon.Instruments.Server.ReadyCheckResults;
+using ServerReadyCheckResultItem = Dionex.Chromeleon.Instruments.Server.ReadyCheckResultItem;
+using AuditLevel = Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel;
+using IDevice = Dionex.Chromeleon.Common.Symbols.Interfaces.IDevice;
+using IProperty = Dionex.Chromeleon.Common.Symbols.Interfaces.IProperty;
+using StopOption = Dionex.Chromeleon.Instruments.Client.StopOption;
+using Progress = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Progress;
+using InstrumentRunState = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.InstrumentRunState;
+using MethodCheckOption = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.MethodCheckOption;
+using ITypeNumeric = Brimerel.Chromeleon.Sdk.Interfaces.Types.ITypeNumeric;
+using QueueControl = Brimerel.Chromeleon.Sdk.Instruments.Queue.QueueControl;
+using InstrumentMethodScript = Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 
 namespace Brimerel.Chromeleon.Sdk.Instruments
 {
@@ -384,7 +389,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 							}
 						}
 
-						tempValue = symbolValue != null ? symbolValue.BindingValue : string.Empty; ;
+						tempValue = symbolValue != null ? Convert.ToString(symbolValue.BindingValue, CultureInfo.InvariantCulture) : string.Empty; ;
 						result = true;
 					}
 				});
@@ -414,7 +419,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 					{
 						// The command runs as a throwaway online control method, placed as the
 						// only step added to the first time step of the Execute stage.
-						IMethod method = MethodFactory.CreateMethod(this.Adaptee.SymbolTable, MethodType.OnlineControlMethod);
+						IMethod method = MethodFactory.CreateMethod(this.Adaptee.SymbolTable, MethodType.OnlineControl);
 						IStageNode stage = method.GetStage(OnlineControlStage.Execute.ToString(), true, SyntaxNodeEditContext.None);
 
 						ITimeStepNode timeStep = stage.Children[0] as ITimeStepNode;
@@ -424,7 +429,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 						// instead of an exception.
 						if (command == null)
 						{
-							List<ReadyCheckResultItem> items = new List<ReadyCheckResultItem> { new ReadyCheckResultItem(Resources.InvalidCommand, AuditLevel.Error, ApplicationUri) };
+							List<ServerReadyCheckResultItem> items = new List<ServerReadyCheckResultItem> { new ServerReadyCheckResultItem(Resources.InvalidCommand, AuditLevel.Error, ApplicationUri) };
 							ServerReadyCheckResults rcResults = new ServerReadyCheckResults(items);
 							results = new ReadyCheckResults(rcResults);
 						}
@@ -459,7 +464,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 					}
 					catch (ExpressionException e)
 					{
-						List<ReadyCheckResultItem> items = new List<ReadyCheckResultItem> { new ReadyCheckResultItem(e.Message, AuditLevel.Error, ApplicationUri) };
+						List<ServerReadyCheckResultItem> items = new List<ServerReadyCheckResultItem> { new ServerReadyCheckResultItem(e.Message, AuditLevel.Error, ApplicationUri) };
 						ServerReadyCheckResults rcResults = new ServerReadyCheckResults(items);
 						results = new ReadyCheckResults(rcResults);
 					}
@@ -486,7 +491,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 				{
 					try
 					{
-						IMethod method = MethodFactory.CreateMethod(this.Adaptee.SymbolTable, MethodType.OnlineControlMethod);
+						IMethod method = MethodFactory.CreateMethod(this.Adaptee.SymbolTable, MethodType.OnlineControl);
 						IStageNode stage = method.GetStage(OnlineControlStage.Execute.ToString(), true, SyntaxNodeEditContext.None);
 
 						ITimeStepNode timeStep = stage.Children[0] as ITimeStepNode;
@@ -506,14 +511,14 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 						}
 						else
 						{
-							List<ReadyCheckResultItem> items = new List<ReadyCheckResultItem> { new ReadyCheckResultItem(Resources.InvalidWritableProperty, AuditLevel.Error, ApplicationUri) };
+							List<ServerReadyCheckResultItem> items = new List<ServerReadyCheckResultItem> { new ServerReadyCheckResultItem(Resources.InvalidWritableProperty, AuditLevel.Error, ApplicationUri) };
 							ServerReadyCheckResults rcResults = new ServerReadyCheckResults(items);
 							results = new ReadyCheckResults(rcResults);
 						}
 					}
 					catch (ExpressionException e)
 					{
-						List<ReadyCheckResultItem> items = new List<ReadyCheckResultItem> { new ReadyCheckResultItem(e.Message, AuditLevel.Error, ApplicationUri) };
+						List<ServerReadyCheckResultItem> items = new List<ServerReadyCheckResultItem> { new ServerReadyCheckResultItem(e.Message, AuditLevel.Error, ApplicationUri) };
 						ServerReadyCheckResults rcResults = new ServerReadyCheckResults(items);
 						results = new ReadyCheckResults(rcResults);
 					}
@@ -716,7 +721,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 			{
 				if (m_QueueControlAdapter == null)
 				{
-					m_QueueControlAdapter = new QueueControl(Adaptee, this.Adaptee);
+					m_QueueControlAdapter = new QueueControl(Adaptee.QueueControl, this.Adaptee);
 				}
 
 				return m_QueueControlAdapter;
@@ -918,8 +923,8 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 					// without a script goes on to execution.
 					if (method.Script != null && method.Script.ScriptType != InstrumentMethodScript.ScriptType.OnlineControl)
 					{
-						ReadyCheckResultItem itemError = new ReadyCheckResultItem(Resources.ExecuteMethodWrongScriptType, AuditLevel.Warning, method.Url);
-						ServerReadyCheckResults rcResults = new ServerReadyCheckResults(new List<ReadyCheckResultItem>() { itemError });
+						ServerReadyCheckResultItem itemError = new ServerReadyCheckResultItem(Resources.ExecuteMethodWrongScriptType, AuditLevel.Warning, method.Url);
+						ServerReadyCheckResults rcResults = new ServerReadyCheckResults(new List<ServerReadyCheckResultItem>() { itemError });
 						results = new ReadyCheckResults(rcResults);
 					}
 					else
@@ -986,7 +991,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 				{
 					// Pausing is carried out as a queue stop that takes effect after the current
 					// injection.
-					this.Adaptee.QueueControl.StopQueue(StopOption.StopAfterInjection);
+					this.Adaptee.QueueControl.StopQueue(StopOption.AfterInjection);
 				});
 		}
 
@@ -1041,6 +1046,89 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 
 			return result;
 		}
+
+		#region Generic symbols
+
+		/// <summary>
+		/// A generic symbol is the child of the device with the generic name: a custom variable or a
+		/// special symbol of the device.
+		/// </summary>
+		private IValue GetGenericSymbolOnlineValue(string deviceName, string genericName)
+		{
+			if (deviceName == null)
+			{
+				throw new ArgumentNullException("deviceName");
+			}
+			if (genericName == null)
+			{
+				throw new ArgumentNullException("genericName");
+			}
+
+			IValue symbolValue = null;
+			InstrumentExtensions.PerformAction(
+				delegate
+				{
+					TryGetSymbolValue(deviceName + "." + genericName, ResolvePathOptions.Default, out symbolValue);
+				});
+			return symbolValue;
+		}
+
+		public bool TryGetGenericSymbolValue(string deviceName, string genericName, out Brimerel.Chromeleon.Sdk.Interfaces.Types.IStringValue value)
+		{
+			var cmValue = GetGenericSymbolOnlineValue(deviceName, genericName) as Dionex.Chromeleon.Common.DataTypes.IStringValue;
+			value = cmValue == null ? null : new Brimerel.Chromeleon.Sdk.Types.StringValue(cmValue);
+			return value != null;
+		}
+
+		public bool TryGetGenericSymbolValue(string deviceName, string genericName, out Brimerel.Chromeleon.Sdk.Interfaces.Types.INumericValue value)
+		{
+			var cmValue = GetGenericSymbolOnlineValue(deviceName, genericName) as Dionex.Chromeleon.Common.DataTypes.INumericValue;
+			value = cmValue == null ? null : new Brimerel.Chromeleon.Sdk.Types.NumericValue(cmValue);
+			return value != null;
+		}
+
+		/// <summary>
+		/// The value is parsed invariantly and set like any other property, through the ready check.
+		/// </summary>
+		public IReadyCheckResults SetGenericSymbolValue(string deviceName, string genericName, string value, bool ignoreWarnings)
+		{
+			if (deviceName == null)
+			{
+				throw new ArgumentNullException("deviceName");
+			}
+			if (genericName == null)
+			{
+				throw new ArgumentNullException("genericName");
+			}
+			return RequestPropertyChange(deviceName + "." + genericName, value, PropertyValueParseOption.None, ignoreWarnings);
+		}
+
+		/// <summary>
+		/// Null where the instrument has no such symbol.
+		/// </summary>
+		public string GetGenericSymbolValue(string deviceName, string symbolName, PropertyValueFormatOption formatOption)
+		{
+			if (deviceName == null)
+			{
+				throw new ArgumentNullException("deviceName");
+			}
+			if (symbolName == null)
+			{
+				throw new ArgumentNullException("symbolName");
+			}
+			string value;
+			return TryGetPropertyValue(deviceName + "." + symbolName, formatOption, out value) ? value : null;
+		}
+
+		/// <summary>
+		/// Online values are there while the connection is complete and the symbol table is known.
+		/// </summary>
+		public bool OnlineValuesReady
+		{
+			get { return Connection == Progress.Completed && Adaptee.SymbolTable != null; }
+		}
+
+		#endregion
 
 		#region INotifyPropertyChanged Members
 

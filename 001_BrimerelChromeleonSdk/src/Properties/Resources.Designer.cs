@@ -102,6 +102,177 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
                 return ResourceManager.GetString("WrongArchitecture", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The command is invalid..
+        /// </summary>
+        internal static string InvalidCommand {
+            get {
+                return ResourceManager.GetString("InvalidCommand", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The property does not exist or cannot be written..
+        /// </summary>
+        internal static string InvalidWritableProperty {
+            get {
+                return ResourceManager.GetString("InvalidWritableProperty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The instrument has no inject device of this name..
+        /// </summary>
+        internal static string NoInjectDeviceName {
+            get {
+                return ResourceManager.GetString("NoInjectDeviceName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The instrument has no inject device..
+        /// </summary>
+        internal static string NoInjectDeviceAvailable {
+            get {
+                return ResourceManager.GetString("NoInjectDeviceAvailable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The symbol table of the instrument is not ready..
+        /// </summary>
+        internal static string SymbolTableNotReady {
+            get {
+                return ResourceManager.GetString("SymbolTableNotReady", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Only an online control script can be executed..
+        /// </summary>
+        internal static string ExecuteMethodWrongScriptType {
+            get {
+                return ResourceManager.GetString("ExecuteMethodWrongScriptType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The sequence is already in the queue..
+        /// </summary>
+        internal static string AddQueueItemAlreadyExists {
+            get {
+                return ResourceManager.GetString("AddQueueItemAlreadyExists", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The queue item cannot be removed: the index is out of range..
+        /// </summary>
+        internal static string FailedToRemoveQueueItemIndexRange {
+            get {
+                return ResourceManager.GetString("FailedToRemoveQueueItemIndexRange", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The upload of the queue item {0} failed..
+        /// </summary>
+        internal static string QueueItemUploadFailed {
+            get {
+                return ResourceManager.GetString("QueueItemUploadFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The queue item cannot be moved: an index is out of range..
+        /// </summary>
+        internal static string FailedToMoveQueueItemIndexRange {
+            get {
+                return ResourceManager.GetString("FailedToMoveQueueItemIndexRange", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A running queue item cannot be moved..
+        /// </summary>
+        internal static string MoveQueueItemFailedStatusRunning {
+            get {
+                return ResourceManager.GetString("MoveQueueItemFailedStatusRunning", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The queue item to move is no longer in the queue..
+        /// </summary>
+        internal static string FailedToMoveQueueItemNotAvailable {
+            get {
+                return ResourceManager.GetString("FailedToMoveQueueItemNotAvailable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The queue item to reset is not in the queue..
+        /// </summary>
+        internal static string ResetQueueItemFailedNotAvailable {
+            get {
+                return ResourceManager.GetString("ResetQueueItemFailedNotAvailable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Only a finished, cancelled or failed queue item can be reset..
+        /// </summary>
+        internal static string ResetQueueItemFailedItemState {
+            get {
+                return ResourceManager.GetString("ResetQueueItemFailedItemState", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The queue item could not be updated in time..
+        /// </summary>
+        internal static string UpdateQueueItemFailedTimeout {
+            get {
+                return ResourceManager.GetString("UpdateQueueItemFailedTimeout", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The queue item to update is not in the queue..
+        /// </summary>
+        internal static string UpdateQueueItemFailedNotAvailable {
+            get {
+                return ResourceManager.GetString("UpdateQueueItemFailedNotAvailable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The queue item cannot be updated in its current state..
+        /// </summary>
+        internal static string UpdateQueueItemFailedItemState {
+            get {
+                return ResourceManager.GetString("UpdateQueueItemFailedItemState", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The instrument server {0} is not available..
+        /// </summary>
+        internal static string InstrumentServerNotAvailable {
+            get {
+                return ResourceManager.GetString("InstrumentServerNotAvailable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The client could not connect to the instrument service: {0}.
+        /// </summary>
+        internal static string InstrumentAccessNotInitialized {
+            get {
+                return ResourceManager.GetString("InstrumentAccessNotInitialized", resourceCulture);
+            }
+        }
         /// <summary>
         ///   Looks up a localized string similar to The type of the custom field is not supported..
         /// </summary>

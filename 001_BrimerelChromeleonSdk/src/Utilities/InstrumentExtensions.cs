@@ -5,8 +5,6 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
     using log4net;
 
     using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
-    using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.EventHandling;
-    using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Modules;
     using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Queue;
 
     /// <summary>
@@ -461,6 +459,42 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
         /// <param name="auditLevel">The adaptee.</param>
         /// <returns>The SDK wrapper.</returns>
         /// <exception cref="ArgumentOutOfRangeException"><paramref name="auditLevel"/> is unknown.</exception>
+        /// <summary>
+        /// The reverse of the mapping below; Unknown is the host's None.
+        /// </summary>
+        internal static Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel GetAdaptee(this AuditLevel auditLevel)
+        {
+            switch (auditLevel)
+            {
+                case AuditLevel.Unknown:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.None;
+                case AuditLevel.Debug:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Debug;
+                case AuditLevel.Service:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Service;
+                case AuditLevel.Diagnostics:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Diagnostics;
+                case AuditLevel.Performance:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Performance;
+                case AuditLevel.Expert:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Expert;
+                case AuditLevel.Advanced:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Advanced;
+                case AuditLevel.Normal:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Normal;
+                case AuditLevel.Message:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Message;
+                case AuditLevel.Warning:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Warning;
+                case AuditLevel.Error:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Error;
+                case AuditLevel.Abort:
+                    return Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel.Abort;
+                default:
+                    throw new ArgumentOutOfRangeException("auditLevel");
+            }
+        }
+
         internal static AuditLevel GetSdkWrapper(this Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel auditLevel)
         {
             // Unlike the other converters, this one is internal and is not reachable by toolkit

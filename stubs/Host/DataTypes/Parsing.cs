@@ -73,7 +73,7 @@ namespace Dionex.Chromeleon.Common.DataTypes
     }
 
     /// <summary>How values are written and read.</summary>
-    public abstract class FormatInfo
+    public abstract class FormatInfo : ICloneable
     {
         protected FormatInfo(CultureInfo culture)
         {
@@ -81,6 +81,14 @@ namespace Dionex.Chromeleon.Common.DataTypes
         }
 
         public CultureInfo Culture { get; private set; }
+
+        /// <summary>When set, values are written with the invariant culture whatever Culture says.</summary>
+        public bool CultureInvariant { get; set; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
     }
 
     public class NumericFormatInfo : FormatInfo

@@ -4,11 +4,12 @@ namespace Dionex.Chromeleon.Common.DataTypes
 {
     using System;
 
-    public interface IValue
+    public interface IValue : System.ComponentModel.INotifyPropertyChanged
     {
         IType ChromeleonType { get; }
         FormatInfo DefaultFormatInfo { get; }
         object BindingValue { get; }
+        string ToString(FormatInfo formatInfo);
     }
 
     public interface INumericValue : IValue
@@ -46,8 +47,29 @@ namespace Dionex.Chromeleon.Common.DataTypes
 
         public object BindingValue => UncheckedValue;
 
-        /// <summary>Sets the value without checking it against the type.</summary>
-        public T UncheckedValue { get; set; }
+        private T m_Value;
+
+        /// <summary>Sets the value without checking it against the type; a change raises PropertyChanged for Value and BindingValue.</summary>
+        public T UncheckedValue
+        {
+            get { return m_Value; }
+            set
+            {
+                if (Equals(m_Value, value)) return;
+                m_Value = value;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("Value"));
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("BindingValue"));
+            }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>The value written in the format's culture, or invariant where the format asks for it.</summary>
+        public virtual string ToString(FormatInfo formatInfo)
+        {
+            var culture = formatInfo == null || formatInfo.CultureInvariant ? System.Globalization.CultureInfo.InvariantCulture : formatInfo.Culture;
+            return BindingValue == null ? string.Empty : Convert.ToString(BindingValue, culture);
+        }
 
         /// <summary>Throws ArgumentException for a value that its type does not accept (a missing value is allowed).</summary>
         public T Value

@@ -8,7 +8,6 @@ using Dionex.Chromeleon.Instruments.Client;
 using chromPort = Dionex.Chromeleon.Instruments.Client;
 using Dionex.Common.Utilities;
 using Brimerel.Chromeleon.Sdk.Common;
-using Brimerel.Chromeleon.Sdk.Common.Collections;
 using Brimerel.Chromeleon.Sdk.Instruments;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;

@@ -4,7 +4,6 @@ using Dionex.Common.Utilities;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
-using Brimerel.Chromeleon.Sdk.Instruments.Manager;
 using Brimerel.Chromeleon.Sdk.Properties;
 using IChromeleonInstrument = Dionex.Chromeleon.Instruments.Client.IInstrument;
 

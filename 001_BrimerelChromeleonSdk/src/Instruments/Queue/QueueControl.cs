@@ -1,4 +1,3 @@
-using Dionex.Chromeleon.Common.Helpers;
 using Dionex.Common.Utilities;
 using System;
 using System.Collections.Generic;
@@ -1442,6 +1441,38 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
             InstrumentExtensions.PerformAction(() =>
             {
                 Adaptee.StopQueue(stopOption.GetAdaptee());
+            });
+        }
+
+        /// <summary>
+        /// The report policies are the server's; the queue applies them to each finished sequence
+        /// that a reporting monitor watches.
+        /// </summary>
+        public bool EnforceSaveElectronicReport
+        {
+            get { return Adaptee.EnforceSaveElectronicReport; }
+        }
+
+        public bool EnforcePrintReport
+        {
+            get { return Adaptee.EnforcePrintReport; }
+        }
+
+        public bool EnforceExportReport
+        {
+            get { return Adaptee.EnforceExportReport; }
+        }
+
+        public void CreateReportingMonitor(Uri sequenceUri)
+        {
+            if (sequenceUri == null)
+            {
+                throw new ArgumentNullException("sequenceUri");
+            }
+
+            InstrumentExtensions.PerformAction(() =>
+            {
+                Adaptee.CreateReportingMonitor(sequenceUri);
             });
         }
 

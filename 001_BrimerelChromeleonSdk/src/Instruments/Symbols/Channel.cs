@@ -5,6 +5,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Symbols
 {
 	using Sdk = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Symbols;
 	using Symbols = Dionex.Chromeleon.Common.Symbols.Interfaces;
+	using CmSymbols = Dionex.Chromeleon.Common.Symbols.Interfaces;
 
 	/// <summary>
 	/// Channel device that adds acquisition commands, the signal property and how the channel is
@@ -70,13 +71,13 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Symbols
         {
             switch (cmEvaluationType)
             {
-                case Symbols.ChannelEvaluationType.Unknown:
+                case CmSymbols.ChannelEvaluationType.Unknown:
                     return Sdk.ChannelEvaluationType.Unknown;
 
-                case Symbols.ChannelEvaluationType.Evaluation:
+                case CmSymbols.ChannelEvaluationType.Evaluation:
                     return Sdk.ChannelEvaluationType.Evaluation;
 
-                case Symbols.ChannelEvaluationType.Diagnostics:
+                case CmSymbols.ChannelEvaluationType.Diagnostics:
                     return Sdk.ChannelEvaluationType.Diagnostics;
 
                 default:
