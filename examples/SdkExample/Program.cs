@@ -40,6 +40,8 @@ namespace Brimerel.Chromeleon.SdkExample
                 {
                     Console.WriteLine("  1.5 Hour = {0} Second", result2);
                 }
+
+                InstrumentsExample.Run();
             }
             Console.WriteLine("Scope closed");
             return 0;

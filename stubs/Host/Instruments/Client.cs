@@ -358,8 +358,14 @@ namespace Dionex.Chromeleon.Instruments.Client
         {
             lock (m_Sync)
             {
-                if (m_Connection == Progress.Completed || m_Connection == Progress.Started)
+                if (m_Connection == Progress.Started)
                 {
+                    return;
+                }
+                if (m_Connection == Progress.Completed)
+                {
+                    // A new connection request of a client is answered with the current state.
+                    ThreadPool.QueueUserWorkItem(_ => Raise(InstrumentPropertyNames.Connection));
                     return;
                 }
                 m_Connection = Progress.Started;
