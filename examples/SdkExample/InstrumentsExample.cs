@@ -46,7 +46,9 @@ namespace Brimerel.Chromeleon.SdkExample
             Print("Smart startup", instrument.ExecuteSmartStartup(false));
             string motor;
             instrument.TryGetPropertyValue("Pump.Motor", PropertyValueFormatOption.None, out motor);
-            Console.WriteLine("After smart startup: Pump.Motor = {0}, Pump.Flow = {1}", motor, instrument.GetGenericSymbolValue("Pump", "Flow", PropertyValueFormatOption.None));
+            Brimerel.Chromeleon.Sdk.Interfaces.Types.INumericValue flowValue;
+            instrument.TryGetGenericSymbolValue("Pump", "Flow", out flowValue);
+            Console.WriteLine("After smart startup: Pump.Motor = {0}, Pump.Flow = {1}", motor, flowValue.Value);
 
             Console.WriteLine("Inject devices: " + string.Join(", ", instrument.GetInjectDeviceNames()));
             var positions = instrument.GetSamplerPositions();
