@@ -23,6 +23,7 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
     using TypeString = Dionex.Chromeleon.Common.DataTypes.TypeString;
     using TypeDateTime = Dionex.Chromeleon.Common.DataTypes.TypeDateTime;
     using ICustomField = Brimerel.Chromeleon.Sdk.Interfaces.Types.ICustomField;
+    using IComponent = Brimerel.Chromeleon.Sdk.Interfaces.Data.IComponent;
 
     /// <summary>
     /// Translates between the internal data types and the public kit types: physical units, parse

@@ -1,8 +1,7 @@
 // Stand-in, for as long as their own stand-ins have not landed, for the host types that the instrument
 // code needs from other parts of the host: the online-control part of the instrument-method model
-// (Dionex.Chromeleon.InstrumentMethod.*, Dionex.Chromeleon.Common.Symbols.Expressions; issue 9), the
-// data layer's instrument method (Dionex.Chromeleon.Data; issue 7) and the user-management exceptions
-// (Dionex.Chromeleon.Common.UserManagement.Core; issue 6). When those land, their types replace these.
+// (Dionex.Chromeleon.InstrumentMethod.*, Dionex.Chromeleon.Common.Symbols.Expressions; issue 9) and the
+// data layer's instrument method (Dionex.Chromeleon.Data; issue 7). When those land, theirs replace these.
 namespace Dionex.Chromeleon.Common.Symbols.Expressions
 {
     using System;
@@ -191,25 +190,5 @@ namespace Dionex.Chromeleon.Data
     public interface IInstrumentMethod
     {
         Dionex.Chromeleon.InstrumentMethod.Interfaces.IMethod Method { get; }
-    }
-}
-
-namespace Dionex.Chromeleon.Common.UserManagement.Core
-{
-    using System;
-
-    public class UserManagementException : Exception
-    {
-        public UserManagementException(string message) : base(message) { }
-    }
-
-    public class MissingPrivilegeException : UserManagementException
-    {
-        public MissingPrivilegeException(string message) : base(message) { }
-    }
-
-    public class NotInAnyAccessGroupException : UserManagementException
-    {
-        public NotInAnyAccessGroupException(string message) : base(message) { }
     }
 }
