@@ -1,9 +1,12 @@
 namespace Brimerel.Chromeleon.Sdk.Common
 {
   using Autofac;
+  using Brimerel.Chromeleon.Sdk.Data;
+  using Brimerel.Chromeleon.Sdk.Interfaces.Data;
   using Brimerel.Chromeleon.Sdk.Interfaces.Licensing;
   using Brimerel.Chromeleon.Sdk.Interfaces.Types;
   using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
+  using Brimerel.Chromeleon.Sdk.Interfaces.Utilities;
   using Brimerel.Chromeleon.Sdk.Licensing;
   using Brimerel.Chromeleon.Sdk.Types;
 
@@ -32,6 +35,8 @@ namespace Brimerel.Chromeleon.Sdk.Common
       builder.RegisterType<UnitConverter>().As<IUnitConverter>().SingleInstance();
       builder.RegisterType<UserManagement.Logon>().As<ILogon>().SingleInstance();
       builder.RegisterType<LicenseClient>().As<ILicenseClient>().SingleInstance();
+      builder.RegisterType<ItemFactory>().As<IItemFactory>().InstancePerLifetimeScope();
+      builder.RegisterType<ImplementationHelper>().As<IImplementationHelper>().SingleInstance();
 
       return builder;
     }

@@ -6,6 +6,7 @@ using System.Threading;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
 using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 
 using log4net;
 using Brimerel.Chromeleon.Sdk.Utilities;
@@ -23,7 +24,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 	/// <remarks>
 	/// Don't use DataItem directly -- use the derived <see cref="System.Type"/>-specific wrapper classes instead
 	/// </remarks>
-	internal abstract class DataItem<T> : NotificationAdapterItem<T>, IDataItem where T : class, Dionex.Chromeleon.Data.IDataItem
+	internal abstract class DataItem<T> : NotificationAdapterItem<T>, IDataItem, IDataItemAdapter, ISupportCheckPrivileges, ISupportPropertyNotification where T : class, Dionex.Chromeleon.Data.IDataItem
 	{
 		#region Private fields
 
@@ -183,7 +184,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		/// <summary>
 		/// Gets the ItemAuditTrail
 		/// </summary>
-		public IReadOnlyList<IItemAuditTrailEntry> ItemAuditTrail
+		public Interfaces.Common.Collections.IReadOnlyList<IItemAuditTrailEntry> ItemAuditTrail
 		{
 			// Built once, then reused until ResetAdapters clears it after the data is disposed.
 			get { return m_AuditTrailEntriesAdapter ?? (m_AuditTrailEntriesAdapter = new ItemAuditTrailList(Adaptee.ItemAuditTrail)); }
@@ -476,6 +477,14 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		#endregion COM Interface Events
 
 		#region COM Interface properties
+
+		/// <summary>
+		/// Gets whether the item has changes in a transaction that is not yet complete
+		/// </summary>
+		public bool IsInTransaction
+		{
+			get { return Adaptee.Transaction != null; }
+		}
 
 		/// <summary>
 		/// Gets the name

@@ -5,7 +5,9 @@ using System.Threading;
 
 using System.Diagnostics.CodeAnalysis;
 
+#if INSTRUMENTS
 using Dionex.Chromeleon.Instruments.Client;
+#endif
 
 using Brimerel.Chromeleon.Sdk.Data.Collections;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
@@ -25,7 +27,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// Wraps a data vault (data source) as an SDK parent item, enforcing read-only locking,
     /// privilege checks and lazy adaptation of global custom fields.
     /// </summary>
-    internal class DataVault : ParentItem<Dionex.Chromeleon.Data.IDataSource>, IDataVault
+    internal partial class DataVault : ParentItem<Dionex.Chromeleon.Data.IDataSource>, IDataVault
     {
         private FieldDefinitionCollection m_GlobalCustomFieldCollectionAdapter;
 
@@ -182,12 +184,15 @@ namespace Brimerel.Chromeleon.Sdk.Data
             Adaptee.Unmount(false);
         }
 
+#if INSTRUMENTS
         private bool IsInstrumentMatch(IInstrument associated, IInstrument instrument)
         {
             return (InstrumentUri.IsUriMatch(associated.ApplicationUri,
                                              instrument.ApplicationUri));
         }
+#endif
 
+#if INSTRUMENTS
         /// <summary>
         /// With no instruments, every workflow is returned. Otherwise each workflow is paired with
         /// each instrument, and a workflow with no associated instruments, or matching any given
@@ -217,6 +222,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return workflows;
         }
+#endif
         
         public IEnumerable<IWorkflow> Workflows 
         { 

@@ -25,7 +25,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             Initialize(adaptee);
         }
 
-        public override IParentItem Parent
+        public override Interfaces.Data.IParentItem Parent
         {
             get 
             {
@@ -65,6 +65,14 @@ namespace Brimerel.Chromeleon.Sdk.Data
             }
         }
         
+        public string OrgUnit
+        {
+            get
+            {
+                return Adaptee.OrgUnit;
+            }
+        }
+
         public bool IsLocalHost 
         {
             get

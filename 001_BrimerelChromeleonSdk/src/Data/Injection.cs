@@ -12,7 +12,9 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Evaluation;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types.Collections;
+#if REPORTS
 using Brimerel.Chromeleon.Sdk.Evaluation;
+#endif
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Types;
 using Brimerel.Chromeleon.Sdk.Types.Collections;
@@ -25,7 +27,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// <summary>
     /// Represents one injection from a sequence.
     /// </summary>
-    internal class Injection : ParentItem<Dionex.Chromeleon.Data.IInjection>, IInjection
+    internal partial class Injection : ParentItem<Dionex.Chromeleon.Data.IInjection>, IInjection, ISupportCustomFields
     {
         #region Constructors
 
@@ -302,6 +304,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             }
         }
 
+#if RAW_DATA
         public IEnumerable<string> GetAvailableChannelNames(
             bool evaluationChannelsOnly, bool onlyMs)
         {
@@ -329,6 +332,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return ChannelHelpers.GetAvailableChannelNames(acm, context);
         }
+#endif
 
         #region IInjection Members
 
@@ -636,6 +640,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
         /// <see cref="IInjection.IsLocked"/>
         public bool IsLocked => Adaptee.SingleInjectionLocked;
 
+#if INSTRUMENT_METHODS
         /// <see cref="IInjection.InstrumentMethod"/>
         public IInstrumentMethod InstrumentMethod
         {
@@ -661,6 +666,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return null;
             }
         }
+#endif
 
         /// <see cref="IInjection.InstrumentMethodName"/>
         public IStringValue InstrumentMethodName
@@ -864,6 +870,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
         #endregion Members
 
+#if REPORTS
         /// <summary>
         /// Evaluates a formula for the given context with invariant parser localization.
         /// </summary>
@@ -871,7 +878,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
         {
             return Evaluate(formula, context, ParserLocalization.Invariant);
         }
+#endif
 
+#if REPORTS
         /// <summary>
         /// Evaluates a formula for this injection with invariant parser localization.
         /// </summary>
@@ -879,7 +888,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
         {
             return Evaluate(formula, ParserLocalization.Invariant);
         }
+#endif
 
+#if REPORTS
         /// <summary>
         /// Evaluates a formula for this injection.
         /// </summary>
@@ -906,7 +917,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return new ReportValue(value);
             }
         }
+#endif
 
+#if REPORTS
         private Tuple<Dionex.Chromeleon.Data.IChannel, Dionex.Chromeleon.Data.IComponent> GetChannelInfo(string channelName, string peakName)
         {
             Dionex.Chromeleon.Data.IComponent cmComponent = null;
@@ -934,7 +947,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
             // signal by channel name alone and evaluates without a component.
             return null;
         }
+#endif
 
+#if REPORTS
         private Dionex.Chromeleon.Data.IComponent GetComponent(Dionex.Chromeleon.Data.IChannel channel, string peakName)
         {
             if (channel == null)
@@ -962,7 +977,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
             // first component with that name, and if no name matches, return null.
             return assignedComponent ?? peak.FirstOrDefault();
         }
+#endif
 
+#if REPORTS
         /// <summary>
         /// Evaluates a formula for the channel and peak given by the context.
         /// </summary>
@@ -1053,6 +1070,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return new ReportValue(value);
             }
         }
+#endif
 
         /// <summary>
         /// <see cref="ISupportCustomFields.GetFieldDefinition(string)"/>

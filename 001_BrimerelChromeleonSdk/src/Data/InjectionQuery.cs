@@ -11,6 +11,7 @@ using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
 using IAssociatedFile = Dionex.Chromeleon.Data.IAssociatedFile;
 using IDataPresentationLayout = Dionex.Chromeleon.Data.IDataPresentationLayout;
+using ChildCollection = Brimerel.Chromeleon.Sdk.Data.Collections.ChildCollection;
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {

@@ -1,20 +1,34 @@
 using Dionex.Chromeleon.Common.DataTypes;
+#if INSTRUMENTS
 using Dionex.Chromeleon.Common.Microsoft.Symbols;
 using Dionex.Chromeleon.Common.Symbols;
 using Dionex.Chromeleon.Common.Symbols.Interfaces;
+#endif
+#if REPORTS
 using Dionex.Chromeleon.Evaluation.ReportCategories.ReportContext;
+#endif
 using Dionex.Chromeleon.Functionality.DataItemUtilities;
+#if INSTRUMENTS
 using Dionex.Chromeleon.Functionality.Symbols;
+#endif
+#if INSTRUMENT_METHODS
 using Dionex.Chromeleon.InstrumentMethod.Interfaces;
+#endif
+#if INSTRUMENTS
 using Dionex.Chromeleon.Symbols.Helper;
+#endif
+#if REPORTS
 using Dionex.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog;
 using Dionex.Common.Controls.SpreadsheetControl;
+#endif
+#if INSTRUMENTS
 using Dionex.Common.LogicUtil.TrayLayout;
 using Dionex.Common.PhysicalUnits;
+#endif
 using Dionex.Common.ReportFormula;
+#if INSTRUMENTS
 using Dionex.Common.Symbols;
-using Dionex.EventsHelper;
-using Dionex.PhysicalUnits;
+#endif
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -25,17 +39,20 @@ using System.Linq;
 using System.Xml.Serialization;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Data.Collections;
-using Brimerel.Chromeleon.Sdk.Diagnostics;
+#if REPORTS
 using Brimerel.Chromeleon.Sdk.Evaluation;
+#endif
+#if INSTRUMENTS
 using Brimerel.Chromeleon.Sdk.Instruments;
+#endif
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.Collections;
-using Brimerel.Chromeleon.Sdk.Interfaces.Diagnostics;
 using Brimerel.Chromeleon.Sdk.Interfaces.Evaluation;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
+using Brimerel.Chromeleon.Sdk.Interfaces.Types.Collections;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Types;
 using Brimerel.Chromeleon.Sdk.Types.Collections;
@@ -48,7 +65,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// <summary>
     /// A Chromeleon <see cref="ISequence">Sequence</see>.
     /// </summary>
-    internal class Sequence : ParentItem<Dionex.Chromeleon.Data.ISequence>, ISequence
+    internal partial class Sequence : ParentItem<Dionex.Chromeleon.Data.ISequence>, ISequence
     {
         static readonly ILog s_Logger = LogManager.GetLogger(typeof(Sequence));
 
@@ -218,6 +235,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             // The electronic report is renamed after the sequence name has changed and before
             // listeners are notified, so they see both names already in step. A report object that
             // is not the internal ElectronicReport type is treated as an internal error.
+#if REPORTS
             if (CheckPropertyName(info, () => Name)
                 //We do not need to worry about renaming the electronic report when the electronic report object
                 //is the transaction object since it has not yet been renamed.
@@ -232,6 +250,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
                 areport.Rename(Name);
             }
+#endif
             base.NotifyPropertyChanged(info);
         }
 
@@ -261,7 +280,11 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
                 case PrivilegedOperation.Rename:
                     // Renaming needs a stronger privilege once any raw data exists.
+#if RAW_DATA
                     privilegeIds.Add(this.HasRawData() ? "RenameSequenceWithRawData" : "RenameSequence");
+#else
+                    privilegeIds.Add("RenameSequence");
+#endif
                     break;
 
                 case PrivilegedOperation.Modify:
@@ -642,6 +665,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             return CreateElectronicReport(DefaultReportTemplate, DefaultChannel, null);
         }
 
+#if REPORTS
         /// <summary>
         /// Creates the ELC report for this sequence using the given report template and channel from these two report template.       
         /// Adaption of 
@@ -690,6 +714,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             m_ElectronicReportAdapter = Adaptee.ElectronicReports[0].GetSdkWrapper() as IElectronicReport;
             return new ElectronicReportCreationResult(m_ElectronicReportAdapter, log);
         }
+#endif
 
         /// <summary>
         /// Exports the sequence.
@@ -937,6 +962,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             }
         }
 
+#if INSTRUMENTS
         /// <summary>
         /// Attempts to update the type definitions at runtime depending on the current instrument method..
         /// </summary>
@@ -1085,6 +1111,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return TypeUpdateResult.Error;
             }
         }
+#endif
 
         /// <summary>
         /// Attempts to update the type definitions at runtime depending on the current instrument method.
@@ -1180,6 +1207,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
         }
         #endregion
 
+#if RAW_DATA
         #region Implementation of IChannelContext
 
         /// <summary>
@@ -1218,7 +1246,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
             return ChannelHelpers.GetAvailableChannelNames(injections, context);
         }
         #endregion
+#endif
 
+#if REPORTS
         #region ISupportFormulaEvaluation implementation
         /// <summary>
         /// Evaluates the specified formula.
@@ -1290,6 +1320,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             return Evaluate(formula, parserLocalization);
         }
         #endregion
+#endif
 
         #region Private Members
 
@@ -1330,6 +1361,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
         }
         #endregion
 
+#if INSTRUMENTS
         #region DataSourceManager interaction
         private Unit GetUnit(string unitString)
         {
@@ -1534,5 +1566,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
             return false;
         }
         #endregion
+#endif
     }
 }

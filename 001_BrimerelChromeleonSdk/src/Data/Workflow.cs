@@ -1,15 +1,27 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+#if INSTRUMENTS
 using Dionex.Chromeleon.Common.Symbols.Helper;
+#endif
 using Dionex.Chromeleon.Data;
 using Dionex.Chromeleon.VisualComponents.Procedures;
+#if REPORTS
 using Dionex.Chromeleon.VisualComponents.Reporting;
+#endif
+#if INSTRUMENTS
 using Dionex.Common.LogicUtil.TrayLayout;
+#endif
+#if INSTRUMENTS
 using Dionex.Chromeleon.Instruments.Client;
+#endif
 using Brimerel.Chromeleon.Sdk.Common;
+#if INSTRUMENTS
 using Brimerel.Chromeleon.Sdk.Instruments;
+#endif
+#if INSTRUMENTS
 using Brimerel.Chromeleon.Sdk.Instruments.Collections;
+#endif
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
@@ -26,7 +38,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// SDK wrapper around a stored workflow procedure; property setters go through SetPropertyValue
     /// and sequence creation checks privileges before doing anything else.
     /// </summary>
-    internal class Workflow : ParentItem<IProcedure>, IWorkflow
+    internal partial class Workflow : ParentItem<IProcedure>, IWorkflow
     {
         private IInstrumentAccessHelper m_InstrumentCreation;
 
@@ -41,6 +53,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
         #region IWorkflow Members
 
+#if INSTRUMENTS
         public IEnumerable<IInstrument> AssociatedInstruments
         {
             get
@@ -57,6 +70,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 }
             }
         }
+#endif
 
         public string Description
         {
@@ -87,6 +101,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             get { return Adaptee.Tags; }
         }
 
+#if INSTRUMENTS
         /// <summary>
         /// Returns a result instead of throwing for creation failures; sequence is null unless the
         /// internal creation succeeded. Privilege checks run before any context is touched.
@@ -166,12 +181,16 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return sdkCreationResult;
         }
+#endif
 
+#if INSTRUMENTS
         public IList<string> GetAvailablePositions(IInstrument instrument)
         {
             return GetAvailablePositions(instrument, null);
         }
+#endif
 
+#if INSTRUMENTS
         /// <summary>
         /// Starts from the offline copy of the instrument's symbol table. With no name the first
         /// inject device is used; otherwise the match ignores case. Any failure returns an empty
@@ -230,11 +249,13 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return new List<string>();
         }
+#endif
 
         #endregion
 
         #region Helper
 
+#if INSTRUMENTS
         /// <summary>
         /// Resolved on first use and kept for the lifetime of this wrapper.
         /// </summary>
@@ -250,7 +271,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return m_InstrumentCreation;
             }
         }
+#endif
 
+#if INSTRUMENTS
         /// <summary>
         /// Maps the public context onto the internal one. Missing, disconnected or device-less
         /// instruments are logged as errors and return false. Wrapper objects of an unexpected type
@@ -365,6 +388,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return true;
         }
+#endif
 
         private static void ApplyCreationResult(SequenceCreationResult sdkCreationResult, Dionex.Chromeleon.VisualComponents.Procedures.ISequenceCreationResult internalCreationResult)
         {

@@ -219,5 +219,77 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The custom field {0} was not found..
+        /// </summary>
+        internal static string CustomFieldNotFound {
+            get {
+                return ResourceManager.GetString("CustomFieldNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The item is read-only and cannot be modified..
+        /// </summary>
+        internal static string ModifyReadOnlyDataItem {
+            get {
+                return ResourceManager.GetString("ModifyReadOnlyDataItem", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to All versions of an item that is not yet stored in a data vault cannot be copied..
+        /// </summary>
+        internal static string CopyAllVersionsTemporaryItem {
+            get {
+                return ResourceManager.GetString("CopyAllVersionsTemporaryItem", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A signed sequence cannot be deleted..
+        /// </summary>
+        internal static string DeleteSignedSequence {
+            get {
+                return ResourceManager.GetString("DeleteSignedSequence", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to A signed sequence cannot be modified..
+        /// </summary>
+        internal static string ModifySignedSequence {
+            get {
+                return ResourceManager.GetString("ModifySignedSequence", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The sequence has no default report template to print with..
+        /// </summary>
+        internal static string PrintFailedNoDefaultReportTemplate {
+            get {
+                return ResourceManager.GetString("PrintFailedNoDefaultReportTemplate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The sequence has no default report template to create the electronic report with..
+        /// </summary>
+        internal static string ElectronicReportCreationFailedNoDefaultReportTemplate {
+            get {
+                return ResourceManager.GetString("ElectronicReportCreationFailedNoDefaultReportTemplate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The sequence has no default report template to export with..
+        /// </summary>
+        internal static string ExportFailedNoDefaultReportTemplate {
+            get {
+                return ResourceManager.GetString("ExportFailedNoDefaultReportTemplate", resourceCulture);
+            }
+        }
+        
     }
 }

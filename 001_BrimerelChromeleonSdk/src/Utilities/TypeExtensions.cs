@@ -24,6 +24,8 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
     using TypeDateTime = Dionex.Chromeleon.Common.DataTypes.TypeDateTime;
     using ICustomField = Brimerel.Chromeleon.Sdk.Interfaces.Types.ICustomField;
     using IComponent = Brimerel.Chromeleon.Sdk.Interfaces.Data.IComponent;
+    using IInjection = Brimerel.Chromeleon.Sdk.Interfaces.Data.IInjection;
+    using ISequence = Brimerel.Chromeleon.Sdk.Interfaces.Data.ISequence;
 
     /// <summary>
     /// Translates between the internal data types and the public kit types: physical units, parse

@@ -45,7 +45,7 @@ namespace Brimerel.Luna.ReportProcessing.Interfaces.Chromeleon.DataAccess
 	}
 
 	/// <summary>A peak of a chromatogram, identified as a component.</summary>
-	public class PeakRecord : IComponent
+	public class PeakRecord
 	{
 		public string Name { get; set; }
 
@@ -78,9 +78,9 @@ namespace Brimerel.Luna.ReportProcessing.Interfaces.Chromeleon.DataAccess
 
 namespace Dionex.Chromeleon.Data
 {
-	public interface IComponent
+	/// <summary>A component; its members are declared with the rest of the data layer (Data/Items.cs).</summary>
+	public partial interface IComponent
 	{
-		string Name { get; }
 	}
 
 	public class CustomFormula
@@ -167,17 +167,18 @@ namespace Dionex.Chromeleon.Data.Utilities
 
 			return sequence.Injections.SelectMany(i => i.Channels)
 				.Where(c => channelName == null || string.Equals(c.ChannelName, channelName, StringComparison.OrdinalIgnoreCase))
-				.SelectMany(c => c.Peaks).GroupBy(p => p.Name).Select(g => (IComponent)g.First());
+				.SelectMany(c => c.Peaks.Select(p => new { c.ChannelName, p.Name })).GroupBy(p => p.Name)
+				.Select(g => (IComponent)new Component(g.Key, g.First().ChannelName));
 		}
 
 		public static void AddComponentNames(IReportObject context, ComboBox comboBox)
 		{
-			comboBox.Items.AddRange(GetComponents(context).Select(c => (object)c.Name).ToArray());
+			comboBox.Items.AddRange(GetComponents(context).Select(c => (object)c.Name.Value).ToArray());
 		}
 
 		public static void AddComponentNames(IReportObject context, string channelName, ComboBox comboBox)
 		{
-			comboBox.Items.AddRange(GetComponents(context, channelName).Select(c => (object)c.Name).ToArray());
+			comboBox.Items.AddRange(GetComponents(context, channelName).Select(c => (object)c.Name.Value).ToArray());
 		}
 	}
 }

@@ -6,13 +6,10 @@ using System.Linq;
 using System.Linq.Expressions;
 using Dionex.Chromeleon.Data.Common;
 using Brimerel.Chromeleon.Sdk.Common;
-using Brimerel.Chromeleon.Sdk.Common.Events;
-using Brimerel.Chromeleon.Sdk.Common.Utilities;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.Collections;
-using Brimerel.Chromeleon.Sdk.Interfaces.Security.Collections;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
 

@@ -15,7 +15,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
   /// Item audit trail list implementation.
   /// </summary>
   internal class ItemAuditTrailList : AdapterItem<ReadOnlyCollection<Dionex.Chromeleon.Data.IItemAuditTrailEntry>>,
-                                      IReadOnlyList<IItemAuditTrailEntry>
+                                      Interfaces.Common.Collections.IReadOnlyList<IItemAuditTrailEntry>
   {
     /// <summary>
     /// Keyed by entry Number, so repeated reads of one entry return the same wrapper instance.

@@ -17,7 +17,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 	/// <typeparam name="TAdaptee">Type of the adaptee item list.</typeparam>
 	/// <typeparam name="TItemAdaptee">Items in the item list.</typeparam>
 	/// <typeparam name="TItemAdapter">SDK wrappers for the items in the item list.</typeparam>
-	internal class ReadOnlyItemList<TAdaptee, TItemAdaptee, TItemAdapter> : AdapterItem<TAdaptee>, IReadOnlyList<TItemAdapter>
+	internal class ReadOnlyItemList<TAdaptee, TItemAdaptee, TItemAdapter> : AdapterItem<TAdaptee>, Interfaces.Common.Collections.IReadOnlyList<TItemAdapter>
 		where TAdaptee : IItemList<TItemAdaptee>
 		where TItemAdaptee: class, Dionex.Chromeleon.Data.IDataItem
 		where TItemAdapter: class, Brimerel.Chromeleon.Sdk.Interfaces.Data.IDataItem
@@ -84,6 +84,32 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
         /// <summary>
         /// Gets the element at the requested index
         /// </summary>
+		/// <summary>
+		/// Gets the position of the item in the list, or -1
+		/// </summary>
+		public int IndexOf(TItemAdapter item)
+		{
+			var itemAdaptee = GetItemAdaptee(item);
+			int index = 0;
+			foreach (TItemAdaptee adaptee in Adaptee)
+			{
+				if (adaptee == itemAdaptee)
+				{
+					return index;
+				}
+				index++;
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// Gets whether the list holds the item
+		/// </summary>
+		public bool Contains(TItemAdapter item)
+		{
+			return IndexOf(item) >= 0;
+		}
+
 		public TItemAdapter this[int index] => (index < 0 || index >= Adaptee.Count) ? null : GetItemAdapter(Adaptee[index]);
 
 		public int Count => Adaptee.Count;

@@ -8,7 +8,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 	/// A light weight wrapper making an <c>IList{T}</c> read-only.
 	/// </summary>
 	/// <typeparam name="T">the item WrapperType</typeparam>
-	internal class ReadOnlyList<T> : IReadOnlyList<T>
+	internal class ReadOnlyList<T> : Interfaces.Common.Collections.IReadOnlyList<T>
 	{
 		/// <summary>
 		/// The list is wrapped, not copied, so changes to it show through this view.

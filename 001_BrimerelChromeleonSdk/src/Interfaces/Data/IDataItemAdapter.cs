@@ -10,6 +10,6 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
     /// <summary>
     /// Gets the original UIA interface for this item.
     /// </summary>
-    IDataItem Adaptee { get; }
+    Dionex.Chromeleon.Data.IDataItem Adaptee { get; }
   }
 }

@@ -84,7 +84,7 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
         /// <summary>
         /// Gets the position.
         /// </summary>
-        IStringValue Position { get; set; }
+        IStringValue Position { get; }
 
         /// <summary>
         /// Gets the concentration level.

@@ -3,7 +3,7 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
     /// <summary>
     /// A processing method with its components.
     /// </summary>
-    public interface IProcessingMethod : IParentItem
+    public interface IProcessingMethod : IDataItem
     {
         IComponentList Components { get; }
     }
