@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Licensing;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
@@ -47,6 +48,7 @@ namespace Brimerel.Chromeleon.SdkExample
                 }
 
                 LogOn(CmSdk.Logon, args.Contains("--logon-form"));
+                DataVaults(CmSdk.Logon);
             }
             Console.WriteLine("Scope closed");
             return 0;
@@ -127,6 +129,99 @@ namespace Brimerel.Chromeleon.SdkExample
 
             logon.DoLogoff("example done");
             Console.WriteLine("Logged off: {0}", !logon.IsLoggedOn);
+        }
+
+        /// <summary>
+        /// The data section: browses the data vault server, creates, reads, changes, copies, moves and deletes
+        /// items, reads an item audit trail and runs an injection query (as admin; the analyst is refused a delete).
+        /// </summary>
+        private static void DataVaults(ILogon logon)
+        {
+            var roles = logon.AvailableRoles.ToList();
+            logon.DoSilentLogon("admin", "admin", roles.Single(r => r.Name == "Administrator"));
+            var factory = CmSdk.GetItemFactory();
+            IDataVaultServer server;
+            if (!factory.TryGetItem(new Uri("chrom://localhost"), out server))
+            {
+                Console.WriteLine("No data vault server");
+                return;
+            }
+            Console.WriteLine("Data vault server {0}: {1}", server.Name, string.Join(", ", server.DataVaults.Select(v => v.Name)));
+            var vault = server.DataVaults.First(v => v.Name == "ChromeleonLocal");
+            Browse(vault, "  ");
+
+            IParentItem dataFolder;
+            factory.TryGetItem(new Uri(vault.Url + "/Data"), out dataFolder);
+            var folder = factory.CreateFolder("Example");
+            ((IFolder)dataFolder).Add(folder, AddOperation.Move);
+            var sequence = factory.CreateSequence("Run 1");
+            sequence.Description = "Three samples";
+            folder.Add(sequence, AddOperation.Move);
+            var types = CmSdk.GetTypeFactory();
+            sequence.CustomFields.Add("Batch", "Batch number", types.CreateStringType(20, string.Empty), "B-17");
+            sequence.Injections.CustomFieldDefinitions.Add("Dilution", "Dilution step", types.CreateNumericType(1, null, 1.0, 0.0, 100.0));
+            for (int i = 1; i <= 3; i++)
+            {
+                var injection = factory.CreateInjection("Sample " + i, sequence);
+                sequence.Injections.Add(injection);
+                ((INumericCustomField)injection.CustomFields["Dilution"]).Value = i * 2;
+            }
+            Console.WriteLine("Created {0}: {1}, batch {2}", sequence.Url, sequence.Description, ((IStringCustomField)sequence.CustomFields["Batch"]).Value);
+            foreach (var injection in sequence.Injections)
+            {
+                Console.WriteLine("  {0}: {1}, dilution {2}", injection.Name, injection.Status, ((INumericCustomField)injection.CustomFields["Dilution"]).Value);
+            }
+
+            sequence.Name = "Run 1 renamed";
+            var copy = (ISequence)sequence.CopyTo(dataFolder, "Run 1 copy", CopyOptions.CurrentVersion);
+            Console.WriteLine("Renamed to {0}; copied to {1} with {2} injections", sequence.Name, copy.Url, copy.Injections.Count);
+            copy.MoveTo(folder);
+            Console.WriteLine("Moved the copy to {0}", copy.Parent.Name);
+            Console.WriteLine("Audit trail of {0}:", sequence.Name);
+            foreach (var entry in sequence.ItemAuditTrail)
+            {
+                Console.WriteLine("  {0} {1} by {2}: {3}", entry.Number, entry.Operation, entry.TransactionLogEntry.User.Name, entry.Description);
+            }
+
+            IInjectionQuery query;
+            factory.TryGetItem(new Uri(vault.Url + "/Finished%20injections"), out query);
+            Console.WriteLine("Query {0}: {1}", query.Name, string.Join(", ", query.Execute(vault).Select(i => i.Parent.Name + "/" + i.Name)));
+
+            logon.DoSilentLogon("analyst", "analyst", roles.Single(r => r.Name == "Analyst"));
+            try
+            {
+                copy.Delete();
+            }
+            catch (MissingPrivilegeException ex)
+            {
+                Console.WriteLine("Analyst's delete refused: " + ex.Message);
+            }
+            logon.DoSilentLogon("admin", "admin", roles.Single(r => r.Name == "Administrator"));
+            folder.Delete();
+            Console.WriteLine("Deleted {0}: {1}", folder.Name, folder.IsDeleted);
+
+            try
+            {
+                ISequence released;
+                factory.TryGetItem(new Uri("chrom://localhost/Compliance/Released/Batch%2042"), out released);
+            }
+            catch (LicenseViolationException ex)
+            {
+                Console.WriteLine("Versioned item refused: " + ex.Message);
+            }
+            logon.DoLogoff("data section done");
+        }
+
+        private static void Browse(IParentItem parent, string indent)
+        {
+            foreach (var child in parent.Children)
+            {
+                Console.WriteLine("{0}{1} ({2})", indent, child.Name, child.GetType().Name);
+                if (child is IFolder)
+                {
+                    Browse((IParentItem)child, indent + "  ");
+                }
+            }
         }
 
         private static void Convert(IUnitConverter converter, string from, string to, double value)

@@ -61,8 +61,8 @@ namespace Dionex.Chromeleon.Data
         /// <summary>An entry for the logged-on user, now, with the comment of the ambient transaction.</summary>
         public static TransactionLogEntry Create()
         {
-            var logon = LogonData.ThreadLocalLogonUserData;
-            return new TransactionLogEntry(logon == null ? null : logon.User, DateTime.UtcNow, TransactionComments.GetComment(Transaction.Current));
+            var user = LogonData.IsLoggedOn ? LogonData.FindFullUserData(LogonData.LoggedOnUserName) : null;
+            return new TransactionLogEntry(user, DateTime.UtcNow, TransactionComments.GetComment(Transaction.Current));
         }
     }
 
@@ -420,11 +420,11 @@ namespace Dionex.Chromeleon.Data
 
         public bool DataLoaded { get { return true; } }
 
-        /// <summary>Items of a vault that keeps versions (a compliance vault) are versioned.</summary>
+        /// <summary>Items stored in a vault that keeps versions (a compliance vault) are versioned; the vault itself is not.</summary>
         public bool IsVersioned()
         {
             var source = DataSourceInternal ?? OldDataSource;
-            return source != null && source.KeepsVersions;
+            return source != null && source != this && source.KeepsVersions;
         }
 
         public bool Locked
@@ -663,18 +663,17 @@ namespace Dionex.Chromeleon.Data
     {
         public static bool HasAccess(IDataItem item)
         {
-            var logon = LogonUserData;
-            if (logon == null) return false;
+            if (!LogonData.IsLoggedOn) return false;
+            var userName = LogonData.LoggedOnUserName;
+            var groups = LogonData.AllAccessGroups.Where(g => g.Members.Contains(userName)).ToList();
             var source = item == null ? null : item.DataSource as DataSource;
-            if (source == null || source.AccessGroups.Count == 0) return logon.AccessGroups.Count > 0;
-            return logon.AccessGroups.Any(g => source.AccessGroups.Contains(g.Name, StringComparer.OrdinalIgnoreCase));
+            if (source == null || source.AccessGroups.Count == 0) return groups.Count > 0;
+            return groups.Any(g => source.AccessGroups.Contains(g.Name, StringComparer.OrdinalIgnoreCase));
         }
 
         public static bool HasPrivilege(IDataItem item, string privilegeId)
         {
             return HasAccess(item) && LogonData.HasPrivilege(privilegeId);
         }
-
-        private static LogonUserData LogonUserData { get { return LogonData.ThreadLocalLogonUserData; } }
     }
 }
