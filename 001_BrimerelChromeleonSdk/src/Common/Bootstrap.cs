@@ -38,6 +38,7 @@ namespace Brimerel.Chromeleon.Sdk.Common
       builder.RegisterType<LicenseClient>().As<ILicenseClient>().SingleInstance();
       builder.RegisterType<ItemFactory>().As<IItemFactory>().InstancePerLifetimeScope();
       builder.RegisterType<ImplementationHelper>().As<IImplementationHelper>().SingleInstance();
+      builder.RegisterType<UserInterface.UserInterfaceFactory>().As<Interfaces.UserInterface.IUserInterfaceFactory>().InstancePerLifetimeScope();
 
       return builder;
     }

@@ -462,5 +462,14 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The type is no data item type that the object picker can filter for..
+        /// </summary>
+        internal static string InvalidFilterType {
+            get {
+                return ResourceManager.GetString("InvalidFilterType", resourceCulture);
+            }
+        }
+        
     }
 }

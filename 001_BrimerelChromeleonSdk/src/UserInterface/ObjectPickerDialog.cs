@@ -8,6 +8,7 @@ using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserInterface;
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Utilities;
+using ObjectPickerView = Brimerel.Chromeleon.Sdk.Interfaces.UserInterface.ObjectPickerView;
 
 namespace Brimerel.Chromeleon.Sdk.UserInterface
 {

@@ -1,6 +1,5 @@
 using log4net;
 using Brimerel.Chromeleon.Sdk.Common;
-using Brimerel.Chromeleon.Sdk.Internal.UserInterface;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserInterface;
@@ -36,26 +35,38 @@ namespace Brimerel.Chromeleon.Sdk.UserInterface
         {
             // The dialog is constructed inside this scope and the scope is disposed before the
             // caller uses it, so only construction runs under the activation context.
+#if REPORT_DIALOGS // issue 13: defined when the report dialogs, which wait for issue 10's reports, are built
             using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
-                return new Internal.UserInterface.PrintDialog(sequence);
+                return new PrintDialog(sequence);
             }
+#else
+            throw new System.NotSupportedException("This dialog needs the reports of issue 10.");
+#endif
         }
 
         public IExportDialog CreateExportDialog(ISequence sequence)
         {
+#if REPORT_DIALOGS // issue 13: defined when the report dialogs, which wait for issue 10's reports, are built
             using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
-                return new Internal.UserInterface.ExportDialog(sequence);
+                return new ExportDialog(sequence);
             }
+#else
+            throw new System.NotSupportedException("This dialog needs the reports of issue 10.");
+#endif
         }
 
         public IElectronicReportDialog CreateElectronicReportDialog(ISequence sequence)
         {
+#if REPORT_DIALOGS // issue 13: defined when the report dialogs, which wait for issue 10's reports, are built
             using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
-                return new Internal.UserInterface.ElectronicReportDialog(sequence);
+                return new ElectronicReportDialog(sequence);
             }
+#else
+            throw new System.NotSupportedException("This dialog needs the reports of issue 10.");
+#endif
         }
 
         public IInstrumentMethodWizardDialog CreateInstrumentMethodWizardDialog(IInstrument instrument)
@@ -67,7 +78,11 @@ namespace Brimerel.Chromeleon.Sdk.UserInterface
             // privilege stops creation of the dialog.
             UserManagementHelper.CheckPrivilege("CreateInstrumentMethod");
 
+#if METHOD_WIZARD_DIALOG // issue 13: defined when the wizard, which waits for issue 9's instrument methods, is built
             return new InstrumentMethodWizardDialog(instrument);
+#else
+            throw new System.NotSupportedException("This dialog needs the instrument methods of issue 9.");
+#endif
         }
 
         public IInstrumentSelectorDialog CreateInstrumentSelectorDialog()

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserInterface;
 using Dionex.Chromeleon.UserInterface.CommonControls.ObjectPicker;
 using log4net;
 using Dionex.Chromeleon.Data;
+using Dionex.Chromeleon.Data.Common;
 using Dionex.Chromeleon.Common.UserManagement.Core;
 using ObjectPickerView = Dionex.Chromeleon.UserInterface.CommonControls.ObjectPicker.ObjectPickerView;
 
@@ -55,6 +57,33 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
         s_Logger.Error(e.Message, e);
         throw new Brimerel.Chromeleon.Sdk.Interfaces.UserManagement.NotLoggedOnException(e.Message, e);
       }
+    }
+
+    private static readonly Dictionary<Type, ItemTypeId> s_ItemTypeIds = new Dictionary<Type, ItemTypeId>
+    {
+      { typeof(Interfaces.Data.IDataVault), ItemTypeId.DataVault },
+      { typeof(Interfaces.Data.IFolder), ItemTypeId.Folder },
+      { typeof(Interfaces.Data.ISequence), ItemTypeId.Sequence },
+      { typeof(Interfaces.Data.IInjection), ItemTypeId.Injection },
+      { typeof(Interfaces.Data.IProcessingMethod), ItemTypeId.ProcessingMethod },
+      { typeof(Interfaces.Data.IWorkflow), ItemTypeId.Procedure },
+      { typeof(Interfaces.Data.IInjectionQuery), ItemTypeId.InjectionQuery },
+      { typeof(Interfaces.Data.IReportTemplate), ItemTypeId.ReportDefinition },
+      { typeof(Interfaces.Data.IDataPresentationLayout), ItemTypeId.DataPresentationLayout },
+      { typeof(Interfaces.Data.IAssociatedFile), ItemTypeId.AssociatedFile },
+      { typeof(Interfaces.Data.IElectronicReport), ItemTypeId.ElectronicReport },
+      { typeof(Interfaces.Data.ISignal), ItemTypeId.Signal },
+      { typeof(Interfaces.Data.ISpectralField), ItemTypeId.SpectralField },
+      { typeof(Interfaces.Data.IInstrumentMethod), ItemTypeId.InstrumentMethod },
+    };
+
+    /// <summary>
+    /// The picker's item type id of an SDK item interface; UndefinedItemType for any other type.
+    /// </summary>
+    public static ItemTypeId GetInternalTypeId(this Type itemType)
+    {
+      ItemTypeId id;
+      return itemType != null && s_ItemTypeIds.TryGetValue(itemType, out id) ? id : ItemTypeId.UndefinedItemType;
     }
 
     /// <summary>

@@ -21,8 +21,14 @@ namespace Dionex.Chromeleon.Data
 
     public enum ParentChildRelationType { Static, Dynamic }
 
+    /// <summary>A failure of the data layer; the user interface passes these on as the SDK's data exceptions.</summary>
+    public class DataException : Exception
+    {
+        public DataException(string message) : base(message) { }
+    }
+
     /// <summary>A refusal of the data layer (a locked item, a name taken, an item that is gone).</summary>
-    public class DataLayerException : Exception
+    public class DataLayerException : DataException
     {
         public DataLayerException(string message) : base(message) { }
     }

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Data;
+using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
+using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.UserInterface;
+using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
+using Xunit;
+
+namespace Brimerel.Tests.Sdk.UserInterface
+{
+    /// <summary>
+    /// The dialogs of the user interface factory over the host forms' stand-ins; a timer plays the user at the
+    /// open form (the tests run under Xvfb).
+    /// </summary>
+    [Collection(SdkScopeCollection.Name)]
+    public class DialogTests
+    {
+        private static void Run(string user, Action<IUserInterfaceFactory> job)
+        {
+            Dionex.Chromeleon.Data.DataSourceManager.Reset();
+            using (new CmSdkScope())
+            {
+                var logon = CmSdk.Logon;
+                logon.DoSilentLogon(user, user, logon.AvailableRoles.Single(r => r.Name == (user == "admin" ? "Administrator" : "Analyst")));
+                try
+                {
+                    job(CmSdk.GetUserInterfaceFactory());
+                }
+                finally
+                {
+                    logon.DoLogoff();
+                }
+            }
+        }
+
+        /// <summary>Plays the user at the next form that opens: tries the action until it is done.</summary>
+        private static void Play(Func<Form, bool> user)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                if (form != null && user(form))
+                {
+                    timer.Dispose();
+                }
+            };
+            timer.Start();
+        }
+
+        private static T Find<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+
+        private static bool Select(ListView list, string text)
+        {
+            var item = list.Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text == text);
+            if (item != null) item.Selected = true;
+            return item != null;
+        }
+
+        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+        }
+
+        [Fact]
+        public void ObjectPickerReturnsThePickedItemOfTheFilteredType()
+        {
+            Run("analyst", dialogs =>
+            {
+                using (var picker = dialogs.CreateObjectPickerDialog())
+                {
+                    picker.AddFilter(typeof(ISequence));
+                    picker.InitialUrl = new Uri("chrom://localhost/ChromeleonLocal/Data");
+                    var shown = new List<string>();
+                    Play(form =>
+                    {
+                        var items = Find<ListView>(form, "Items");
+                        shown.AddRange(items.Items.Cast<ListViewItem>().Select(i => i.Text));
+                        Select(items, "Calibration");
+                        Find<Button>(form, "Pick").PerformClick();
+                        return true;
+                    });
+                    Assert.Equal(DialogResult.OK, picker.ShowDialog());
+                    Assert.Equal(new[] { "Calibration" }, shown);
+                    IDataItem picked;
+                    Assert.True(CmSdk.GetItemFactory().TryGetItem(picker.SelectedUrls.Single(), out picked));
+                    Assert.Equal("Calibration", ((ISequence)picked).Name);
+                    Assert.Equal(ObjectPickerMode.Open, picker.PickerMode);
+                }
+            });
+        }
+
+        [Fact]
+        public void ObjectPickerRefusesATypeThatIsNoDataItem()
+        {
+            Run("analyst", dialogs =>
+            {
+                using (var picker = dialogs.CreateObjectPickerDialog())
+                {
+                    Assert.Throws<ArgumentException>(() => picker.AddFilter(typeof(string)));
+                }
+            });
+        }
+
+        [Fact]
+        public void InstrumentSelectorReturnsTheSdkInstrument()
+        {
+            Run("analyst", dialogs =>
+            {
+                using (var selector = dialogs.CreateInstrumentSelectorDialog())
+                {
+                    Play(form =>
+                    {
+                        if (!Select(Find<ListView>(form, "Instruments"), "IC2")) return false;
+                        Find<Button>(form, "OK").PerformClick();
+                        return true;
+                    });
+                    Assert.Equal(DialogResult.OK, selector.ShowDialog());
+                    IInstrument expected;
+                    CmSdk.GetInstrumentAccess().TryFindInstrument(new Uri("ci://localhost/IC2"), out expected);
+                    Assert.Same(expected, selector.SelectedInstrument);
+                }
+            });
+        }
+
+        [Fact]
+        public void InstrumentCommandDialogRunsTheChosenCommand()
+        {
+            Run("analyst", dialogs =>
+            {
+                IInstrument instrument;
+                CmSdk.GetInstrumentAccess().TryFindInstrument(new Uri("ci://localhost/HPLC1"), out instrument);
+                instrument.ConnectAsync().Wait();
+                instrument.TakeControl();
+                try
+                {
+                    using (var dialog = dialogs.CreateInstrumentCommandDialog(instrument))
+                    {
+                        Assert.Equal("localhost/HPLC1", dialog.Title);
+                        Play(form =>
+                        {
+                            var tree = Find<TreeView>(form, "Symbols");
+                            tree.SelectedNode = Nodes(tree.Nodes).FirstOrDefault(n => n.Text == "Purge(Flow)");
+                            if (tree.SelectedNode == null) return false;
+                            Find<TextBox>(form, "Parameters").Text = "Flow = 4.5";
+                            Find<Button>(form, "Execute").PerformClick();
+                            form.Close();
+                            return true;
+                        });
+                        dialog.ShowDialog();
+                        string flow;
+                        instrument.TryGetPropertyValue("Pump.Flow", PropertyValueFormatOption.None, out flow);
+                        Assert.Equal(4.5, double.Parse(flow, System.Globalization.CultureInfo.InvariantCulture));
+                        Assert.Same(instrument, dialog.Instrument);
+                    }
+                }
+                finally
+                {
+                    instrument.ReleaseControl();
+                }
+            });
+        }
+
+        [Fact]
+        public void InstrumentMethodWizardIsRefusedWithoutThePrivilege()
+        {
+            Run("analyst", dialogs =>
+            {
+                IInstrument instrument;
+                CmSdk.GetInstrumentAccess().TryFindInstrument(new Uri("ci://localhost/HPLC1"), out instrument);
+                var ex = Assert.Throws<MissingPrivilegeException>(() => dialogs.CreateInstrumentMethodWizardDialog(instrument));
+                Assert.Contains("CreateInstrumentMethod", ex.Message);
+            });
+        }
+    }
+}
