@@ -23,6 +23,24 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodData
         }
 
         /// <summary>
+        /// Initializes an instance of PlugInDataBlockId from the host's id of a plug-in data block.
+        /// </summary>
+        /// <param name="cmId">The host's data block id.</param>
+        internal PlugInDataBlockId(Dionex.Chromeleon.InstrumentMethod.Interfaces.DataBlocks.DataBlockId cmId)
+            : this(cmId.DriverId, cmId.SymbolName, cmId.DataTypeId)
+        {
+        }
+
+        /// <summary>
+        /// Creates the host's id of the plug-in data block.
+        /// </summary>
+        /// <returns>The host's data block id with the same parts.</returns>
+        internal Dionex.Chromeleon.InstrumentMethod.Interfaces.DataBlocks.DataBlockId CreateCmId()
+        {
+            return new Dionex.Chromeleon.InstrumentMethod.Interfaces.DataBlocks.DataBlockId(DriverId, SymbolName, DataTypeId);
+        }
+
+        /// <summary>
         /// Gets the unique plug-in identifier.
         /// </summary>
         public string DriverId { get; private set; }
