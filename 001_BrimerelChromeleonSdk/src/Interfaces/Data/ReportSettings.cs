@@ -105,5 +105,21 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
 				m_CommentPrefix = value;
 			}
 		}
+
+		/// <summary>
+		/// Gets the host's instrument method report settings with these values.
+		/// </summary>
+		internal Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.InstrumentMethod.InstrumentMethodReportSettings Adaptee
+		{
+			get
+			{
+				return new Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.InstrumentMethod.InstrumentMethodReportSettings
+				{
+					Components = (Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.InstrumentMethod.InstrumentMethodReportComponents)Components,
+					TimeColumnWidth = TimeColumnWidth,
+					ScriptCommentPrefix = ScriptCommentPrefix,
+				};
+			}
+		}
 	}
 }

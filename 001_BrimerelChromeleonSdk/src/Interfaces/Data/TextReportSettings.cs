@@ -137,5 +137,23 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
 				m_NameValueSeparator = value;
 			}
 		}
+
+		/// <summary>
+		/// Gets the host's report settings with these values.
+		/// </summary>
+		internal Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.TextReportSettings Adaptee
+		{
+			get
+			{
+				return new Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.TextReports.TextReportSettings
+				{
+					SectionPrefix = SectionPrefix,
+					SectionSuffix = SectionSuffix,
+					IndentOffset = IndentOffset,
+					Localize = Localize,
+					NameValueSeparator = NameValueSeparator,
+				};
+			}
+		}
 	}
 }
