@@ -219,5 +219,95 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The script element belongs to another script and cannot be added here..
+        /// </summary>
+        internal static string ScriptErrorCannotImportElementFromOtherScript {
+            get {
+                return ResourceManager.GetString("ScriptErrorCannotImportElementFromOtherScript", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The script could not be changed..
+        /// </summary>
+        internal static string ScriptErrorGeneral {
+            get {
+                return ResourceManager.GetString("ScriptErrorGeneral", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The script type is not supported..
+        /// </summary>
+        internal static string ScriptErrorUnsupportedScriptType {
+            get {
+                return ResourceManager.GetString("ScriptErrorUnsupportedScriptType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The step has no parameter..
+        /// </summary>
+        internal static string StringErrorNoParameter {
+            get {
+                return ResourceManager.GetString("StringErrorNoParameter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The step has no parameter whose value could be set..
+        /// </summary>
+        internal static string ScriptErrorCannotSetValue {
+            get {
+                return ResourceManager.GetString("ScriptErrorCannotSetValue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Failed to export the instrument method {0}: {1}.
+        /// </summary>
+        internal static string FailedToExportInstrumentMethod {
+            get {
+                return ResourceManager.GetString("FailedToExportInstrumentMethod", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The instrument method names no instrument to connect to..
+        /// </summary>
+        internal static string InstrumentConnectNoInstrumentUri {
+            get {
+                return ResourceManager.GetString("InstrumentConnectNoInstrumentUri", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The instrument reference is not valid..
+        /// </summary>
+        internal static string InvalidInstrumentReference {
+            get {
+                return ResourceManager.GetString("InvalidInstrumentReference", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The instrument {0} is not available..
+        /// </summary>
+        internal static string InstrumentNotAvailable {
+            get {
+                return ResourceManager.GetString("InstrumentNotAvailable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The instrument {0} has no symbols..
+        /// </summary>
+        internal static string InstrumentConnectNoSymbols {
+            get {
+                return ResourceManager.GetString("InstrumentConnectNoSymbols", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -3,8 +3,6 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Symbols;
 using ICmCommandStep = Dionex.Chromeleon.InstrumentMethod.Interfaces.ICommandStepNode;
 using ICmCommandStepParameter = Dionex.Chromeleon.InstrumentMethod.Interfaces.ICommandStepParameter;
 using ICmExpression = Dionex.Chromeleon.InstrumentMethod.Interfaces.IExpression;
-using ICmParameter = Dionex.Chromeleon.InstrumentMethod.Interfaces.IParameter;
-using ICmParameterSet = Dionex.Chromeleon.InstrumentMethod.Interfaces.IParameterSet;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

@@ -1,12 +1,11 @@
 using System;
-using Brimerel.Chromeleon.Sdk.Common.Symbols;
-using Brimerel.Chromeleon.Sdk.Interfaces.Common.Symbols;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using CmExpressionParseOptions = Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionParseOptions;
 using CmExpressionFormatOptions = Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionFormatOptions;
 using ExpressionException = Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionException;
 using Dionex.Chromeleon.Common.DataTypes;
 using Dionex.Chromeleon.InstrumentMethod.Interfaces;
+using IExpression = Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript.IExpression;
 
 namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 {

@@ -8,7 +8,6 @@ using ICmCommandStepNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IComman
 using ICmConditionNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IConditionNode;
 using ICmExpression = Dionex.Chromeleon.InstrumentMethod.Interfaces.IExpression;
 using ICmMethodNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IMethodNode;
-using ICmPulseNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IPulseNode;
 using ICmStageNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IStageNode;
 using ICmStepNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.IStepNode;
 using ICmSyntaxNode = Dionex.Chromeleon.InstrumentMethod.Interfaces.ISyntaxNode;

@@ -44,6 +44,15 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript
 		}
 
 		/// <summary>
+		/// The time of the host's method model; its Initial stays Initial, an invalid time stays invalid.
+		/// </summary>
+		internal MethodTime(Dionex.Chromeleon.Common.DataTypes.MethodTime cmTime)
+		{
+			m_InternalValue = cmTime.IsInitial ? m_InternalInitialTime : cmTime.Minutes;
+			m_IsInitialized = cmTime.IsValid;
+		}
+
+		/// <summary>
 		/// Returns a <see cref="MethodTime"/> from the given number of minutes.
 		/// </summary>
 		public static MethodTime FromMinutes(double minutes)
