@@ -47,6 +47,8 @@ namespace Brimerel.Chromeleon.SdkExample
                 }
 
                 LogOn(CmSdk.Logon, args.Contains("--logon-form"));
+
+                InstrumentsExample.Run();
             }
             Console.WriteLine("Scope closed");
             return 0;
