@@ -89,6 +89,11 @@ namespace Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Text
         private readonly IMethod m_Method;
         private readonly InstrumentMethodReportSettings m_Settings;
 
+        public InstrumentMethodReport(Dionex.Chromeleon.Data.IInstrumentMethod instrumentMethod, InstrumentMethodReportSettings settings)
+            : this(instrumentMethod.Name, instrumentMethod.Instrument, instrumentMethod.Method, settings)
+        {
+        }
+
         public InstrumentMethodReport(string name, string instrument, IMethod method, InstrumentMethodReportSettings settings)
         {
             m_Name = name;
