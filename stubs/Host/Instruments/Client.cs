@@ -447,10 +447,17 @@ namespace Dionex.Chromeleon.Instruments.Client
         /// <summary>The steps of the method's stages, in order.</summary>
         private static IEnumerable<ISymbolStepNode> Steps(IMethod method)
         {
-            return method.Stages.SelectMany(stage => stage.Children).SelectMany(timeStep => timeStep.Children).OfType<ISymbolStepNode>();
+            return method.Children.SelectMany(stage => stage.Children).SelectMany(timeStep => timeStep.Children).OfType<ISymbolStepNode>();
         }
 
-        private static CultureInfo CultureOf(bool localized) => localized ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture;
+        /// <summary>The value of an expression as text in invariant form (its parse keeps it so): a text constant without its quotes.</summary>
+        private static string Text(IValueExpression expression) => expression.ValueAsConstantString ?? expression.Format(ExpressionFormatOptions.None);
+
+        /// <summary>The parameters that the command step gives a value, by name.</summary>
+        private static IDictionary<string, string> ParameterValues(ICommandStepNode step)
+        {
+            return step.StepParameters.Where(p => p.Expression.Format(ExpressionFormatOptions.None).Length > 0).ToDictionary(p => p.Symbol.Name, p => Text(p.Expression), StringComparer.OrdinalIgnoreCase);
+        }
 
         /// <summary>Checks every step of the method against the symbols without changing anything.</summary>
         private List<ReadyCheckResultItem> CheckSteps(IMethod method)
@@ -468,7 +475,7 @@ namespace Dionex.Chromeleon.Instruments.Client
                         items.Add(Item(AuditLevel.Error, step.Symbol.Path + " cannot be set.", device));
                         continue;
                     }
-                    var error = Validate(property.ValueType, propertyStep.ValueExpression.Text, CultureOf(propertyStep.ValueExpression.Options.HasFlag(ExpressionParseOptions.Localized)));
+                    var error = Validate(property.ValueType, Text(propertyStep.ValueExpression), CultureInfo.InvariantCulture);
                     if (error != null)
                     {
                         items.Add(Item(AuditLevel.Error, step.Symbol.Path + ": " + error, device));
@@ -480,7 +487,7 @@ namespace Dionex.Chromeleon.Instruments.Client
                     foreach (var parameter in step.Symbol.Children.OfType<IParameter>())
                     {
                         string text;
-                        if (!commandStep.ParameterValues.TryGetValue(parameter.Name, out text))
+                        if (!ParameterValues(commandStep).TryGetValue(parameter.Name, out text))
                         {
                             if (parameter.Required)
                             {
@@ -488,7 +495,7 @@ namespace Dionex.Chromeleon.Instruments.Client
                             }
                             continue;
                         }
-                        var error = Validate(parameter.ValueType, text, CultureOf(commandStep.Localized));
+                        var error = Validate(parameter.ValueType, text, CultureInfo.InvariantCulture);
                         if (error != null)
                         {
                             items.Add(Item(AuditLevel.Error, step.Symbol.Path + "." + parameter.Name + ": " + error, device));
@@ -542,20 +549,20 @@ namespace Dionex.Chromeleon.Instruments.Client
             var propertyStep = step as IPropertyStepNode;
             if (propertyStep != null)
             {
-                Apply(step.Symbol.Path, propertyStep.ValueExpression.Text, CultureOf(propertyStep.ValueExpression.Options.HasFlag(ExpressionParseOptions.Localized)), Category.ManualCommand);
+                Apply(step.Symbol.Path, Text(propertyStep.ValueExpression), CultureInfo.InvariantCulture, Category.ManualCommand);
                 return;
             }
             var commandStep = (ICommandStepNode)step;
             Log(AuditLevel.Normal, Category.ManualCommand, step.Symbol.Path.Split('.')[0],
-                step.Symbol.Path + string.Concat(commandStep.ParameterValues.Select(p => " " + p.Key + "=" + p.Value)));
+                step.Symbol.Path + string.Concat(ParameterValues(commandStep).Select(p => " " + p.Key + "=" + p.Value)));
             foreach (var effect in ((Command)step.Symbol).Effects)
             {
                 string text = effect.Value;
-                if (effect.FromParameter != null && !commandStep.ParameterValues.TryGetValue(effect.FromParameter, out text))
+                if (effect.FromParameter != null && !ParameterValues(commandStep).TryGetValue(effect.FromParameter, out text))
                 {
                     continue;
                 }
-                Apply(effect.PropertyPath, text, effect.FromParameter != null ? CultureOf(commandStep.Localized) : CultureInfo.InvariantCulture, Category.Command);
+                Apply(effect.PropertyPath, text, CultureInfo.InvariantCulture, Category.Command);
             }
         }
 
