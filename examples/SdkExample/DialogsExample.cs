@@ -73,6 +73,27 @@ namespace Brimerel.Chromeleon.SdkExample
             {
                 Console.WriteLine("Instrument method wizard refused: " + ex.Message);
             }
+            logon.DoSilentLogon("admin", "admin", logon.AvailableRoles.Single(r => r.Name == "Administrator"));
+            {
+                var wizard = dialogs.CreateInstrumentMethodWizardDialog(instrument);
+                // The user names the method, sets the pump's flow and finishes.
+                Play(form =>
+                {
+                    var grid = (DataGridView)form.Controls.Find("Properties", true)[0];
+                    var flowRow = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (string)r.Cells[0].Value == "Pump.Flow");
+                    if (flowRow == null) return false;
+                    form.Controls.Find("MethodName", true)[0].Text = "Wizard method";
+                    flowRow.Cells[1].Value = "1.25";
+                    return Click(form, "Finish");
+                });
+                var result = wizard.ShowDialog();
+                var method = wizard.InstrumentMethod;
+                Console.WriteLine("Instrument method wizard: {0}, {1} for {2}", result, method.Name, method.InstrumentUri);
+                foreach (var step in method.Script.Stages.SelectMany(stage => stage.TimeSteps).SelectMany(time => time.Steps))
+                {
+                    Console.WriteLine("  " + step.DisplayName);
+                }
+            }
             logon.DoLogoff("dialogs done");
         }
 

@@ -78,11 +78,7 @@ namespace Brimerel.Chromeleon.Sdk.UserInterface
             // privilege stops creation of the dialog.
             UserManagementHelper.CheckPrivilege("CreateInstrumentMethod");
 
-#if METHOD_WIZARD_DIALOG // issue 13: defined when the wizard, which waits for issue 9's instrument methods, is built
             return new InstrumentMethodWizardDialog(instrument);
-#else
-            throw new System.NotSupportedException("This dialog needs the instrument methods of issue 9.");
-#endif
         }
 
         public IInstrumentSelectorDialog CreateInstrumentSelectorDialog()
