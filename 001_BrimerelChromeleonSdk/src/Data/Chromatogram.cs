@@ -3,6 +3,7 @@ using System.Linq.Expressions;
 using Dionex.Chromeleon.Functionality.Exporting;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.RawData;
+using Brimerel.Chromeleon.Sdk.Interfaces.RawData.Collections;
 using Brimerel.Chromeleon.Sdk.RawData;
 using Brimerel.Chromeleon.Sdk.RawData.Collections;
 using Brimerel.Chromeleon.Sdk.Utilities;
@@ -34,7 +35,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             if (string.Equals(info, ParentPropertyName, StringComparison.OrdinalIgnoreCase))
             {
                 // Raised before the base notice, so listeners see the Injection notice first.
-                NotifyPropertyChanged(() => Injection);
+                NotifyPropertyChanged(DataItemExtensions.GetPropertyName(() => Injection));
             }
 
             base.NotifyPropertyChanged(info);
@@ -50,7 +51,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             // come in pairs.
             if (string.Equals(info, ParentPropertyName, StringComparison.OrdinalIgnoreCase))
             {
-                NotifyPropertyChanging(() => Injection);
+                NotifyPropertyChanging(DataItemExtensions.GetPropertyName(() => Injection));
             }
 
             base.NotifyPropertyChanging(info);
@@ -79,7 +80,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 IInjection injection = null;
                 // The chromatogram sits under a signal, which sits under the injection; if either
                 // parent is of another type, null is returned.
-                ISignal signal = Adaptee.Parent as ISignal;
+                ISignal signal = Parent as ISignal;
                 if (signal != null)
                 {
                     injection = signal.Parent as IInjection;

@@ -95,6 +95,13 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			if (adaptee is Dionex.Chromeleon.Data.IProcedure) return new Workflow((Dionex.Chromeleon.Data.IProcedure)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IInjectionQueryDataItem) return new InjectionQuery((Dionex.Chromeleon.Data.IInjectionQueryDataItem)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IDataPresentationLayout) return new DataPresentationLayout((Dionex.Chromeleon.Data.IDataPresentationLayout)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ISignal) return new Signal((Dionex.Chromeleon.Data.ISignal)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IChromatogram) return new Chromatogram((Dionex.Chromeleon.Data.IChromatogram)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ISpectralField) return new SpectralField((Dionex.Chromeleon.Data.ISpectralField)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IMSRawItem) return new MsRawItem((Dionex.Chromeleon.Data.IMSRawItem)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ISpectraLibrary) return new SpectraLibrary((Dionex.Chromeleon.Data.ISpectraLibrary)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ILibrarySpectrum) return new LibrarySpectrum((Dionex.Chromeleon.Data.ILibrarySpectrum)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IReferenceSpectrum) return new ReferenceSpectrum((Dionex.Chromeleon.Data.IReferenceSpectrum)adaptee);
 			return new GenericDataItem(adaptee);
 		}
 	}

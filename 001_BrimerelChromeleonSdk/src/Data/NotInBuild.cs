@@ -50,18 +50,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 	}
 #endif
 
-#if !RAW_DATA
-	internal partial class Sequence
-	{
-		public IEnumerable<string> GetAvailableChannelNames(bool evaluationChannelsOnly, bool onlyMs) { throw NotInBuild.Part(8); }
-	}
-
-	internal partial class Injection
-	{
-		public IEnumerable<string> GetAvailableChannelNames(bool evaluationChannelsOnly, bool onlyMs) { throw NotInBuild.Part(8); }
-	}
-#endif
-
 #if !INSTRUMENT_METHODS
 	internal partial class Injection
 	{

@@ -462,5 +462,14 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The MS raw data item could not be loaded..
+        /// </summary>
+        internal static string MsRawItemLoadFailed {
+            get {
+                return ResourceManager.GetString("MsRawItemLoadFailed", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
 using Brimerel.Chromeleon.Sdk.Interfaces.RawData;
 using Brimerel.Chromeleon.Sdk.Utilities;
 
@@ -59,6 +60,8 @@ namespace Brimerel.Chromeleon.Sdk.RawData
 	  public bool IsOnlineExtract => Adaptee.Metadata.IsOnlineExtract;
 
 	  public string Label => Adaptee.Metadata.Label;
+
+	  public AuditLevel Level => Adaptee.Metadata.Level.GetSdkWrapper();
 
 	  /// <summary>
 	  /// Axis wrappers are built once on first access and reused afterwards.

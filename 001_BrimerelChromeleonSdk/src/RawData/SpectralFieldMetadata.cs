@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.RawData;
 using Brimerel.Chromeleon.Sdk.Utilities;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Dionex.Chromeleon.Common.UserManagement.Core;
 using Dionex.Chromeleon.Functionality.Exporting;
@@ -74,6 +75,40 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
 				default:
 					throw new ArgumentOutOfRangeException("detectorType");
 			}
+		}
+
+		/// <summary>
+		/// Retrieves the SDK data point of a Chromeleon data point.
+		/// </summary>
+		public static IDataPoint GetSdkWrapper(this Dionex.Chromeleon.RawData.DataPoint cmDataPoint)
+		{
+			return new RawData.DataPoint(cmDataPoint);
+		}
+
+		/// <summary>
+		/// Retrieves the SDK tolerance unit of a Chromeleon MS tolerance unit.
+		/// </summary>
+		public static Interfaces.Data.MsToleranceUnits GetSdkWrapper(this Dionex.Chromeleon.Data.Interfaces.MSToleranceUnit toleranceUnit)
+		{
+			switch (toleranceUnit)
+			{
+				case Dionex.Chromeleon.Data.Interfaces.MSToleranceUnit.Amu:
+					return Interfaces.Data.MsToleranceUnits.AtomicMassUnits;
+				case Dionex.Chromeleon.Data.Interfaces.MSToleranceUnit.Mmu:
+					return Interfaces.Data.MsToleranceUnits.MilliMassUnits;
+				case Dionex.Chromeleon.Data.Interfaces.MSToleranceUnit.Ppm:
+					return Interfaces.Data.MsToleranceUnits.PartsPerMillion;
+				default:
+					throw new ArgumentOutOfRangeException("toleranceUnit");
+			}
+		}
+
+		/// <summary>
+		/// Whether any injection of the sequence holds raw data (signals, spectral fields or MS raw data).
+		/// </summary>
+		internal static bool HasRawData(this Interfaces.Data.ISequence sequence)
+		{
+			return sequence.GetAdaptee().Injections.Any(injection => injection.Signals.Any() || injection.SpectralFields.Any() || injection.MSRawItems.Any());
 		}
 
         /// <summary>

@@ -334,7 +334,7 @@ namespace Dionex.Chromeleon.Data
     /// An item of the data vault server. Changes are kept at once; one made inside a System.Transactions
     /// transaction marks the item as in that transaction until it completes.
     /// </summary>
-    public abstract class DataItem : IDataItem
+    public abstract partial class DataItem : IDataItem
     {
         private List<IItemAuditTrailEntry> m_AuditTrail = new List<IItemAuditTrailEntry>();
         private string m_Name;

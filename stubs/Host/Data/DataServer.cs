@@ -79,6 +79,7 @@ namespace Dionex.Chromeleon.Data
                     ReadChildren(vault, source);
                 }
             }
+            RawDataFiles.Read(this, contentFile);
         }
 
         public IEnumerable<IDataSourceHost> Hosts { get { return m_Hosts; } }

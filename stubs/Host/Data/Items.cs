@@ -55,11 +55,11 @@ namespace Dionex.Chromeleon.Data
     public interface IReportDefinitionList : IItemList<IReportDefinition>, IList<IReportDefinition> { bool ContainsKey(string name); }
     public interface IElectronicReport : IDataItem { }
     public interface IAuditTrail : IDataItem { }
-    public interface ISignal : IDataItem { }
+    public partial interface ISignal : IDataItem { }
     public interface ISignalList : IItemList<ISignal> { void Clear(); }
-    public interface ISpectralField : IDataItem { }
+    public partial interface ISpectralField : IDataItem { }
     public interface ISpectralFieldList : IItemList<ISpectralField> { void Clear(); }
-    public interface IMSRawItem : IDataItem { }
+    public partial interface IMSRawItem : IDataItem { }
     public interface IMSRawItemList : IItemList<IMSRawItem> { }
 
     public interface IElectronicSignature
@@ -249,7 +249,7 @@ namespace Dionex.Chromeleon.Data
         {
             m_Children = new ChildCollection(this, new ItemList<IFolder>(this), new ItemList<ISequence>(this), new ItemList<IProcessingMethod>(this),
                 new ItemList<IProcedure>(this), new ItemList<IInjectionQueryDataItem>(this), new ReportDefinitionList(this),
-                new DataPresentationLayoutList(this), new AssociatedFileList(this));
+                new DataPresentationLayoutList(this), new AssociatedFileList(this), new ItemList<ISpectraLibrary>(this));
         }
 
         public IChildCollection Children { get { return m_Children; } }
@@ -697,6 +697,10 @@ namespace Dionex.Chromeleon.Data.Common
             new ItemTypeInfo(typeof(ISpectralField), "Spectral Field", "Spectral Fields"),
             new ItemTypeInfo(typeof(IMSRawItem), "MS Raw Data", "MS Raw Data"),
             new ItemTypeInfo(typeof(IComponent), "Component", "Components"),
+            new ItemTypeInfo(typeof(IChromatogram), "Chromatogram", "Chromatograms"),
+            new ItemTypeInfo(typeof(ISpectraLibrary), "Spectra Library", "Spectra Libraries"),
+            new ItemTypeInfo(typeof(ILibrarySpectrum), "Library Spectrum", "Library Spectra"),
+            new ItemTypeInfo(typeof(IReferenceSpectrum), "Reference Spectrum", "Reference Spectra"),
         };
 
         public static readonly ItemTypeCollection KnownTypes = new ItemTypeCollection();

@@ -16,5 +16,6 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
         int IndexAtOrBefore(double time);
         int IndexAtOrAfter(double time);
         ISpectrum InterpolateSpectrum(double time);
+        IEnumerable<ISpectrum> GetSpectra(IEnumerable<int> indexes);
     }
 }
