@@ -52,6 +52,7 @@ namespace Brimerel.Chromeleon.SdkExample
 
                 InstrumentsExample.Run();
                 RawDataExample.Run();
+                InstrumentMethodExample.Run();
             }
             Console.WriteLine("Scope closed");
             return 0;

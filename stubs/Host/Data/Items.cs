@@ -91,6 +91,7 @@ namespace Dionex.Chromeleon.Data
         IReportDefinition PreferredReportDefinition { get; }
         ItemList<IReportDefinition> ReportDefinitions { get; }
         ItemList<IProcessingMethod> ProcessingMethods { get; }
+        ItemList<IInstrumentMethod> InstrumentMethods { get; }
         IList<IElectronicReport> ElectronicReports { get; }
         IElectronicSignature ElectronicSignature { get; }
         SignatureStatus DesignatedSignatureStates { get; set; }
@@ -125,6 +126,7 @@ namespace Dionex.Chromeleon.Data
         IStringValue ConcentrationLevel { get; }
         IStringValue Position { get; }
         IStringValue InstrumentMethodName { get; }
+        IInstrumentMethod InstrumentMethod { get; }
         IStringValue ProcessingMethodName { get; }
         bool SingleInjectionLocked { get; }
         ITransactionLogEntry SingleInjectionLockLogEntry { get; }
@@ -247,7 +249,7 @@ namespace Dionex.Chromeleon.Data
 
         private void MakeLists()
         {
-            m_Children = new ChildCollection(this, new ItemList<IFolder>(this), new ItemList<ISequence>(this), new ItemList<IProcessingMethod>(this),
+            m_Children = new ChildCollection(this, new ItemList<IFolder>(this), new ItemList<ISequence>(this), new ItemList<IProcessingMethod>(this), new ItemList<IInstrumentMethod>(this),
                 new ItemList<IProcedure>(this), new ItemList<IInjectionQueryDataItem>(this), new ReportDefinitionList(this),
                 new DataPresentationLayoutList(this), new AssociatedFileList(this), new ItemList<ISpectraLibrary>(this));
         }
@@ -332,8 +334,9 @@ namespace Dionex.Chromeleon.Data
         {
             InjectionsInternal = new InjectionList(this);
             ProcessingMethods = new ItemList<IProcessingMethod>(this);
+            InstrumentMethods = new ItemList<IInstrumentMethod>(this);
             ReportDefinitionsInternal = new ReportDefinitionList(this);
-            m_Children = new ChildCollection(this, InjectionsInternal, ProcessingMethods, ReportDefinitionsInternal,
+            m_Children = new ChildCollection(this, InjectionsInternal, ProcessingMethods, InstrumentMethods, ReportDefinitionsInternal,
                 new DataPresentationLayoutList(this), new AssociatedFileList(this), new ItemList<IElectronicReport>(this));
             CustomFieldsInternal = new CustomFieldCollection(null);
             CustomFieldValuesInternal = new CustomFieldValueCollection(CustomFieldsInternal);
@@ -375,6 +378,7 @@ namespace Dionex.Chromeleon.Data
         public IReportDefinition PreferredReportDefinition { get { return ReportDefinitionsInternal[PreferredReportDefinitionName ?? string.Empty]; } }
         public ItemList<IReportDefinition> ReportDefinitions { get { return ReportDefinitionsInternal; } }
         public ItemList<IProcessingMethod> ProcessingMethods { get; private set; }
+        public ItemList<IInstrumentMethod> InstrumentMethods { get; private set; }
         public IList<IElectronicReport> ElectronicReports { get; private set; }
         public IElectronicSignature ElectronicSignature { get { return ElectronicSignatureInternal; } }
         public SignatureStatus DesignatedSignatureStates { get { return m_DesignatedSignatureStates; } set { Change(() => m_DesignatedSignatureStates = value); } }
@@ -526,6 +530,8 @@ namespace Dionex.Chromeleon.Data
         public IStringValue ConcentrationLevel { get; private set; }
         public IStringValue Position { get; private set; }
         public IStringValue InstrumentMethodName { get; private set; }
+        /// <summary>The instrument method of the injection's sequence that InstrumentMethodName names.</summary>
+        public IInstrumentMethod InstrumentMethod { get { var sequence = Parent as Sequence; return sequence == null ? null : sequence.InstrumentMethods[InstrumentMethodName.Value]; } }
         public IStringValue ProcessingMethodName { get; private set; }
         public bool SingleInjectionLocked { get { return false; } }
         public ITransactionLogEntry SingleInjectionLockLogEntry { get { return null; } }
@@ -688,6 +694,7 @@ namespace Dionex.Chromeleon.Data.Common
             new ItemTypeInfo(typeof(ISequence), "Sequence", "Sequences"),
             new ItemTypeInfo(typeof(IInjection), "Injection", "Injections"),
             new ItemTypeInfo(typeof(IProcessingMethod), "Processing Method", "Processing Methods"),
+            new ItemTypeInfo(typeof(IInstrumentMethod), "Instrument Method", "Instrument Methods"),
             new ItemTypeInfo(typeof(IInjectionQueryDataItem), "Query", "Queries"),
             new ItemTypeInfo(typeof(IReportDefinition), "Report Template", "Report Templates"),
             new ItemTypeInfo(typeof(IDataPresentationLayout), "View Settings", "View Settings"),

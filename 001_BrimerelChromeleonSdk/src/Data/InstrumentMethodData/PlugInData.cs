@@ -191,7 +191,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodData
 				}
 			}
 
-			IMethodDataBlock adapeeInstanceToBeRemoved = (block as AdapterItem<IMethodDataBlock>).Adaptee;
+			IMethodDataBlock adapeeInstanceToBeRemoved = block is PlugInDataBlock ? (block as PlugInDataBlock).Adaptee : (block as AdapterItem<IMethodDataBlock>).Adaptee;
 			// Remove the binary datablock
 			this.Adaptee.MethodData.RemoveData(adapeeInstanceToBeRemoved);
 			// Remove the data block from mapper object
