@@ -7,6 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 
 #if INSTRUMENTS
 using Dionex.Chromeleon.Instruments.Client;
+using IInstrument = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IInstrument;
 #endif
 
 using Brimerel.Chromeleon.Sdk.Data.Collections;

@@ -68,34 +68,21 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		public IInstrumentMethod InstrumentMethod { get { throw NotInBuild.Part(9); } }
 	}
 #endif
+}
 
-#if !INSTRUMENTS
-	internal partial class Sequence
+#if !REPORTS
+namespace Brimerel.Chromeleon.Sdk.Utilities
+{
+	/// <summary>
+	/// Without the reports part (issue 10) the spreadsheet component is not loaded, so there is no side-by-side
+	/// activation scope to enter: the action runs as it is (Utilities/ReportingExtensions.cs is built with issue 10).
+	/// </summary>
+	static class ReportingExtensions
 	{
-		/// <summary>
-		/// Without the instruments part no instrument can be found for the sequence, so its types stay unchanged
-		/// (as the sequence's own code answers for an instrument it cannot find).
-		/// </summary>
-		public TypeUpdateResult UpdateInstrumentTypeDefinition(bool tryConnectInstrument)
+		public static void PerformSideBySideAction(Action invoker)
 		{
-			return TypeUpdateResult.Unchanged;
+			invoker();
 		}
 	}
-
-	internal partial class DataVault
-	{
-		public IEnumerable<IWorkflow> GetWorkflows(IEnumerable<IInstrument> instruments) { throw NotInBuild.Part(12); }
-	}
-
-	internal partial class Workflow
-	{
-		public IEnumerable<IInstrument> AssociatedInstruments { get { throw NotInBuild.Part(12); } }
-
-		public ISequenceCreationResult TryCreateSequence(ISequenceCreationContext creationContext, out ISequence sequence) { throw NotInBuild.Part(12); }
-
-		public IList<string> GetAvailablePositions(IInstrument instrument) { throw NotInBuild.Part(12); }
-
-		public IList<string> GetAvailablePositions(IInstrument instrument, string injectDeviceName) { throw NotInBuild.Part(12); }
-	}
-#endif
 }
+#endif

@@ -1,16 +1,11 @@
 using Dionex.Chromeleon.Common.DataTypes;
 #if INSTRUMENTS
-using Dionex.Chromeleon.Common.Microsoft.Symbols;
-using Dionex.Chromeleon.Common.Symbols;
 using Dionex.Chromeleon.Common.Symbols.Interfaces;
 #endif
 #if REPORTS
 using Dionex.Chromeleon.Evaluation.ReportCategories.ReportContext;
 #endif
 using Dionex.Chromeleon.Functionality.DataItemUtilities;
-#if INSTRUMENTS
-using Dionex.Chromeleon.Functionality.Symbols;
-#endif
 #if INSTRUMENT_METHODS
 using Dionex.Chromeleon.InstrumentMethod.Interfaces;
 #endif
@@ -23,12 +18,9 @@ using Dionex.Common.Controls.SpreadsheetControl;
 #endif
 #if INSTRUMENTS
 using Dionex.Common.LogicUtil.TrayLayout;
-using Dionex.Common.PhysicalUnits;
+using Unit = Dionex.Common.PhysicalUnits.Unit;
 #endif
 using Dionex.Common.ReportFormula;
-#if INSTRUMENTS
-using Dionex.Common.Symbols;
-#endif
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -59,6 +51,12 @@ using Brimerel.Chromeleon.Sdk.Types.Collections;
 using Brimerel.Chromeleon.Sdk.Utilities;
 using DataTypesIRange = Dionex.Chromeleon.Common.DataTypes.IRange<double>;
 using Range = Dionex.Chromeleon.Common.DataTypes.Range<double>;
+#if INSTRUMENTS
+using TypeNumeric = Dionex.Chromeleon.Common.DataTypes.TypeNumeric;
+using TypeString = Dionex.Chromeleon.Common.DataTypes.TypeString;
+using ITypeNumeric = Dionex.Chromeleon.Common.DataTypes.ITypeNumeric;
+using RackPosition = Dionex.Common.LogicUtil.TrayLayout.RackPosition;
+#endif
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {
@@ -1026,6 +1024,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 var devices = symbolTable.GetInjectDevices().ToList();
 
                 Dictionary<Guid, IInstrumentMethod> methods = new Dictionary<Guid, IInstrumentMethod>();
+#if INSTRUMENT_METHODS
                 // Methods are de-duplicated by Id, so many injections sharing one method
                 // contribute its device once.
                 foreach (IInjection item in Injections)
@@ -1036,6 +1035,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                         methods.Add(item.InstrumentMethod.Id, item.InstrumentMethod);
                     }
                 }
+#endif
 
                 List<IDevice> injectDevices = new List<IDevice>();
                 // If no injection has an instrument method, every inject device of the instrument
@@ -1046,6 +1046,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 {
                     injectDevices.AddRange(devices);
                 }
+#if INSTRUMENT_METHODS
                 else
                 {
                     foreach (IInstrumentMethod mItem in methods.Values)
@@ -1068,6 +1069,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                         }
                     }
                 }
+#endif
 
                 bool changedInjectVolume = false;
 
@@ -1539,7 +1541,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             // The position field must keep its legal values in a mutable collection, because the
             // list is rebuilt in place.
-            DiscreteValueCollection<string> legalValues = positionType.DiscreteValues as DiscreteValueCollection<string>;
+            Dionex.Chromeleon.Common.DataTypes.DiscreteValueCollection<string> legalValues = positionType.DiscreteValues as Dionex.Chromeleon.Common.DataTypes.DiscreteValueCollection<string>;
             if (legalValues == null)
             {
                 throw new SdkException(Resources.InternalError);
@@ -1557,7 +1559,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                     legalValues.Clear();
                     foreach (var availablePosition in availablePositions)
                     {
-                        legalValues.Add(new DiscreteValue<string>(availablePosition, availablePosition));
+                        legalValues.Add(new Dionex.Chromeleon.Common.DataTypes.DiscreteValue<string>(availablePosition, availablePosition));
                     }
                     return true;
                 }

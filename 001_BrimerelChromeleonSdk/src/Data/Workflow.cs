@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 #if INSTRUMENTS
 using Dionex.Chromeleon.Common.Symbols.Helper;
+using Dionex.Chromeleon.Symbols.Helper;
 #endif
 using Dionex.Chromeleon.Data;
 using Dionex.Chromeleon.VisualComponents.Procedures;
@@ -31,6 +32,11 @@ using IInstrument = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IInstrument;
 using ISequence = Brimerel.Chromeleon.Sdk.Interfaces.Data.ISequence;
 using ISequenceCreationResult = Brimerel.Chromeleon.Sdk.Interfaces.Data.ISequenceCreationResult;
 using ProcedureState = Brimerel.Chromeleon.Sdk.Interfaces.Data.ProcedureState;
+#if INSTRUMENTS
+using RackPosition = Dionex.Common.LogicUtil.TrayLayout.RackPosition;
+using Instrument = Brimerel.Chromeleon.Sdk.Instruments.Instrument;
+using Progress = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Progress;
+#endif
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {
@@ -329,6 +335,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             if (context.InstrumentMethod != null)
             {
+#if !INSTRUMENT_METHODS
+                throw NotInBuild.Part(9);
+#else
                 var instrumentMethod = context.InstrumentMethod as InstrumentMethod;
                 if (instrumentMethod == null)
                 {
@@ -336,6 +345,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 }
 
                 internalContext.InstrumentMethod = instrumentMethod.Adaptee;
+#endif
             }
 
             if (context.ProcessingMethod != null)
@@ -351,6 +361,9 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             if (context.ReportTemplate != null)
             {
+#if !REPORTS
+                throw NotInBuild.Part(10);
+#else
                 var reportTemplate = context.ReportTemplate as ReportTemplate;
                 if (reportTemplate == null)
                 {
@@ -358,6 +371,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 }
 
                 internalContext.ReportDefinition = reportTemplate.Adaptee;
+#endif
             }
 
             if (context.DataPresentationLayout != null)

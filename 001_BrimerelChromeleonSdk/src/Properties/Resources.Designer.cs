@@ -462,5 +462,14 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The sequence cannot be created: no connected instrument with an inject device was given..
+        /// </summary>
+        internal static string WorkflowSequenceCreationNoInstrument {
+            get {
+                return ResourceManager.GetString("WorkflowSequenceCreationNoInstrument", resourceCulture);
+            }
+        }
+        
     }
 }

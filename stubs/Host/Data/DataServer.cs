@@ -127,6 +127,7 @@ namespace Dionex.Chromeleon.Data
                         {
                             procedure.Tags.Add(tag);
                         }
+                        procedure.SequenceDefinition.Read(child);
                         item = procedure;
                         break;
                     case "query":
@@ -152,6 +153,14 @@ namespace Dionex.Chromeleon.Data
                 item.AttachTo(parent);
                 if (item is FolderBase) ReadChildren(child, item);
             }
+        }
+
+        /// <summary>The instrument queue's question: the injections of the sequence at the URL that are still to run.</summary>
+        public static IList<Uri> GetInjectionsToRun(Uri sequenceUrl)
+        {
+            var sequence = Instance.GetItem(sequenceUrl) as ISequence;
+            return sequence == null ? null : sequence.Injections
+                .Where(i => (InjectionStatus)(int)(i.Status.Value ?? 0) != InjectionStatus.Finished).Select(i => i.Url).ToList();
         }
 
         /// <summary>The item with the URL: a server, a data vault or an item stored in one.</summary>

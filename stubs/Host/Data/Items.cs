@@ -171,7 +171,13 @@ namespace Dionex.Chromeleon.Data
         IStringValue Title { get; }
     }
 
-    public interface IProcedure : IParentItem
+    /// <summary>An instrument method as the instrument client runs it.</summary>
+    public interface IInstrumentMethod
+    {
+        Dionex.Chromeleon.InstrumentMethod.Interfaces.IMethod Method { get; }
+    }
+
+    public partial interface IProcedure : IParentItem
     {
         string Description { get; set; }
         bool ShowDescriptionAtLaunch { get; set; }
@@ -635,7 +641,7 @@ namespace Dionex.Chromeleon.Data
     }
 
     /// <summary>A workflow (eWorkflow): how a sequence is made for an instrument.</summary>
-    public class Procedure : FolderBase, IProcedure
+    public partial class Procedure : FolderBase, IProcedure
     {
         private static readonly TypeString s_TextType = new TypeString(64, string.Empty, null);
         private string m_Description;

@@ -105,6 +105,11 @@ namespace Dionex.Chromeleon.Common.DataTypes
             return true;
         }
 
+        public void Clear()
+        {
+            foreach (var item in m_Items.ToList()) Remove(item);
+        }
+
         public IDiscreteValue<T> Find(T value)
         {
             return m_Items.FirstOrDefault(item => EqualityComparer<T>.Default.Equals(item.Value, value));

@@ -83,9 +83,28 @@ namespace Dionex.Chromeleon.Common.DataTypes
             DefaultUnit = unit;
         }
 
+        public TypeNumeric(Range<double> range, double? defaultValue, int digits, string unit, bool allowNullValue, bool isValueReadOnly)
+            : this(range, defaultValue, digits, unit, null)
+        {
+            AllowNullValue = allowNullValue;
+            IsValueReadOnly = isValueReadOnly;
+        }
+
         public int Digits { get; private set; }
         public string DefaultUnit { get; private set; }
         public double? Default { get; private set; }
+        public bool AllowNullValue { get; private set; }
+        public bool IsValueReadOnly { get; private set; }
+
+        /// <summary>Equal definitions: the same range, default, digits and unit.</summary>
+        public override bool Equals(object obj)
+        {
+            var other = obj as ITypeNumeric;
+            return other != null && other.Digits == Digits && other.DefaultUnit == DefaultUnit && other.Default == Default
+                && (other.Range == null ? Range == null : Range != null && other.Range.Minimum == Range.Minimum && other.Range.Maximum == Range.Maximum);
+        }
+
+        public override int GetHashCode() => Digits ^ (DefaultUnit ?? string.Empty).GetHashCode() ^ Default.GetHashCode();
 
         public ParseResult Validate(object value, FormatInfo formatInfo)
         {

@@ -211,7 +211,7 @@ namespace Dionex.Chromeleon.Instruments.Client
         /// The sequences' injections, in run order; the data layer answers this for its sequences. A
         /// sequence for which it gives nothing cannot be run.
         /// </summary>
-        public static Func<Uri, IList<Uri>> ResolveInjections { get; set; }
+        public static Func<Uri, IList<Uri>> ResolveInjections { get; set; } = Dionex.Chromeleon.Data.DataSourceManager.GetInjectionsToRun;
 
         public static string SettingsFile =>
             Environment.GetEnvironmentVariable("BRIMEREL_INSTRUMENTS_FILE")
@@ -241,6 +241,24 @@ namespace Dionex.Chromeleon.Instruments.Client
                     return s_Servers;
                 }
             }
+        }
+    }
+
+    /// <summary>The address of an instrument on an instrument server: ci://server/instrument.</summary>
+    public class InstrumentUri
+    {
+        public InstrumentUri(string serverName, string instrumentName)
+        {
+            ApplicationUri = new Uri(new Uri("ci://" + serverName + "/"), Uri.EscapeDataString(instrumentName));
+        }
+
+        public Uri ApplicationUri { get; }
+
+        /// <summary>Whether both name the same instrument (server and instrument names ignore case).</summary>
+        public static bool IsUriMatch(Uri first, Uri second)
+        {
+            return first != null && second != null && string.Equals(first.GetLeftPart(UriPartial.Path).TrimEnd('/'),
+                second.GetLeftPart(UriPartial.Path).TrimEnd('/'), StringComparison.OrdinalIgnoreCase);
         }
     }
 

@@ -1,7 +1,7 @@
 // Stand-in, for as long as their own stand-ins have not landed, for the host types that the instrument
 // code needs from other parts of the host: the online-control part of the instrument-method model
-// (Dionex.Chromeleon.InstrumentMethod.*, Dionex.Chromeleon.Common.Symbols.Expressions; issue 9) and the
-// data layer's instrument method (Dionex.Chromeleon.Data; issue 7). When those land, theirs replace these.
+// (Dionex.Chromeleon.InstrumentMethod.*, Dionex.Chromeleon.Common.Symbols.Expressions; issue 9). When
+// those land, theirs replace these.
 namespace Dionex.Chromeleon.Common.Symbols.Expressions
 {
     using System;
@@ -182,13 +182,5 @@ namespace Dionex.Chromeleon.InstrumentMethod.Implementation
                 return null;
             }
         }
-    }
-}
-
-namespace Dionex.Chromeleon.Data
-{
-    public interface IInstrumentMethod
-    {
-        Dionex.Chromeleon.InstrumentMethod.Interfaces.IMethod Method { get; }
     }
 }

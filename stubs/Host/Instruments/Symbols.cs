@@ -396,7 +396,7 @@ namespace Dionex.Common.LogicUtil.TrayLayout
     /// <summary>A position such as "R:A1": tray (rack) prefix R, tray A, tube 1.</summary>
     public class RackPosition
     {
-        public RackPosition(string positionPrefix, string trayName, string tubeName)
+        public RackPosition(string trayName, string tubeName, string positionPrefix)
         {
             PositionPrefix = positionPrefix;
             TrayName = trayName;
@@ -414,7 +414,7 @@ namespace Dionex.Common.LogicUtil.TrayLayout
             var rest = text.Substring(colon + 1);
             var digit = 0;
             while (digit < rest.Length && !char.IsDigit(rest[digit])) digit++;
-            return new RackPosition(prefix, rest.Substring(0, digit), rest.Substring(digit));
+            return new RackPosition(rest.Substring(0, digit), rest.Substring(digit), prefix);
         }
 
         public override string ToString() => (PositionPrefix.Length == 0 ? string.Empty : PositionPrefix + ":") + TrayName + TubeName;
@@ -440,7 +440,7 @@ namespace Dionex.Common.LogicUtil.TrayLayout
                 {
                     for (var tube = 1; tube <= count; tube++)
                     {
-                        m_Positions.Add(new RackPosition(parts[0].Trim(), tray.Trim(), tube.ToString(CultureInfo.InvariantCulture)));
+                        m_Positions.Add(new RackPosition(tray.Trim(), tube.ToString(CultureInfo.InvariantCulture), parts[0].Trim()));
                     }
                 }
             }
@@ -449,5 +449,32 @@ namespace Dionex.Common.LogicUtil.TrayLayout
         public IEnumerator<RackPosition> GetEnumerator() => m_Positions.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
+
+namespace Dionex.Chromeleon.Symbols.Helper
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using Dionex.Chromeleon.Common.Symbols.Helper;
+    using Dionex.Chromeleon.Common.Symbols.Interfaces;
+    using Dionex.Common.LogicUtil.TrayLayout;
+
+    /// <summary>The inject devices of a symbol table, and a sampler's volume property and positions, as the data items ask for them.</summary>
+    public static class InjectDeviceExtensions
+    {
+        public static IEnumerable<IDevice> GetInjectDevices(this ISymbolTable symbols) => DeviceHelper.GetInjectDevices(symbols);
+
+        public static IProperty GetInjectVolumeProperty(this IDevice device) => GenericSampler.GetInjectVolumeProperty(device);
+
+        /// <summary>The positions of the sampler's tray definition, else those of its Position property.</summary>
+        public static IEnumerable<RackPosition> GetRackPositions(this IDevice device)
+        {
+            string trayDefinition;
+            var rack = device.TryGetTrayDefinition(out trayDefinition) ? new RackDescription(trayDefinition).ToList() : new List<RackPosition>();
+            return rack.Count > 0 ? rack : new PositionHelper(device).SamplerPositions();
+        }
+
+        public static IEnumerable<RackPosition> GetSamplerPositions(this IDevice device) => device.GetRackPositions();
     }
 }

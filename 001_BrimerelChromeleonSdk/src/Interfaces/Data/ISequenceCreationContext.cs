@@ -11,7 +11,14 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
     {
         IInstrument Instrument { get; }
         string InjectDeviceName { get; }
-        IList<string> RackPositions { get; }
+        /// <summary>The positions the injections take; null: all positions of the inject device (set by the workflow).</summary>
+        IList<IRackPosition> RackPositions { get; set; }
+        string StartPosition { get; }
+        int NumberOfSamples { get; }
+        IInstrumentMethod InstrumentMethod { get; }
+        IProcessingMethod ProcessingMethod { get; }
+        IReportTemplate ReportTemplate { get; }
+        IDataPresentationLayout DataPresentationLayout { get; }
         string SequenceName { get; }
         string SequenceDescription { get; }
         Uri SequenceLocation { get; }
