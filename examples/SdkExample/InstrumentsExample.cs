@@ -69,15 +69,13 @@ namespace Brimerel.Chromeleon.SdkExample
         }
 
         /// <summary>
-        /// The data layer tells the queue which injections a sequence has; until the data stand-in does,
-        /// this example plays that part for its two sequences.
+        /// Queues the sequence that the data section created from the workflow and the data vault's calibration;
+        /// the queue runs their injections that are still to run.
         /// </summary>
         private static void RunQueue(IInstrument instrument)
         {
-            var first = new Uri("chromeleon://localhost/ChromeleonLocal/Example/Sequence1");
-            var second = new Uri("chromeleon://localhost/ChromeleonLocal/Example/Sequence2");
-            Dionex.Chromeleon.Instruments.Client.InstrumentClient.ResolveInjections = sequence =>
-                Enumerable.Range(1, 2).Select(n => new Uri(sequence + "/Injection" + n)).ToList();
+            var first = new Uri("chrom://localhost/ChromeleonLocal/Data/Assay%201");
+            var second = new Uri("chrom://localhost/ChromeleonLocal/Data/Calibration");
 
             var queue = instrument.QueueControl;
             queue.AddItem(first);

@@ -1,6 +1,7 @@
 // Example of the SDK: opens the scope, checks values against a numeric type, converts between units,
 // logs on (with --logon-form through the logon form, under Xvfb), checks privileges, uses a token and asks for a licence.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Brimerel.Chromeleon.Sdk.Common;
@@ -135,7 +136,8 @@ namespace Brimerel.Chromeleon.SdkExample
 
         /// <summary>
         /// The data section: browses the data vault server, creates, reads, changes, copies, moves and deletes
-        /// items, reads an item audit trail and runs an injection query (as admin; the analyst is refused a delete).
+        /// items, reads an item audit trail, runs an injection query and creates a sequence from a workflow
+        /// (as admin; the analyst is refused a delete).
         /// </summary>
         private static void DataVaults(ILogon logon)
         {
@@ -189,6 +191,23 @@ namespace Brimerel.Chromeleon.SdkExample
             factory.TryGetItem(new Uri(vault.Url + "/Finished%20injections"), out query);
             Console.WriteLine("Query {0}: {1}", query.Name, string.Join(", ", query.Execute(vault).Select(i => i.Parent.Name + "/" + i.Name)));
 
+            // A sequence from the workflow, for the instrument it names, three samples from R:A3 on, with its processing method.
+            IWorkflow workflow;
+            factory.TryGetItem(new Uri(vault.Url + "/Methods/Assay"), out workflow);
+            IProcessingMethod caffeine;
+            factory.TryGetItem(new Uri(vault.Url + "/Methods/Caffeine"), out caffeine);
+            var hplc = workflow.AssociatedInstruments.First();
+            hplc.ConnectAsync().Wait();
+            Console.WriteLine("Workflow {0} for {1}, start positions: {2}", workflow.Name, hplc.Name, string.Join(" ", workflow.GetAvailablePositions(hplc)));
+            ISequence assay;
+            var creation = workflow.TryCreateSequence(new SequenceCreation { Instrument = hplc, NumberOfSamples = 3, StartPosition = "R:A3", ProcessingMethod = caffeine,
+                SequenceName = "Assay 1", SequenceDescription = "From the Assay workflow", SequenceLocation = dataFolder.Url }, out assay);
+            Console.WriteLine("Sequence from the workflow: {0}", creation.Successful ? assay.Url.ToString() : "refused");
+            foreach (var item in creation.CreationInfo)
+            {
+                Console.WriteLine("  {0} {1}", item.Level, item.Message);
+            }
+
             logon.DoSilentLogon("analyst", "analyst", roles.Single(r => r.Name == "Analyst"));
             try
             {
@@ -212,6 +231,23 @@ namespace Brimerel.Chromeleon.SdkExample
                 Console.WriteLine("Versioned item refused: " + ex.Message);
             }
             logon.DoLogoff("data section done");
+        }
+
+        /// <summary>The example's answers to a workflow's questions.</summary>
+        private class SequenceCreation : ISequenceCreationContext
+        {
+            public Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IInstrument Instrument { get; set; }
+            public string InjectDeviceName { get; set; }
+            public IList<Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IRackPosition> RackPositions { get; set; }
+            public string StartPosition { get; set; }
+            public int NumberOfSamples { get; set; }
+            public IInstrumentMethod InstrumentMethod { get; set; }
+            public IProcessingMethod ProcessingMethod { get; set; }
+            public IReportTemplate ReportTemplate { get; set; }
+            public IDataPresentationLayout DataPresentationLayout { get; set; }
+            public string SequenceName { get; set; }
+            public string SequenceDescription { get; set; }
+            public Uri SequenceLocation { get; set; }
         }
 
         private static void Browse(IParentItem parent, string indent)

@@ -175,5 +175,44 @@ namespace Brimerel.Tests.Sdk.Data
                 return 0;
             });
         }
+
+        private class SequenceCreation : ISequenceCreationContext
+        {
+            public Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IInstrument Instrument { get; set; }
+            public string InjectDeviceName { get; set; }
+            public System.Collections.Generic.IList<Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IRackPosition> RackPositions { get; set; }
+            public string StartPosition { get; set; }
+            public int NumberOfSamples { get; set; }
+            public IInstrumentMethod InstrumentMethod { get; set; }
+            public IProcessingMethod ProcessingMethod { get; set; }
+            public IReportTemplate ReportTemplate { get; set; }
+            public IDataPresentationLayout DataPresentationLayout { get; set; }
+            public string SequenceName { get; set; }
+            public string SequenceDescription { get; set; }
+            public Uri SequenceLocation { get; set; }
+        }
+
+        [Fact]
+        public void CreatesASequenceFromAWorkflowWhereItsInjectionsFit()
+        {
+            Run("admin", factory =>
+            {
+                var workflow = Get<IWorkflow>(factory, "chrom://localhost/ChromeleonLocal/Methods/Assay");
+                var instrument = workflow.AssociatedInstruments.Single();
+                instrument.ConnectAsync().Wait();
+                var context = new SequenceCreation { Instrument = instrument, NumberOfSamples = 2, StartPosition = "R:B6", SequenceName = "Assay 1", SequenceLocation = new Uri("chrom://localhost/ChromeleonLocal/Data") };
+                ISequence sequence;
+                var refused = workflow.TryCreateSequence(context, out sequence);
+                Assert.False(refused.Successful);
+                Assert.Null(sequence);
+                Assert.Contains(refused.CreationInfo, item => item.Level == LogLevel.Error);
+
+                context.StartPosition = "R:A8";
+                Assert.True(workflow.TryCreateSequence(context, out sequence).Successful);
+                Assert.Equal(new[] { "Blank R:A8", "Standard 1 R:B1", "Sample 1 R:B2", "Sample 2 R:B3" }, sequence.Injections.Select(i => i.Name + " " + i.Position.Value));
+                Assert.Same(sequence, Get<ISequence>(factory, "chrom://localhost/ChromeleonLocal/Data/Assay 1"));
+                return 0;
+            });
+        }
     }
 }

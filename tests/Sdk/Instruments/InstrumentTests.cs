@@ -146,13 +146,13 @@ namespace Brimerel.Tests.Sdk.Instruments
         {
             using (new CmSdkScope())
             {
-                Dionex.Chromeleon.Instruments.Client.InstrumentClient.ResolveInjections = sequence => Enumerable.Range(1, 3).Select(n => new Uri(sequence + "/Injection" + n)).ToList();
+                Dionex.Chromeleon.Data.DataSourceManager.Reset();
                 Controlled(instrument =>
                 {
                     instrument.ExecuteSmartStartup(false);
                     var queue = instrument.QueueControl;
-                    var a = new Uri("chromeleon://localhost/Vault/QueueTest/A");
-                    var b = new Uri("chromeleon://localhost/Vault/QueueTest/B");
+                    var a = new Uri("chrom://localhost/ChromeleonLocal/Data/Calibration");
+                    var b = new Uri("chrom://localhost/ChromeleonLocal/Data/Stability");
                     queue.AddItem(a);
                     queue.AddItem(b);
                     Assert.Throws<AggregateException>(() => queue.AddItem(a));
