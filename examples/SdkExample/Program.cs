@@ -52,6 +52,7 @@ namespace Brimerel.Chromeleon.SdkExample
                 DataVaults(CmSdk.Logon);
 
                 InstrumentsExample.Run();
+                InstrumentMethodExample.Run();
             }
             Console.WriteLine("Scope closed");
             return 0;

@@ -91,6 +91,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			if (adaptee is Dionex.Chromeleon.Data.IFolder) return new Folder((Dionex.Chromeleon.Data.IFolder)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.ISequence) return new Sequence((Dionex.Chromeleon.Data.ISequence)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IInjection) return new Injection((Dionex.Chromeleon.Data.IInjection)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IInstrumentMethod) return new InstrumentMethod((Dionex.Chromeleon.Data.IInstrumentMethod)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IProcessingMethod) return new ProcessingMethod((Dionex.Chromeleon.Data.IProcessingMethod)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IProcedure) return new Workflow((Dionex.Chromeleon.Data.IProcedure)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IInjectionQueryDataItem) return new InjectionQuery((Dionex.Chromeleon.Data.IInjectionQueryDataItem)adaptee);

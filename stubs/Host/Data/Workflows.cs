@@ -182,7 +182,7 @@ namespace Dionex.Chromeleon.Data
                 created.Instrument = context.Instrument.Name;
                 created.InstrumentUri = context.Instrument.ApplicationUri;
             }
-            var instrumentMethod = context.InstrumentMethod as IDataItem;
+            var instrumentMethod = context.InstrumentMethod;
             for (var i = 0; i < injections.Count; i++)
             {
                 var injection = new Injection(injections[i].Name);
@@ -196,7 +196,7 @@ namespace Dionex.Chromeleon.Data
             }
             try
             {
-                foreach (var item in new IDataItem[] { context.ProcessingMethod, context.ReportDefinition, context.DataPresentationLayout }.Where(item => item != null))
+                foreach (var item in new IDataItem[] { context.InstrumentMethod, context.ProcessingMethod, context.ReportDefinition, context.DataPresentationLayout }.Where(item => item != null))
                 {
                     item.CopyTo(created, item.Name, CopyOptions.CopyCurrentOnly);
                 }

@@ -458,9 +458,10 @@ namespace Dionex.Chromeleon.Symbols.Helper
     using System.Linq;
     using Dionex.Chromeleon.Common.Symbols.Helper;
     using Dionex.Chromeleon.Common.Symbols.Interfaces;
+    using Dionex.Chromeleon.InstrumentMethod.Interfaces;
     using Dionex.Common.LogicUtil.TrayLayout;
 
-    /// <summary>The inject devices of a symbol table, and a sampler's volume property and positions, as the data items ask for them.</summary>
+    /// <summary>The inject devices of a symbol table or a method, and a sampler's volume property and positions, as the data items ask for them.</summary>
     public static class InjectDeviceExtensions
     {
         public static IEnumerable<IDevice> GetInjectDevices(this ISymbolTable symbols) => DeviceHelper.GetInjectDevices(symbols);
@@ -476,5 +477,19 @@ namespace Dionex.Chromeleon.Symbols.Helper
         }
 
         public static IEnumerable<RackPosition> GetSamplerPositions(this IDevice device) => device.GetRackPositions();
+
+        /// <summary>The inject device whose symbols the method's steps use, else the first of its symbol table; null without one.</summary>
+        public static IDevice GetInjectDevice(this IMethod method)
+        {
+            var devices = method.SymbolTable == null ? new List<IDevice>() : method.SymbolTable.GetInjectDevices().ToList();
+            var paths = Steps(method).Where(step => step.Symbol != null).Select(step => step.Symbol.Path).ToList();
+            return devices.FirstOrDefault(device => paths.Any(path => path.StartsWith(device.Name + ".", System.StringComparison.OrdinalIgnoreCase)))
+                ?? devices.FirstOrDefault();
+        }
+
+        private static IEnumerable<ISymbolStepNode> Steps(ISyntaxNode node)
+        {
+            return node.Children.OfType<ISymbolStepNode>().Concat(node.Children.SelectMany(Steps));
+        }
     }
 }
