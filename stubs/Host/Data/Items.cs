@@ -173,7 +173,7 @@ namespace Dionex.Chromeleon.Data
         IStringValue Title { get; }
     }
 
-    public interface IProcedure : IParentItem
+    public partial interface IProcedure : IParentItem
     {
         string Description { get; set; }
         bool ShowDescriptionAtLaunch { get; set; }
@@ -641,7 +641,7 @@ namespace Dionex.Chromeleon.Data
     }
 
     /// <summary>A workflow (eWorkflow): how a sequence is made for an instrument.</summary>
-    public class Procedure : FolderBase, IProcedure
+    public partial class Procedure : FolderBase, IProcedure
     {
         private static readonly TypeString s_TextType = new TypeString(64, string.Empty, null);
         private string m_Description;
