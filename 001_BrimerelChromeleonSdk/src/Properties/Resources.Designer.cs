@@ -462,6 +462,23 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The MS raw data item could not be loaded..
+        /// </summary>
+        internal static string MsRawItemLoadFailed {
+            get {
+                return ResourceManager.GetString("MsRawItemLoadFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The sequence cannot be created: no connected instrument with an inject device was given..
+        /// </summary>
+        internal static string WorkflowSequenceCreationNoInstrument {
+            get {
+                return ResourceManager.GetString("WorkflowSequenceCreationNoInstrument", resourceCulture);
+            }
+        }
         
         /// <summary>
         ///   Looks up a localized string similar to The script element belongs to another script and cannot be added here..
