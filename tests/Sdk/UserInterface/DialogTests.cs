@@ -88,7 +88,9 @@ namespace Brimerel.Tests.Sdk.UserInterface
                         return true;
                     });
                     Assert.Equal(DialogResult.OK, picker.ShowDialog());
-                    Assert.Equal(new[] { "Calibration" }, shown);
+                    IFolder data;
+                    CmSdk.GetItemFactory().TryGetItem(picker.InitialUrl, out data);
+                    Assert.Equal(data.Children.OfType<ISequence>().Select(c => c.Name), shown);
                     IDataItem picked;
                     Assert.True(CmSdk.GetItemFactory().TryGetItem(picker.SelectedUrls.Single(), out picked));
                     Assert.Equal("Calibration", ((ISequence)picked).Name);
