@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.IO;
 
-using Dionex.Chromeleon.DisplayServices.Data.ObjectModel;
 using Dionex.Chromeleon.UserInterface.VisualComponents.BatchReporting;
 using Dionex.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition;
 

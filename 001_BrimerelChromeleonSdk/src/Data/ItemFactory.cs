@@ -95,6 +95,10 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			if (adaptee is Dionex.Chromeleon.Data.IProcedure) return new Workflow((Dionex.Chromeleon.Data.IProcedure)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IInjectionQueryDataItem) return new InjectionQuery((Dionex.Chromeleon.Data.IInjectionQueryDataItem)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IDataPresentationLayout) return new DataPresentationLayout((Dionex.Chromeleon.Data.IDataPresentationLayout)adaptee);
+#if REPORTS
+			if (adaptee is Dionex.Chromeleon.Data.IReportDefinition) return new ReportTemplate((Dionex.Chromeleon.Data.IReportDefinition)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ElectronicReport) return new ElectronicReport((Dionex.Chromeleon.Data.ElectronicReport)adaptee);
+#endif
 			return new GenericDataItem(adaptee);
 		}
 	}

@@ -21,35 +21,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		}
 	}
 
-#if !REPORTS
-	internal partial class Sequence
-	{
-		public IElectronicReportCreationResult CreateElectronicReport(IReportTemplate reportTemplate, string channel, Func<IReportTemplate, IInjection, IEnumerable<string>> sheetsToFreezeDelegate)
-		{
-			throw NotInBuild.Part(10);
-		}
-
-		public IReportValue Evaluate(string formula, IEvaluationContext context) { throw NotInBuild.Part(10); }
-
-		public IReportValue Evaluate(string formula) { throw NotInBuild.Part(10); }
-
-		public IReportValue Evaluate(string formula, ParserLocalization parserLocalization) { throw NotInBuild.Part(10); }
-
-		public IReportValue Evaluate(string formula, IEvaluationContext context, ParserLocalization parserLocalization) { throw NotInBuild.Part(10); }
-	}
-
-	internal partial class Injection
-	{
-		public IReportValue Evaluate(string formula, IEvaluationContext context) { throw NotInBuild.Part(10); }
-
-		public IReportValue Evaluate(string formula) { throw NotInBuild.Part(10); }
-
-		public IReportValue Evaluate(string formula, ParserLocalization parserLocalization) { throw NotInBuild.Part(10); }
-
-		public IReportValue Evaluate(string formula, IEvaluationContext context, ParserLocalization parserLocalization) { throw NotInBuild.Part(10); }
-	}
-#endif
-
 #if !RAW_DATA
 	internal partial class Sequence
 	{

@@ -20,6 +20,9 @@ using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
 using Brimerel.Chromeleon.Sdk.Utilities;
 using IReportDefinition=Dionex.Chromeleon.UserInterface.VisualComponents.ReportDefinition.IReportDefinition;
 using BatchReportingUtilities=Dionex.Chromeleon.UserInterface.VisualComponents.BatchReporting.Utilities;
+using IElectronicReport=Brimerel.Chromeleon.Sdk.Interfaces.Data.IElectronicReport;
+using IInjection=Brimerel.Chromeleon.Sdk.Interfaces.Data.IInjection;
+using ISequence=Brimerel.Chromeleon.Sdk.Interfaces.Data.ISequence;
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {
@@ -865,7 +868,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
       // returns null, as does a log with no errors.
       if (reportLog.HasError)
       {
-        LogItem errorLogItem = reportLog.LogItems.FirstOrDefault(l => l.LogItemType == LogItemType.FatalError);
+        var errorLogItem = reportLog.LogItems.FirstOrDefault(l => l.LogItemType == LogItemType.FatalError);
         if (errorLogItem != null)
         {
           return new SdkException(errorLogItem.Message);

@@ -6,9 +6,6 @@ using Dionex.Chromeleon.Common.Symbols.Helper;
 #endif
 using Dionex.Chromeleon.Data;
 using Dionex.Chromeleon.VisualComponents.Procedures;
-#if REPORTS
-using Dionex.Chromeleon.VisualComponents.Reporting;
-#endif
 #if INSTRUMENTS
 using Dionex.Common.LogicUtil.TrayLayout;
 #endif

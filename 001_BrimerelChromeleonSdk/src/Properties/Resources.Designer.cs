@@ -462,5 +462,68 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to An injection with mass spectrometry data needs a peak name to evaluate the formula..
+        /// </summary>
+        internal static string MSFormulaMissingPeakName {
+            get {
+                return ResourceManager.GetString("MSFormulaMissingPeakName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The injection has no processing method..
+        /// </summary>
+        internal static string ReportNoProcessingMethod {
+            get {
+                return ResourceManager.GetString("ReportNoProcessingMethod", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Wrong number or type of arguments..
+        /// </summary>
+        internal static string ReportWrongNuberArguments {
+            get {
+                return ResourceManager.GetString("ReportWrongNuberArguments", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An electronic report inside a sequence cannot be renamed..
+        /// </summary>
+        internal static string ElectronicReportRenameFailedInsideSequence {
+            get {
+                return ResourceManager.GetString("ElectronicReportRenameFailedInsideSequence", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The report template {0} is not in the sequence..
+        /// </summary>
+        internal static string ReportTemplateNotFound {
+            get {
+                return ResourceManager.GetString("ReportTemplateNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The host's bin folder is not known..
+        /// </summary>
+        internal static string InvalidBinPath {
+            get {
+                return ResourceManager.GetString("InvalidBinPath", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The sheet {0} is protected: its cells cannot be changed..
+        /// </summary>
+        internal static string SheetIsProtected {
+            get {
+                return ResourceManager.GetString("SheetIsProtected", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -151,6 +151,16 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
             return (Dionex.Chromeleon.Data.ISequence)((IDataItem)sequence).GetAdaptee();
         }
 
+        internal static Dionex.Chromeleon.Data.IInjection GetAdaptee(this IInjection injection)
+        {
+            return (Dionex.Chromeleon.Data.IInjection)((IDataItem)injection).GetAdaptee();
+        }
+
+        internal static Dionex.Chromeleon.Data.IInjectionQueryDataItem GetAdaptee(this IInjectionQuery query)
+        {
+            return (Dionex.Chromeleon.Data.IInjectionQueryDataItem)((IDataItem)query).GetAdaptee();
+        }
+
         /// <summary>
         /// The type of the host data item that an SDK item wraps.
         /// </summary>

@@ -70,7 +70,7 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
                     InjectionReportContext injectionContext = new InjectionReportContext(m_Injection);
                     return injectionContext.GetValue(identifier, arguments);
                 case "cf":
-                    return new ReportValue(new CustomFormulasReportObject(m_Injection.Sequence, null, this));
+                    return new ReportValue(new CustomFormulasReportObject(m_Injection.Parent as ISequence, null, this));
 
                 case "qnt":
                 case "procmeth": // Processing method
@@ -86,7 +86,7 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
 
                     // The channel may be null here and maps to an empty channel name. The
                     // injection and its Type value are dereferenced without a check.
-                    return new ReportValue(new DetectionParameterReportObject(procmeth, m_Chromatogram, m_BaseContext.Peak, m_Channel == null ? String.Empty : m_Channel.ChannelName, m_Injection.Type.Value.Value));
+                    return new ReportValue(new DetectionParameterReportObject(procmeth, m_Chromatogram, m_BaseContext.Peak, m_Channel == null ? String.Empty : m_Channel.ChannelName, (SampleType)(int)m_Injection.Type.Value.Value));
                 case "audit":
                     // The audit trail comes from the most specific object present: the peak first,
                     // then the chromatogram, then the injection.
@@ -208,9 +208,9 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
                 }
             }
 
-            // Falls back to SampleType.Sample when there is no injection. The channel is still
+            // Falls back to SampleType.Unknown (a sample) when there is no injection. The channel is still
             // dereferenced below without a null check.
-            SampleType sampleType = m_Injection != null ? m_Injection.Type.Value.Value : SampleType.Sample;
+            SampleType sampleType = m_Injection != null ? (SampleType)(int)m_Injection.Type.Value.Value : SampleType.Unknown;
             IProcessingMethod procmeth = GetProcessingMethod();
 
             return new ReportValue(new MsDetectionParameterReportObject(procmeth, m_Chromatogram, m_BaseContext.Peak, component, componentName, massSpectrumPointType, m_Channel.ChannelName, sampleType));

@@ -1,6 +1,4 @@
 using System;
-using Dionex.Chromeleon.Common.Utilities;
-using Dionex.Chromeleon.Data.ProcessingMethodGenerator;
 using Dionex.Chromeleon.Evaluation.ReportCategories.Utilities;
 using Dionex.Common.ReportFormula;
 using Dionex.Common.Controls.SpreadsheetControl;

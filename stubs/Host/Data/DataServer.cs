@@ -143,6 +143,12 @@ namespace Dionex.Chromeleon.Data
                             added.InjectVolume.Value = (double?)injection.Attribute("volume") ?? 1;
                             sequence.InjectionsInternal.Add(added);
                         }
+                        foreach (var template in child.Elements("reportTemplate"))
+                        {
+                            sequence.ReportDefinitionsInternal.Add(ReportDefinitionItem.Read(template));
+                        }
+                        sequence.PreferredReportDefinitionName = (string)child.Attribute("defaultReportTemplate");
+                        sequence.PreferredChannel = (string)child.Attribute("channel");
                         item = sequence;
                         break;
                     default:
@@ -175,7 +181,7 @@ namespace Dionex.Chromeleon.Data
     }
 
     /// <summary>A saved injection query: its conditions kept as XML.</summary>
-    public class InjectionQueryDataItem : DataItem, IInjectionQueryDataItem
+    public partial class InjectionQueryDataItem : DataItem, IInjectionQueryDataItem
     {
         private readonly ChildCollection m_Children;
         private string m_PreferredChannel, m_PreferredDataPresentationLayoutName, m_PreferredReportDefinitionName;

@@ -51,11 +51,11 @@ namespace Dionex.Chromeleon.Data
     public interface IAssociatedFileList : IItemList<IAssociatedFile>, IList<IAssociatedFile> { }
     public interface IDataPresentationLayout : IDataItem { }
     public interface IDataPresentationLayoutList : IItemList<IDataPresentationLayout>, IList<IDataPresentationLayout> { bool ContainsKey(string name); }
-    public interface IReportDefinition : IDataItem { }
+    public partial interface IReportDefinition : IDataItem { }
     public interface IReportDefinitionList : IItemList<IReportDefinition>, IList<IReportDefinition> { bool ContainsKey(string name); }
-    public interface IElectronicReport : IDataItem { }
+    public partial interface IElectronicReport : IDataItem { }
     public interface IAuditTrail : IDataItem { }
-    public interface ISignal : IDataItem { }
+    public partial interface ISignal : IDataItem { }
     public interface ISignalList : IItemList<ISignal> { void Clear(); }
     public interface ISpectralField : IDataItem { }
     public interface ISpectralFieldList : IItemList<ISpectralField> { void Clear(); }
@@ -77,7 +77,7 @@ namespace Dionex.Chromeleon.Data
         IInjectionList Injections { get; }
     }
 
-    public interface ISequence : IParentItem, ISampleParent
+    public partial interface ISequence : IParentItem, ISampleParent
     {
         IProcedure OriginalProcedure { get; }
         string Instrument { get; set; }
@@ -180,7 +180,7 @@ namespace Dionex.Chromeleon.Data
         IList<string> Tags { get; }
     }
 
-    public interface IInjectionQueryDataItem : IParentItem
+    public partial interface IInjectionQueryDataItem : IParentItem
     {
         IAssociatedFileList AssociatedFiles { get; }
         IDataPresentationLayoutList DataPresentationLayouts { get; }
@@ -208,7 +208,7 @@ namespace Dionex.Chromeleon.Data
     public class DataPresentationLayout : DataItem, IDataPresentationLayout { public DataPresentationLayout(string name) : base(name) { } }
 
     /// <summary>A report definition (report template) kept as an item.</summary>
-    public class ReportDefinitionItem : DataItem, IReportDefinition { public ReportDefinitionItem(string name) : base(name) { } }
+    public partial class ReportDefinitionItem : DataItem, IReportDefinition { public ReportDefinitionItem(string name) : base(name) { } }
 
     /// <summary>The data vault server: its data vaults.</summary>
     public class DataSourceHost : DataItem, IDataSourceHost
@@ -316,7 +316,7 @@ namespace Dionex.Chromeleon.Data
         public IEnumerable<Exception> Verify() { return Enumerable.Empty<Exception>(); }
     }
 
-    public class Sequence : DataItem, ISequence
+    public partial class Sequence : DataItem, ISequence
     {
         private ChildCollection m_Children;
         private string m_Instrument, m_Title, m_Server, m_PreferredChannel, m_PreferredReportDefinitionName;

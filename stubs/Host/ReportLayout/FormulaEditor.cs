@@ -74,7 +74,7 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
 			{
 				m_Value.Text = m_Formula.Model.ErrorText ?? "= " + new ReportFormula(InvariantFormula).Evaluate(Context, CustomFormulaSource);
 			}
-			catch (ReportFormulaException error)
+			catch (FormulaEvaluationException error)
 			{
 				m_Value.Text = error.Message;
 			}
@@ -182,7 +182,7 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor
 						return $"'{text}' is no plain value.";
 					}
 				}
-				catch (ReportFormulaException error)
+				catch (FormulaEvaluationException error)
 				{
 					return error.Message;
 				}
@@ -258,7 +258,7 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Edi
 				{
 					return ReportFormula.ToInvariant(Text, ParserLocalization);
 				}
-				catch (ReportFormulaException)
+				catch (FormulaEvaluationException)
 				{
 					return Text;
 				}
@@ -269,7 +269,7 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Edi
 				{
 					Text = string.IsNullOrEmpty(value) ? string.Empty : new ReportFormula(value).ToLocalized(ParserLocalization);
 				}
-				catch (ReportFormulaException)
+				catch (FormulaEvaluationException)
 				{
 					Text = value;
 				}
@@ -286,7 +286,7 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Edi
 					ReportFormula.Parse(Text, ParserLocalization);
 					return null;
 				}
-				catch (ReportFormulaException error)
+				catch (FormulaEvaluationException error)
 				{
 					return error.Message;
 				}
@@ -560,8 +560,8 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Cus
 		private readonly TextBox m_Format = new TextBox { Dock = DockStyle.Top };
 		private readonly IReportObject m_Context;
 
-		public CustomFormulaCreationWizard(IReportObject context, SequenceRecord source)
-			: this(context, new[] { source })
+		public CustomFormulaCreationWizard(IReportObject context, IReportRecordSource source)
+			: this(context, new[] { source?.ToReportRecord() })
 		{
 		}
 
@@ -612,7 +612,7 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Cus
 				CustomFormula = new CustomFormula(name, ReportFormula.ToInvariant(Formula, ReportFormula.CreateCurrentThreadParserLocalization()), Format);
 				return string.Empty;
 			}
-			catch (ReportFormulaException error)
+			catch (FormulaEvaluationException error)
 			{
 				return error.Message;
 			}

@@ -149,21 +149,38 @@ namespace Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fram
 	}
 
 	/// <summary>What the frame currently shows: the sequence, its selected injection, channel and component, and the report definition.</summary>
-	public class DataPresentationContextHelper
+	/// <remarks>The selection is kept in the context it was made for; the report definition rendered in that context reads it.</remarks>
+	public partial class DataPresentationContextHelper
 	{
-		public SequenceRecord CurrentSequence { get; set; }
+		private readonly DataPresentationContext m_Context;
 
-		public SequenceRecord CurrentInjectionQuery { get; set; }
+		public DataPresentationContextHelper() : this(new DataPresentationContext())
+		{
+		}
 
-		public InjectionRecord CurrentInjection { get; set; }
+		public DataPresentationContextHelper(DataPresentationContext context)
+		{
+			m_Context = context;
+		}
 
-		public string CurrentChannel { get; set; }
+		private T Get<T>(string name) => m_Context.GetOtherData(name).DataObject is T value ? value : default(T);
 
-		public string CurrentComponent { get; set; }
+		private void Set(string name, object value) => m_Context.SetOtherData(name, value);
 
-		public object CurrentReportDefinition { get; set; }
+		/// <summary>The sequence shown: sample data records, or a sequence of the data layer.</summary>
+		public IReportRecordSource CurrentSequence { get => Get<IReportRecordSource>(nameof(CurrentSequence)); set => Set(nameof(CurrentSequence), value); }
 
-		public CustomFormulaSourceManager CurrentCustomFormulaSourceManager { get; set; }
+		public IReportRecordSource CurrentInjectionQuery { get => Get<IReportRecordSource>(nameof(CurrentInjectionQuery)); set => Set(nameof(CurrentInjectionQuery), value); }
+
+		public InjectionRecord CurrentInjection { get => Get<InjectionRecord>(nameof(CurrentInjection)); set => Set(nameof(CurrentInjection), value); }
+
+		public string CurrentChannel { get => Get<string>(nameof(CurrentChannel)); set => Set(nameof(CurrentChannel), value); }
+
+		public string CurrentComponent { get => Get<string>(nameof(CurrentComponent)); set => Set(nameof(CurrentComponent), value); }
+
+		public object CurrentReportDefinition { get => Get<object>(nameof(CurrentReportDefinition)); set => Set(nameof(CurrentReportDefinition), value); }
+
+		public CustomFormulaSourceManager CurrentCustomFormulaSourceManager { get => Get<CustomFormulaSourceManager>(nameof(CurrentCustomFormulaSourceManager)); set => Set(nameof(CurrentCustomFormulaSourceManager), value); }
 	}
 
 	/// <summary>A report definition: its custom formulas.</summary>
@@ -198,7 +215,7 @@ namespace Dionex.Chromeleon.UserInterface.VisualComponents.DataPresentation.Fram
 		/// <summary>Each channel name once, in the order the injections of the current sequence give them.</summary>
 		public static IEnumerable<ChannelData> GetChannelDataListFromAllInjections(DataPresentationContextHelper contextHelper, DataPresentationEnvironment environment)
 		{
-			IEnumerable<InjectionRecord> injections = contextHelper.CurrentSequence?.Injections ?? contextHelper.CurrentInjectionQuery?.Injections ?? new List<InjectionRecord>();
+			IEnumerable<InjectionRecord> injections = contextHelper.CurrentSequence?.ToReportRecord().Injections ?? contextHelper.CurrentInjectionQuery?.ToReportRecord().Injections ?? new List<InjectionRecord>();
 			return injections.SelectMany(i => i.Channels.Select(c => new ChannelData(i, c)))
 				.GroupBy(d => d.Channel.ChannelName, StringComparer.OrdinalIgnoreCase).Select(g => g.First()).ToList();
 		}
@@ -317,7 +334,7 @@ namespace Brimerel.Chromeleon.UserInterface.VisualComponents.ReportApplication.E
 
 		public IChromeleonDataContext CreateContext()
 		{
-			return new DataContext(ContextHelper.CurrentSequence ?? ContextHelper.CurrentInjectionQuery, ContextHelper.CurrentInjection, ContextHelper.CurrentChannel, ContextHelper.CurrentComponent);
+			return new DataContext((ContextHelper.CurrentSequence ?? ContextHelper.CurrentInjectionQuery)?.ToReportRecord(), ContextHelper.CurrentInjection, ContextHelper.CurrentChannel, ContextHelper.CurrentComponent);
 		}
 
 		private class DataContext : IChromeleonDataContext

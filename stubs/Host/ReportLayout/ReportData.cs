@@ -13,7 +13,7 @@ using Dionex.Common.ReportFormula.Categories;
 
 namespace Brimerel.Luna.ReportProcessing.Interfaces.Chromeleon.DataAccess
 {
-	public class SequenceRecord
+	public partial class SequenceRecord
 	{
 		public string Name { get; set; }
 

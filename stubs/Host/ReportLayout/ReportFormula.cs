@@ -46,9 +46,9 @@ namespace Dionex.Common.ReportFormula
 		object GetCategoryObject(ReportCategory category);
 	}
 
-	public class ReportFormulaException : Exception
+	public class FormulaEvaluationException : Exception
 	{
-		public ReportFormulaException(string message) : base(message)
+		public FormulaEvaluationException(string message) : base(message)
 		{
 		}
 	}
@@ -70,7 +70,7 @@ namespace Dionex.Common.ReportFormula
 			return new CultureParserLocalization(CultureInfo.CurrentCulture);
 		}
 
-		/// <summary>Parses text written with the given separators; throws ReportFormulaException when it is no valid formula.</summary>
+		/// <summary>Parses text written with the given separators; throws FormulaEvaluationException when it is no valid formula.</summary>
 		public static FormulaNode Parse(string text, IParserLocalization localization)
 		{
 			return new FormulaParser(text ?? string.Empty, localization).ParseFormula();
@@ -109,7 +109,7 @@ namespace Dionex.Common.ReportFormula
 			{
 				node = Parse(InvariantText, new InvariantParserLocalization());
 			}
-			catch (ReportFormulaException)
+			catch (FormulaEvaluationException)
 			{
 				return Enumerable.Empty<ReportCategory>();
 			}
@@ -140,7 +140,7 @@ namespace Dionex.Common.ReportFormula
 			if (value is string s)
 			{
 				return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d
-					: throw new ReportFormulaException($"'{s}' is no number.");
+					: throw new FormulaEvaluationException($"'{s}' is no number.");
 			}
 
 			return Convert.ToDouble(value, CultureInfo.InvariantCulture);
@@ -216,7 +216,7 @@ namespace Dionex.Common.ReportFormula
 					return ToNumber(left) * ToNumber(right);
 				default:
 					double divisor = ToNumber(right);
-					return divisor == 0 ? throw new ReportFormulaException("Division by zero.") : ToNumber(left) / divisor;
+					return divisor == 0 ? throw new FormulaEvaluationException("Division by zero.") : ToNumber(left) / divisor;
 			}
 		}
 	}
@@ -262,14 +262,14 @@ namespace Dionex.Common.ReportFormula
 				CustomFormula custom = ReportFormula.FindCustomFormula(source, VariableId);
 				if (custom == null || depth > 16)
 				{
-					throw new ReportFormulaException($"Unknown custom formula '{VariableId}'.");
+					throw new FormulaEvaluationException($"Unknown custom formula '{VariableId}'.");
 				}
 
 				return ReportFormula.Parse(custom.Formula, new InvariantParserLocalization()).Evaluate(context, source, depth + 1);
 			}
 
 			object data = context?.GetCategoryObject(Description.Category)
-				?? throw new ReportFormulaException($"{Description.Category.Name} '{CategoryPrefix}.{VariableId}' has no data in this context.");
+				?? throw new FormulaEvaluationException($"{Description.Category.Name} '{CategoryPrefix}.{VariableId}' has no data in this context.");
 			var arguments = new object[Description.Parameters.Count];
 			for (int i = 0; i < arguments.Length; i++)
 			{
@@ -299,7 +299,7 @@ namespace Dionex.Common.ReportFormula
 			SkipBlanks();
 			if (m_Position == m_Text.Length)
 			{
-				throw new ReportFormulaException("The formula is empty.");
+				throw new FormulaEvaluationException("The formula is empty.");
 			}
 
 			FormulaNode node = ParseSum();
@@ -523,9 +523,9 @@ namespace Dionex.Common.ReportFormula
 			}
 		}
 
-		private ReportFormulaException Error(string message, int? position = null)
+		private FormulaEvaluationException Error(string message, int? position = null)
 		{
-			return new ReportFormulaException($"{message} at position {(position ?? m_Position) + 1} of '{m_Text}'.");
+			return new FormulaEvaluationException($"{message} at position {(position ?? m_Position) + 1} of '{m_Text}'.");
 		}
 	}
 }

@@ -401,7 +401,7 @@ namespace Brimerel.Luna.ReportLayout.Interactors
 
 		public ReportVariableEvents Events => m_Layout.VariableEvents;
 
-		/// <summary>Throws ReportFormulaException for a formula that doesn't parse; the variable then keeps its formula.</summary>
+		/// <summary>Throws FormulaEvaluationException for a formula that doesn't parse; the variable then keeps its formula.</summary>
 		public void ChangeReportFormula(string formula)
 		{
 			string invariant = ReportFormula.ToInvariant(formula, ReportFormula.CreateCurrentThreadParserLocalization());
@@ -446,7 +446,7 @@ namespace Brimerel.Luna.ReportLayout.Interactors
 			return !m_Layout.Sheet.Model.IsProtected && !m_Layout.Sheet.Model.IsReadOnly && !m_Layout.IsFrameObjectSelected;
 		}
 
-		/// <summary>Puts a report variable with the formula into the current cell; throws ReportFormulaException for a formula that doesn't parse.</summary>
+		/// <summary>Puts a report variable with the formula into the current cell; throws FormulaEvaluationException for a formula that doesn't parse.</summary>
 		public void AddReportVariableObject(string invariantFormula)
 		{
 			var variable = new ReportVariableCellObject

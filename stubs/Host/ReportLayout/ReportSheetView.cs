@@ -80,7 +80,7 @@ namespace Brimerel.Luna.ReportLayout.View.WinForms
 				ReportDefinitionReportContext reportContext = context.CreateReportContext(variable.FixedChannel, variable.FixedComponent, false);
 				return new ReportFormula(variable.InvariantFormula).Evaluate(reportContext, m_CustomFormulas).FormatValue(cell.NumberFormat);
 			}
-			catch (Exception error) when (error is ReportFormulaException || error is FormatException)
+			catch (Exception error) when (error is FormulaEvaluationException || error is FormatException)
 			{
 				return "#ERR: " + error.Message;
 			}
