@@ -51,6 +51,7 @@ namespace Brimerel.Chromeleon.SdkExample
                 DataVaults(CmSdk.Logon);
 
                 InstrumentsExample.Run();
+                ReportsExample.Run();
             }
             Console.WriteLine("Scope closed");
             return 0;
