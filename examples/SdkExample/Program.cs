@@ -51,6 +51,8 @@ namespace Brimerel.Chromeleon.SdkExample
                 DataVaults(CmSdk.Logon);
 
                 InstrumentsExample.Run();
+                RawDataExample.Run();
+                InstrumentMethodExample.Run();
                 ReportsExample.Run();
             }
             Console.WriteLine("Scope closed");

@@ -91,10 +91,18 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			if (adaptee is Dionex.Chromeleon.Data.IFolder) return new Folder((Dionex.Chromeleon.Data.IFolder)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.ISequence) return new Sequence((Dionex.Chromeleon.Data.ISequence)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IInjection) return new Injection((Dionex.Chromeleon.Data.IInjection)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IInstrumentMethod) return new InstrumentMethod((Dionex.Chromeleon.Data.IInstrumentMethod)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IProcessingMethod) return new ProcessingMethod((Dionex.Chromeleon.Data.IProcessingMethod)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IProcedure) return new Workflow((Dionex.Chromeleon.Data.IProcedure)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IInjectionQueryDataItem) return new InjectionQuery((Dionex.Chromeleon.Data.IInjectionQueryDataItem)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IDataPresentationLayout) return new DataPresentationLayout((Dionex.Chromeleon.Data.IDataPresentationLayout)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ISignal) return new Signal((Dionex.Chromeleon.Data.ISignal)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IChromatogram) return new Chromatogram((Dionex.Chromeleon.Data.IChromatogram)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ISpectralField) return new SpectralField((Dionex.Chromeleon.Data.ISpectralField)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IMSRawItem) return new MsRawItem((Dionex.Chromeleon.Data.IMSRawItem)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ISpectraLibrary) return new SpectraLibrary((Dionex.Chromeleon.Data.ISpectraLibrary)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ILibrarySpectrum) return new LibrarySpectrum((Dionex.Chromeleon.Data.ILibrarySpectrum)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IReferenceSpectrum) return new ReferenceSpectrum((Dionex.Chromeleon.Data.IReferenceSpectrum)adaptee);
 #if REPORTS
 			if (adaptee is Dionex.Chromeleon.Data.IReportDefinition) return new ReportTemplate((Dionex.Chromeleon.Data.IReportDefinition)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.ElectronicReport) return new ElectronicReport((Dionex.Chromeleon.Data.ElectronicReport)adaptee);

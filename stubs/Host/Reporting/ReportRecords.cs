@@ -2,7 +2,7 @@
 // Dionex.Chromeleon.Functionality.DataItemUtilities): the sample data records the formula engine's categories
 // evaluate, made from the data vault server's sequences, injections and queries, and the channel, signal,
 // chromatogram and peak lookups of an injection. Signals, chromatograms and peaks are the raw-data part
-// (issue 8): here they carry only what formula evaluation reads.
+// (issue 8, stubs/Host/RawData and Data/RawDataItems.cs): here they get what formula evaluation reads.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,14 +44,17 @@ namespace Dionex.Chromeleon.Data
 		public SequenceRecord ToReportRecord() => ReportRecords.ToReportRecord(this);
 	}
 
-	public partial interface ISignal
-	{
-		IChromatogram Chromatogram { get; }
-	}
-
 	public partial interface IChromatogram
 	{
 		IList<IPeak> Peaks { get; }
+	}
+
+	public partial class ChromatogramItem
+	{
+		private static readonly IList<IPeak> s_NoPeaks = new IPeak[0];
+
+		/// <summary>The chromatogram is not integrated here (no peak detection): it has no peaks.</summary>
+		public IList<IPeak> Peaks => s_NoPeaks;
 	}
 
 	public partial interface IPeak
@@ -156,12 +159,13 @@ namespace Dionex.Chromeleon.Data
 				InjectionVolume = injection.InjectVolume.Value ?? 0
 			};
 			record.Units["inj_vol"] = (injection.InjectVolume.ChromeleonType as ITypeNumeric)?.DefaultUnit;
+			record.Channels.AddRange(injection.Signals.Select(s => ToReportRecord(s.Chromatogram)));
 			return record;
 		}
 
 		public static ChannelRecord ToReportRecord(IChromatogram chromatogram)
 		{
-			var record = new ChannelRecord();
+			var record = new ChannelRecord { ChannelName = chromatogram.Signal?.Name };
 			record.Peaks.AddRange(chromatogram.Peaks.Select(p => new PeakRecord { Name = p.Name }));
 			return record;
 		}
