@@ -54,6 +54,7 @@ namespace Brimerel.Chromeleon.SdkExample
                 InstrumentsExample.Run();
                 RawDataExample.Run();
                 InstrumentMethodExample.Run();
+                ReportsExample.Run();
             }
             Console.WriteLine("Scope closed");
             return 0;

@@ -5,10 +5,8 @@ using System.Threading;
 
 using System.Diagnostics.CodeAnalysis;
 
-#if INSTRUMENTS
 using Dionex.Chromeleon.Instruments.Client;
 using IInstrument = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IInstrument;
-#endif
 
 using Brimerel.Chromeleon.Sdk.Data.Collections;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
@@ -185,15 +183,12 @@ namespace Brimerel.Chromeleon.Sdk.Data
             Adaptee.Unmount(false);
         }
 
-#if INSTRUMENTS
         private bool IsInstrumentMatch(IInstrument associated, IInstrument instrument)
         {
             return (InstrumentUri.IsUriMatch(associated.ApplicationUri,
                                              instrument.ApplicationUri));
         }
-#endif
 
-#if INSTRUMENTS
         /// <summary>
         /// With no instruments, every workflow is returned. Otherwise each workflow is paired with
         /// each instrument, and a workflow with no associated instruments, or matching any given
@@ -223,7 +218,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return workflows;
         }
-#endif
         
         public IEnumerable<IWorkflow> Workflows 
         { 

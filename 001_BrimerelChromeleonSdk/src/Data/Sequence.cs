@@ -1,25 +1,13 @@
 using Dionex.Chromeleon.Common.DataTypes;
-#if INSTRUMENTS
 using Dionex.Chromeleon.Common.Symbols.Interfaces;
-#endif
-#if REPORTS
 using Dionex.Chromeleon.Evaluation.ReportCategories.ReportContext;
-#endif
 using Dionex.Chromeleon.Functionality.DataItemUtilities;
-#if INSTRUMENT_METHODS
 using Dionex.Chromeleon.InstrumentMethod.Interfaces;
-#endif
-#if INSTRUMENTS
 using Dionex.Chromeleon.Symbols.Helper;
-#endif
-#if REPORTS
 using Dionex.Chromeleon.UserInterface.VisualComponents.BatchReporting.ReportLog;
 using Dionex.Common.Controls.SpreadsheetControl;
-#endif
-#if INSTRUMENTS
 using Dionex.Common.LogicUtil.TrayLayout;
 using Unit = Dionex.Common.PhysicalUnits.Unit;
-#endif
 using Dionex.Common.ReportFormula;
 using log4net;
 using System;
@@ -31,12 +19,8 @@ using System.Linq;
 using System.Xml.Serialization;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Data.Collections;
-#if REPORTS
 using Brimerel.Chromeleon.Sdk.Evaluation;
-#endif
-#if INSTRUMENTS
 using Brimerel.Chromeleon.Sdk.Instruments;
-#endif
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common.Collections;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
@@ -51,12 +35,10 @@ using Brimerel.Chromeleon.Sdk.Types.Collections;
 using Brimerel.Chromeleon.Sdk.Utilities;
 using DataTypesIRange = Dionex.Chromeleon.Common.DataTypes.IRange<double>;
 using Range = Dionex.Chromeleon.Common.DataTypes.Range<double>;
-#if INSTRUMENTS
 using TypeNumeric = Dionex.Chromeleon.Common.DataTypes.TypeNumeric;
 using TypeString = Dionex.Chromeleon.Common.DataTypes.TypeString;
 using ITypeNumeric = Dionex.Chromeleon.Common.DataTypes.ITypeNumeric;
 using RackPosition = Dionex.Common.LogicUtil.TrayLayout.RackPosition;
-#endif
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {
@@ -233,7 +215,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
             // The electronic report is renamed after the sequence name has changed and before
             // listeners are notified, so they see both names already in step. A report object that
             // is not the internal ElectronicReport type is treated as an internal error.
-#if REPORTS
             if (CheckPropertyName(info, () => Name)
                 //We do not need to worry about renaming the electronic report when the electronic report object
                 //is the transaction object since it has not yet been renamed.
@@ -248,7 +229,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
                 areport.Rename(Name);
             }
-#endif
             base.NotifyPropertyChanged(info);
         }
 
@@ -278,11 +258,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
                 case PrivilegedOperation.Rename:
                     // Renaming needs a stronger privilege once any raw data exists.
-#if RAW_DATA
                     privilegeIds.Add(this.HasRawData() ? "RenameSequenceWithRawData" : "RenameSequence");
-#else
-                    privilegeIds.Add("RenameSequence");
-#endif
                     break;
 
                 case PrivilegedOperation.Modify:
@@ -663,7 +639,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
             return CreateElectronicReport(DefaultReportTemplate, DefaultChannel, null);
         }
 
-#if REPORTS
         /// <summary>
         /// Creates the ELC report for this sequence using the given report template and channel from these two report template.       
         /// Adaption of 
@@ -712,7 +687,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
             m_ElectronicReportAdapter = Adaptee.ElectronicReports[0].GetSdkWrapper() as IElectronicReport;
             return new ElectronicReportCreationResult(m_ElectronicReportAdapter, log);
         }
-#endif
 
         /// <summary>
         /// Exports the sequence.
@@ -960,7 +934,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
             }
         }
 
-#if INSTRUMENTS
         /// <summary>
         /// Attempts to update the type definitions at runtime depending on the current instrument method..
         /// </summary>
@@ -1024,7 +997,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 var devices = symbolTable.GetInjectDevices().ToList();
 
                 Dictionary<Guid, IInstrumentMethod> methods = new Dictionary<Guid, IInstrumentMethod>();
-#if INSTRUMENT_METHODS
                 // Methods are de-duplicated by Id, so many injections sharing one method
                 // contribute its device once.
                 foreach (IInjection item in Injections)
@@ -1035,7 +1007,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                         methods.Add(item.InstrumentMethod.Id, item.InstrumentMethod);
                     }
                 }
-#endif
 
                 List<IDevice> injectDevices = new List<IDevice>();
                 // If no injection has an instrument method, every inject device of the instrument
@@ -1046,7 +1017,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 {
                     injectDevices.AddRange(devices);
                 }
-#if INSTRUMENT_METHODS
                 else
                 {
                     foreach (IInstrumentMethod mItem in methods.Values)
@@ -1069,7 +1039,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                         }
                     }
                 }
-#endif
 
                 bool changedInjectVolume = false;
 
@@ -1113,7 +1082,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return TypeUpdateResult.Error;
             }
         }
-#endif
 
         /// <summary>
         /// Attempts to update the type definitions at runtime depending on the current instrument method.
@@ -1209,7 +1177,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
         }
         #endregion
 
-#if RAW_DATA
         #region Implementation of IChannelContext
 
         /// <summary>
@@ -1248,9 +1215,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             return ChannelHelpers.GetAvailableChannelNames(injections, context);
         }
         #endregion
-#endif
 
-#if REPORTS
         #region ISupportFormulaEvaluation implementation
         /// <summary>
         /// Evaluates the specified formula.
@@ -1322,7 +1287,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
             return Evaluate(formula, parserLocalization);
         }
         #endregion
-#endif
 
         #region Private Members
 
@@ -1363,7 +1327,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
         }
         #endregion
 
-#if INSTRUMENTS
         #region DataSourceManager interaction
         private Unit GetUnit(string unitString)
         {
@@ -1568,6 +1531,5 @@ namespace Brimerel.Chromeleon.Sdk.Data
             return false;
         }
         #endregion
-#endif
     }
 }

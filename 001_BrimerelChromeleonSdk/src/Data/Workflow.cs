@@ -1,28 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-#if INSTRUMENTS
 using Dionex.Chromeleon.Common.Symbols.Helper;
 using Dionex.Chromeleon.Symbols.Helper;
-#endif
 using Dionex.Chromeleon.Data;
 using Dionex.Chromeleon.VisualComponents.Procedures;
-#if REPORTS
-using Dionex.Chromeleon.VisualComponents.Reporting;
-#endif
-#if INSTRUMENTS
 using Dionex.Common.LogicUtil.TrayLayout;
-#endif
-#if INSTRUMENTS
 using Dionex.Chromeleon.Instruments.Client;
-#endif
 using Brimerel.Chromeleon.Sdk.Common;
-#if INSTRUMENTS
 using Brimerel.Chromeleon.Sdk.Instruments;
-#endif
-#if INSTRUMENTS
 using Brimerel.Chromeleon.Sdk.Instruments.Collections;
-#endif
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
@@ -32,11 +19,9 @@ using IInstrument = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IInstrument;
 using ISequence = Brimerel.Chromeleon.Sdk.Interfaces.Data.ISequence;
 using ISequenceCreationResult = Brimerel.Chromeleon.Sdk.Interfaces.Data.ISequenceCreationResult;
 using ProcedureState = Brimerel.Chromeleon.Sdk.Interfaces.Data.ProcedureState;
-#if INSTRUMENTS
 using RackPosition = Dionex.Common.LogicUtil.TrayLayout.RackPosition;
 using Instrument = Brimerel.Chromeleon.Sdk.Instruments.Instrument;
 using Progress = Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Progress;
-#endif
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {
@@ -59,7 +44,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
         #region IWorkflow Members
 
-#if INSTRUMENTS
         public IEnumerable<IInstrument> AssociatedInstruments
         {
             get
@@ -76,7 +60,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 }
             }
         }
-#endif
 
         public string Description
         {
@@ -107,7 +90,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
             get { return Adaptee.Tags; }
         }
 
-#if INSTRUMENTS
         /// <summary>
         /// Returns a result instead of throwing for creation failures; sequence is null unless the
         /// internal creation succeeded. Privilege checks run before any context is touched.
@@ -187,16 +169,12 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return sdkCreationResult;
         }
-#endif
 
-#if INSTRUMENTS
         public IList<string> GetAvailablePositions(IInstrument instrument)
         {
             return GetAvailablePositions(instrument, null);
         }
-#endif
 
-#if INSTRUMENTS
         /// <summary>
         /// Starts from the offline copy of the instrument's symbol table. With no name the first
         /// inject device is used; otherwise the match ignores case. Any failure returns an empty
@@ -255,13 +233,11 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return new List<string>();
         }
-#endif
 
         #endregion
 
         #region Helper
 
-#if INSTRUMENTS
         /// <summary>
         /// Resolved on first use and kept for the lifetime of this wrapper.
         /// </summary>
@@ -277,9 +253,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return m_InstrumentCreation;
             }
         }
-#endif
 
-#if INSTRUMENTS
         /// <summary>
         /// Maps the public context onto the internal one. Missing, disconnected or device-less
         /// instruments are logged as errors and return false. Wrapper objects of an unexpected type
@@ -335,9 +309,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             if (context.InstrumentMethod != null)
             {
-#if !INSTRUMENT_METHODS
-                throw NotInBuild.Part(9);
-#else
                 var instrumentMethod = context.InstrumentMethod as InstrumentMethod;
                 if (instrumentMethod == null)
                 {
@@ -345,7 +316,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 }
 
                 internalContext.InstrumentMethod = instrumentMethod.Adaptee;
-#endif
             }
 
             if (context.ProcessingMethod != null)
@@ -361,9 +331,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             if (context.ReportTemplate != null)
             {
-#if !REPORTS
-                throw NotInBuild.Part(10);
-#else
                 var reportTemplate = context.ReportTemplate as ReportTemplate;
                 if (reportTemplate == null)
                 {
@@ -371,7 +338,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 }
 
                 internalContext.ReportDefinition = reportTemplate.Adaptee;
-#endif
             }
 
             if (context.DataPresentationLayout != null)
@@ -402,7 +368,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return true;
         }
-#endif
 
         private static void ApplyCreationResult(SequenceCreationResult sdkCreationResult, Dionex.Chromeleon.VisualComponents.Procedures.ISequenceCreationResult internalCreationResult)
         {
