@@ -54,6 +54,7 @@ namespace Brimerel.Chromeleon.SdkExample
                 InstrumentsExample.Run();
                 RawDataExample.Run();
                 InstrumentMethodExample.Run();
+                ReportsExample.Run();
                 if (args.Contains("--dialogs")) DialogsExample.Run();
             }
             Console.WriteLine("Scope closed");
