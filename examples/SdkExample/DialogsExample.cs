@@ -2,6 +2,7 @@
 // turn, plays the user at it after a pause that leaves time to look at the screen, and prints what the
 // dialog returned.
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Brimerel.Chromeleon.Sdk.Common;
@@ -53,7 +54,7 @@ namespace Brimerel.Chromeleon.SdkExample
                 {
                     if (!Select(form, "Symbols", "Purge(Flow)")) return false;
                     form.Controls.Find("Parameters", true)[0].Text = "Flow = 3";
-                    Click(form, "Execute");
+                    ((Button)form.Controls.Find("Execute", true)[0]).PerformClick();
                     Console.WriteLine("  command dialog says: " + form.Controls.Find("Result", true)[0].Text);
                     form.Close();
                     return true;
@@ -94,22 +95,78 @@ namespace Brimerel.Chromeleon.SdkExample
                     Console.WriteLine("  " + step.DisplayName);
                 }
             }
+            Reports(dialogs);
             logon.DoLogoff("dialogs done");
         }
 
+        /// <summary>Prints, exports and freezes the calibration sequence's report through the report dialogs.</summary>
+        private static void Reports(IUserInterfaceFactory dialogs)
+        {
+            ISequence sequence;
+            CmSdk.GetItemFactory().TryGetItem(new Uri("chrom://localhost/ChromeleonLocal/Data/Calibration"), out sequence);
+            var folder = Path.Combine(Path.GetTempPath(), "SdkExampleDialogs");
+            Directory.CreateDirectory(folder);
+
+            var printFile = Path.Combine(folder, "Calibration.ps");
+            var print = dialogs.CreatePrintDialog(sequence);
+            // The user prints to a file, with an electronic report, and reads the print log.
+            Play(form =>
+            {
+                if (!(form.Controls.Find("PrintToFile", true).FirstOrDefault() is CheckBox)) return false;
+                ((CheckBox)form.Controls.Find("PrintToFile", true)[0]).Checked = true;
+                form.Controls.Find("PrintFileName", true)[0].Text = printFile;
+                ((CheckBox)form.Controls.Find("CreateElectronicReport", true)[0]).Checked = true;
+                return Click(form, "OK");
+            }, CloseLog);
+            Console.WriteLine("Print dialog: {0}, {1} ({2} bytes), electronic report {3}", print.ShowDialog(), printFile,
+                File.Exists(printFile) ? new FileInfo(printFile).Length : 0, sequence.ElectronicReport == null ? "none" : sequence.ElectronicReport.Name);
+
+            var export = dialogs.CreateExportDialog(sequence);
+            // The user exports to the example's folder, as PDF and as text.
+            Play(form =>
+            {
+                var formats = form.Controls.Find("Formats", true).FirstOrDefault() as CheckedListBox;
+                if (formats == null) return false;
+                formats.SetItemChecked(formats.Items.IndexOf("text"), true);
+                formats.SetItemChecked(formats.Items.IndexOf("pdf"), true);
+                form.Controls.Find("Location", true)[0].Text = folder;
+                return Click(form, "OK");
+            }, CloseLog);
+            Console.WriteLine("Export dialog: {0}, {1}", export.ShowDialog(), string.Join(", ", Directory.GetFiles(folder, "Summary.*").Select(f => Path.GetFileName(f) + " (" + new FileInfo(f).Length + " bytes)")));
+
+            var electronicReport = dialogs.CreateElectronicReportDialog(sequence);
+            Play(form => form.Text == "Create Electronic Report" && Click(form, "OK"));
+            Console.WriteLine("Electronic report dialog: {0}, {1}", electronicReport.ShowDialog(), electronicReport.ElectronicReport == null ? "none" : electronicReport.ElectronicReport.Url.ToString());
+        }
+
+        /// <summary>The user reads the log of a batch run and closes it.</summary>
+        private static bool CloseLog(Form form)
+        {
+            var log = form.Controls.Find("Log", true);
+            if (log.Length == 0) return false;
+            foreach (ListViewItem item in ((ListView)log[0]).Items)
+            {
+                Console.WriteLine("  log: {0} {1}", item.Text, item.SubItems[1].Text);
+            }
+            return Click(form, "Close");
+        }
+
         /// <summary>
-        /// Plays the user at the next dialog: after the pause, tries the action on the open form until it is done.
+        /// Plays the user at the next dialogs: after a pause, tries each step on the open form until it is done.
         /// </summary>
-        private static void Play(Func<Form, bool> user)
+        private static void Play(params Func<Form, bool>[] steps)
         {
             var timer = new Timer { Interval = PauseMilliseconds };
+            int step = 0;
             timer.Tick += (s, e) =>
             {
                 timer.Interval = 200;
                 var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-                if (form != null && user(form))
+                if (form != null && steps[step](form))
                 {
-                    timer.Dispose();
+                    step++;
+                    timer.Interval = PauseMilliseconds;
+                    if (step == steps.Length) timer.Dispose();
                 }
             };
             timer.Start();
@@ -138,9 +195,10 @@ namespace Brimerel.Chromeleon.SdkExample
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Flatten(n.Nodes)));
         }
 
+        /// <summary>Clicks the named button once the step is done: a click may open the next dialog.</summary>
         private static bool Click(Form form, string name)
         {
-            ((Button)form.Controls.Find(name, true)[0]).PerformClick();
+            form.BeginInvoke((Action)((Button)form.Controls.Find(name, true)[0]).PerformClick);
             return true;
         }
     }

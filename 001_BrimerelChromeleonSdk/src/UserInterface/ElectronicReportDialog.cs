@@ -6,6 +6,8 @@ using Brimerel.Chromeleon.Sdk.Common;
 using Dionex.Chromeleon.UserInterface.VisualComponents.ElectronicReportView.Wizard;
 using Dionex.Chromeleon.Data;
 using Dionex.Chromeleon.UserInterface.VisualComponents.ElectronicReportDefinition;
+using ISequence = Brimerel.Chromeleon.Sdk.Interfaces.Data.ISequence;
+using IElectronicReport = Brimerel.Chromeleon.Sdk.Interfaces.Data.IElectronicReport;
 
 namespace Brimerel.Chromeleon.Sdk.UserInterface
 {

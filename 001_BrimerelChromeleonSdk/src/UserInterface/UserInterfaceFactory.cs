@@ -35,38 +35,26 @@ namespace Brimerel.Chromeleon.Sdk.UserInterface
         {
             // The dialog is constructed inside this scope and the scope is disposed before the
             // caller uses it, so only construction runs under the activation context.
-#if REPORT_DIALOGS // issue 13: defined when the report dialogs, which wait for issue 10's reports, are built
             using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
                 return new PrintDialog(sequence);
             }
-#else
-            throw new System.NotSupportedException("This dialog needs the reports of issue 10.");
-#endif
         }
 
         public IExportDialog CreateExportDialog(ISequence sequence)
         {
-#if REPORT_DIALOGS // issue 13: defined when the report dialogs, which wait for issue 10's reports, are built
             using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
                 return new ExportDialog(sequence);
             }
-#else
-            throw new System.NotSupportedException("This dialog needs the reports of issue 10.");
-#endif
         }
 
         public IElectronicReportDialog CreateElectronicReportDialog(ISequence sequence)
         {
-#if REPORT_DIALOGS // issue 13: defined when the report dialogs, which wait for issue 10's reports, are built
             using (new Dionex.Common.Controls.SpreadsheetControl.FormulaOneSideBySideActivationContextScope())
             {
                 return new ElectronicReportDialog(sequence);
             }
-#else
-            throw new System.NotSupportedException("This dialog needs the reports of issue 10.");
-#endif
         }
 
         public IInstrumentMethodWizardDialog CreateInstrumentMethodWizardDialog(IInstrument instrument)

@@ -172,7 +172,7 @@ namespace Dionex.Chromeleon.UserInterface.VisualComponents.BatchReporting
 		}
 	}
 
-	public class BatchPrintEngine
+	public partial class BatchPrintEngine
 	{
 		private readonly Func<IInjection, IEnumerable<string>> m_SheetsToPrint;
 
@@ -253,7 +253,7 @@ namespace Dionex.Chromeleon.UserInterface.VisualComponents.BatchReporting
 		}
 	}
 
-	public class BatchExportEngine
+	public partial class BatchExportEngine
 	{
 		private readonly Func<IInjection, IEnumerable<string>>[] m_SheetsToExport = new Func<IInjection, IEnumerable<string>>[7];
 

@@ -114,7 +114,7 @@ namespace Dionex.Chromeleon.Data
 	}
 
 	/// <summary>An electronic report: the evaluated sheets of a sequence's report, frozen when it was made.</summary>
-	public class ElectronicReport : DataItem, IElectronicReport
+	public partial class ElectronicReport : DataItem, IElectronicReport
 	{
 		public ElectronicReport(string name, IEnumerable<Worksheet> pages) : base(name)
 		{
@@ -190,7 +190,7 @@ namespace Dionex.Chromeleon.Data
 
 namespace Dionex.Chromeleon.UserInterface.VisualComponents.ReportDefinition.BatchReportSettings
 {
-	public enum BatchMode { Custom, Automatic }
+	public enum BatchMode { Custom, Automatic, Sequence }
 
 	public interface IPrintSettings : ICloneable
 	{
@@ -327,7 +327,7 @@ namespace Dionex.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 	[Flags]
 	public enum RenderOptions { None = 0, Exact = 1, ForceRefresh = 2 }
 
-	public interface IReportDefinition : IDisposable, ICloneable
+	public partial interface IReportDefinition : IDisposable, ICloneable
 	{
 		ReportDefinitionItem DataItem { get; }
 
@@ -390,7 +390,7 @@ namespace Dionex.Chromeleon.UserInterface.VisualComponents.ReportDefinition
 	}
 
 	/// <summary>A report template's definition: its sheets in a workbook, settings and the context it is rendered in.</summary>
-	public class ReportDefinitionDocument : IReportDefinition
+	public partial class ReportDefinitionDocument : IReportDefinition
 	{
 		private readonly List<Worksheet> m_Sheets;
 		private readonly SheetDescriptionCollection m_Descriptions = new SheetDescriptionCollection();

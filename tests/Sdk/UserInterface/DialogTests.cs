@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Brimerel.Chromeleon.Sdk.Common;
@@ -37,19 +38,39 @@ namespace Brimerel.Tests.Sdk.UserInterface
             }
         }
 
-        /// <summary>Plays the user at the next form that opens: tries the action until it is done.</summary>
-        private static void Play(Func<Form, bool> user)
+        /// <summary>Plays the user at the next forms that open: tries each step on the open form until it is done.</summary>
+        private static void Play(params Func<Form, bool>[] steps)
         {
             var timer = new Timer { Interval = 100 };
+            int step = 0;
             timer.Tick += (s, e) =>
             {
                 var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-                if (form != null && user(form))
+                if (form != null && steps[step](form) && ++step == steps.Length)
                 {
                     timer.Dispose();
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>Clicks the named button after the step: a click may open the next dialog.</summary>
+        private static bool Click(Form form, string name)
+        {
+            form.BeginInvoke((Action)Find<Button>(form, name).PerformClick);
+            return true;
+        }
+
+        private static bool CloseLog(Form form)
+        {
+            return form.Controls.Find("Log", true).Length > 0 && Click(form, "Close");
+        }
+
+        private static ISequence Calibration()
+        {
+            ISequence sequence;
+            Assert.True(CmSdk.GetItemFactory().TryGetItem(new Uri("chrom://localhost/ChromeleonLocal/Data/Calibration"), out sequence));
+            return sequence;
         }
 
         private static T Find<T>(Form form, string name) where T : Control
@@ -83,9 +104,7 @@ namespace Brimerel.Tests.Sdk.UserInterface
                     {
                         var items = Find<ListView>(form, "Items");
                         shown.AddRange(items.Items.Cast<ListViewItem>().Select(i => i.Text));
-                        Select(items, "Calibration");
-                        Find<Button>(form, "Pick").PerformClick();
-                        return true;
+                        return Select(items, "Calibration") && Click(form, "Pick");
                     });
                     Assert.Equal(DialogResult.OK, picker.ShowDialog());
                     IFolder data;
@@ -118,12 +137,7 @@ namespace Brimerel.Tests.Sdk.UserInterface
             {
                 using (var selector = dialogs.CreateInstrumentSelectorDialog())
                 {
-                    Play(form =>
-                    {
-                        if (!Select(Find<ListView>(form, "Instruments"), "IC2")) return false;
-                        Find<Button>(form, "OK").PerformClick();
-                        return true;
-                    });
+                    Play(form => Select(Find<ListView>(form, "Instruments"), "IC2") && Click(form, "OK"));
                     Assert.Equal(DialogResult.OK, selector.ShowDialog());
                     IInstrument expected;
                     CmSdk.GetInstrumentAccess().TryFindInstrument(new Uri("ci://localhost/IC2"), out expected);
@@ -179,6 +193,66 @@ namespace Brimerel.Tests.Sdk.UserInterface
                 CmSdk.GetInstrumentAccess().TryFindInstrument(new Uri("ci://localhost/HPLC1"), out instrument);
                 var ex = Assert.Throws<MissingPrivilegeException>(() => dialogs.CreateInstrumentMethodWizardDialog(instrument));
                 Assert.Contains("CreateInstrumentMethod", ex.Message);
+            });
+        }
+
+        [Fact]
+        public void PrintDialogPrintsTheChosenTemplateToTheChosenFile()
+        {
+            var file = Path.GetTempFileName();
+            Run("analyst", dialogs =>
+            {
+                var print = dialogs.CreatePrintDialog(Calibration());
+                Play(form =>
+                {
+                    Find<CheckBox>(form, "PrintToFile").Checked = true;
+                    Find<TextBox>(form, "PrintFileName").Text = file;
+                    return Click(form, "OK");
+                }, CloseLog);
+                Assert.Equal(DialogResult.OK, print.ShowDialog());
+            });
+            var text = File.ReadAllText(file);
+            File.Delete(file);
+            Assert.StartsWith("%!PS", text);
+            Assert.Contains("(Standard 1 - Summary) show", text);
+        }
+
+        [Fact]
+        public void ExportDialogExportsToTheChosenFormatAndLocation()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            Run("analyst", dialogs =>
+            {
+                var export = dialogs.CreateExportDialog(Calibration());
+                Play(form =>
+                {
+                    var formats = Find<CheckedListBox>(form, "Formats");
+                    formats.SetItemChecked(formats.Items.IndexOf("pdf"), false);
+                    formats.SetItemChecked(formats.Items.IndexOf("text"), true);
+                    Find<TextBox>(form, "Location").Text = folder;
+                    return Click(form, "OK");
+                }, CloseLog);
+                Assert.Equal(DialogResult.OK, export.ShowDialog());
+            });
+            var files = Directory.GetFiles(folder).Select(Path.GetFileName).ToList();
+            var text = File.ReadAllText(Path.Combine(folder, "Summary.txt"));
+            Directory.Delete(folder, true);
+            Assert.Equal(new[] { "Summary.txt" }, files);
+            Assert.Contains("[Sample 2 - Summary]", text);
+        }
+
+        [Fact]
+        public void ElectronicReportDialogFreezesTheReportIntoTheSequence()
+        {
+            Run("analyst", dialogs =>
+            {
+                var sequence = Calibration();
+                var dialog = dialogs.CreateElectronicReportDialog(sequence);
+                Play(form => Click(form, "OK"));
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                Assert.Equal(sequence.ElectronicReport.Id, dialog.ElectronicReport.Id);
+                Assert.Same(sequence, dialog.ElectronicReport.Parent);
             });
         }
     }
