@@ -51,6 +51,7 @@ namespace Brimerel.Chromeleon.SdkExample
                 DataVaults(CmSdk.Logon);
 
                 InstrumentsExample.Run();
+                ImportExportExample.Run();
             }
             Console.WriteLine("Scope closed");
             return 0;

@@ -38,6 +38,8 @@ namespace Brimerel.Chromeleon.Sdk.Common
       builder.RegisterType<LicenseClient>().As<ILicenseClient>().SingleInstance();
       builder.RegisterType<ItemFactory>().As<IItemFactory>().InstancePerLifetimeScope();
       builder.RegisterType<ImplementationHelper>().As<IImplementationHelper>().SingleInstance();
+      builder.RegisterType<ImportEngine>().As<IImportEngine>().SingleInstance();
+      builder.RegisterType<ExportEngine>().As<IExportEngine>().SingleInstance();
 
       return builder;
     }

@@ -462,5 +462,32 @@ namespace Brimerel.Chromeleon.Sdk.Properties {
             }
         }
         
+        /// <summary>
+        ///   Looks up a localized string similar to The import destination could not be found..
+        /// </summary>
+        internal static string FailedImportDestinationUrl {
+            get {
+                return ResourceManager.GetString("FailedImportDestinationUrl", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The import destination must be a folder or a data vault..
+        /// </summary>
+        internal static string WrongImportDestinationUrl {
+            get {
+                return ResourceManager.GetString("WrongImportDestinationUrl", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No importer was found for the file..
+        /// </summary>
+        internal static string NoImportPluginFound {
+            get {
+                return ResourceManager.GetString("NoImportPluginFound", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -24,17 +24,16 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
         }
 
         /// <summary>
-        /// No conversion code here; the return relies on an implicit conversion between the two
-        /// option types.
+        /// The two option types hold the same flag values.
         /// </summary>
         internal static CmbxExportOptions GetSdkWrapper(this BackupOptions backupOptions)
         {
-            return backupOptions;
+            return (CmbxExportOptions)backupOptions;
         }
 
         internal static BackupOptions GetAdaptee(this CmbxExportOptions exportOptions)
         {
-            return exportOptions;
+            return (BackupOptions)exportOptions;
         }
     }
 }
