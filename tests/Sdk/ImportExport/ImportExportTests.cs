@@ -89,6 +89,25 @@ namespace Brimerel.Tests.Sdk.ImportExport
         }
 
         [Fact]
+        public void ImportSkipsOrOverwritesExistingItems()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "overwrite-test.cmbx");
+            File.Delete(file);
+            Run("admin", factory =>
+            {
+                Export(s_Calibration, file);
+                var sequence = Get<ISequence>(factory, s_Calibration.ToString());
+                sequence.Description = "Changed";
+                var data = new Uri("chrom://localhost/ChromeleonLocal/Data");
+                CmSdk.GetImportEngine().ImportCmbxAsync(data, new FileInfo(file), false, new Progress<double>(), CancellationToken.None).Wait();
+                Assert.Equal("Changed", Get<ISequence>(factory, s_Calibration.ToString()).Description);
+                CmSdk.GetImportEngine().ImportCmbxAsync(data, new FileInfo(file), true, new Progress<double>(), CancellationToken.None).Wait();
+                Assert.Equal("Caffeine calibration", Get<ISequence>(factory, s_Calibration.ToString()).Description);
+            });
+            File.Delete(file);
+        }
+
+        [Fact]
         public void ListsTheImporterAddIns()
         {
             Run("analyst", factory =>
