@@ -147,10 +147,11 @@ namespace Dionex.BackupRestore.Engine
                 }
                 int total = dataItems.Sum(i => ItemArchive.Count(i, options)), done = 0;
                 var written = new List<XElement>();
+                var raw = new Dictionary<string, byte[]>();
                 foreach (var item in dataItems)
                 {
                     if (IsCancelled) break;
-                    var element = ItemArchive.Write(item, options);
+                    var element = ItemArchive.Write(item, options, raw);
                     element.Add(new XAttribute("url", item.Url));
                     written.Add(element);
                     done += ItemArchive.Count(item, options);
@@ -161,7 +162,7 @@ namespace Dionex.BackupRestore.Engine
                     BackupCancelled?.Invoke(this, EventArgs.Empty);
                     return;
                 }
-                WriteArchive(targetFile, description, options, written);
+                WriteArchive(targetFile, description, options, written, raw);
                 if ((options & BackupOptions.DeleteOriginals) != 0)
                 {
                     foreach (var item in dataItems) item.Delete();
@@ -170,7 +171,7 @@ namespace Dionex.BackupRestore.Engine
             }, runAsync);
         }
 
-        private void WriteArchive(string targetFile, string description, BackupOptions options, IList<XElement> items)
+        private void WriteArchive(string targetFile, string description, BackupOptions options, IList<XElement> items, IDictionary<string, byte[]> raw)
         {
             var manifest = new XElement("cmbx", new XAttribute("containerVersion", ContainerVersion), new XAttribute("description", description ?? string.Empty),
                 new XAttribute("options", options), new XAttribute("created", DateTime.UtcNow.ToString("o")));
@@ -196,6 +197,13 @@ namespace Dionex.BackupRestore.Engine
                     using (var stream = archive.CreateEntry(entry.Key, CompressionLevel.Optimal).Open())
                     {
                         new XDocument(entry.Value).Save(stream);
+                    }
+                }
+                foreach (var file in raw)
+                {
+                    using (var stream = archive.CreateEntry(file.Key, CompressionLevel.Optimal).Open())
+                    {
+                        stream.Write(file.Value, 0, file.Value.Length);
                     }
                 }
             }
@@ -240,7 +248,8 @@ namespace Dionex.BackupRestore.Engine
                     return;
                 }
                 // Every item is read before the first one is stored, so a damaged archive changes nothing.
-                var items = ReadArchive().Where(e => selection == null || selection.Contains(new Uri((string)e.Attribute("url")))).Select(ItemArchive.Read).ToList();
+                var raw = new Dictionary<string, byte[]>();
+                var items = ReadArchive(raw).Where(e => selection == null || selection.Contains(new Uri((string)e.Attribute("url")))).Select(e => ItemArchive.Read(e, raw)).ToList();
                 for (int i = 0; i < items.Count; i++)
                 {
                     if (IsCancelled)
@@ -255,7 +264,8 @@ namespace Dionex.BackupRestore.Engine
             }, runAsync);
         }
 
-        private IEnumerable<XElement> ReadArchive()
+        /// <param name="raw">Takes the raw data files of the archive.</param>
+        private IEnumerable<XElement> ReadArchive(IDictionary<string, byte[]> raw)
         {
             using (var archive = ZipFile.OpenRead(FileName))
             {
@@ -273,6 +283,15 @@ namespace Dionex.BackupRestore.Engine
                     {
                         var root = XElement.Load(stream);
                         elements.AddRange(version.Major == 1 ? root.Elements() : new[] { root });
+                    }
+                }
+                foreach (var entry in archive.Entries.Where(e => e.FullName.StartsWith("raw/", StringComparison.Ordinal)))
+                {
+                    using (var stream = entry.Open())
+                    using (var content = new MemoryStream())
+                    {
+                        stream.CopyTo(content);
+                        raw.Add(entry.FullName, content.ToArray());
                     }
                 }
                 return elements;
@@ -300,6 +319,7 @@ namespace Dionex.BackupRestore.Engine
             }
             var list = parent.ListFor(item);
             parent.AttachChild(item, list, list.Count);
+            ItemArchive.StoreRawFiles(item);
         }
     }
 }

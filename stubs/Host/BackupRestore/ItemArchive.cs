@@ -1,15 +1,21 @@
 // Stand-in for the host's backup/restore engine (Dionex.BackupRestore.Engine): the items of the data vault server
 // stand-in written to XML and read back, each with its children, its values, custom fields and custom field values.
-// Injection raw data (signals, spectral fields, MS raw data) is written as the options ask for.
+// Injection raw data (signals, spectral fields, MS raw data) is written as the options ask for, each as a plain file
+// of the archive (raw/...) that its element names; items of other kinds (instrument methods, spectra libraries)
+// are not archived.
 namespace Dionex.BackupRestore.Engine
 {
     using System;
     using System.Collections.Generic;
     using System.Globalization;
+    using System.IO;
     using System.Linq;
+    using System.Text;
     using System.Xml.Linq;
     using Dionex.Chromeleon.Common.DataTypes;
     using Dionex.Chromeleon.Data;
+    using Dionex.Chromeleon.Data.Common.RawFileService;
+    using Dionex.Chromeleon.RawData;
 
     internal static class ItemArchive
     {
@@ -20,7 +26,8 @@ namespace Dionex.BackupRestore.Engine
         {
             { typeof(SubFolder), "folder" }, { typeof(Sequence), "sequence" }, { typeof(Injection), "injection" },
             { typeof(ProcessingMethodItem), "processingMethod" }, { typeof(Procedure), "workflow" }, { typeof(InjectionQueryDataItem), "query" },
-            { typeof(ReportDefinitionItem), "reportDefinition" }, { typeof(DataPresentationLayout), "viewSettings" }, { typeof(AssociatedFile), "file" }
+            { typeof(ReportDefinitionItem), "reportDefinition" }, { typeof(DataPresentationLayout), "viewSettings" }, { typeof(AssociatedFile), "file" },
+            { typeof(SignalItem), "signal" }, { typeof(SpectralFieldItem), "spectralField" }, { typeof(MSRawItem), "msRaw" }
         };
 
         /// <summary>The number of items in the tree of the item (itself and all its descendants written).</summary>
@@ -32,16 +39,19 @@ namespace Dionex.BackupRestore.Engine
         private static IEnumerable<DataItem> Children(DataItem item, BackupOptions options)
         {
             var lists = item.ChildLists;
-            if (lists == null) return Enumerable.Empty<DataItem>();
+            // A signal's chromatogram is made with the signal.
+            if (lists == null || item is SignalItem) return Enumerable.Empty<DataItem>();
             return lists.Lists.Where(l => (options & BackupOptions.IncludeSpectralRawData) != 0 || l.ItemType != typeof(ISpectralField))
                 .Where(l => (options & BackupOptions.IncludeMsRawData) != 0 || l.ItemType != typeof(IMSRawItem))
                 .SelectMany(l => l.Items).ToList();
         }
 
-        public static XElement Write(DataItem item, BackupOptions options)
+        /// <param name="raw">Takes the raw data files by their archive path.</param>
+        public static XElement Write(DataItem item, BackupOptions options, IDictionary<string, byte[]> raw)
         {
             string kind;
-            var element = s_Kinds.TryGetValue(item.GetType(), out kind) ? new XElement(kind) : new XElement("item", new XAttribute("class", item.GetType().FullName));
+            if (!s_Kinds.TryGetValue(item.GetType(), out kind)) throw new NotSupportedException(string.Format("{0}: this backup engine cannot archive a {1}.", item.Url, item.GetType().Name));
+            var element = new XElement(kind);
             element.Add(new XAttribute("name", item.Name), new XAttribute("id", item.Id));
             if ((options & BackupOptions.IncludeVersions) != 0 && item.IsVersioned()) element.Add(new XAttribute("version", item.VersionTransactionNumber));
             foreach (var property in item.GetType().GetProperties().Where(p => typeof(IValue).IsAssignableFrom(p.PropertyType) && p.GetIndexParameters().Length == 0))
@@ -88,12 +98,27 @@ namespace Dionex.BackupRestore.Engine
             {
                 element.Add(new XElement("xmlData", query.XmlData));
             }
-            element.Add(Children(item, options).Select(c => Write(c, options)));
+            var signal = item as SignalItem;
+            if (signal != null)
+            {
+                element.Add(signal.File.Facts.Select(f => new XAttribute(f.Key, f.Value)));
+                AddRaw(element, raw, Encoding.UTF8.GetBytes(string.Join("\n", signal.File.Select(p => string.Format(s_Invariant, "{0:R} {1:R}", p.X, p.Y)))));
+            }
+            var field = item as SpectralFieldItem;
+            if (field != null) AddRaw(element, raw, field.Reader.File.Bytes);
+            var msRaw = item as MSRawItem;
+            if (msRaw != null)
+            {
+                element.Add(new XAttribute("fileId", msRaw.FileId));
+                AddRaw(element, raw, Bytes(msRaw));
+            }
+            element.Add(Children(item, options).Select(c => Write(c, options, raw)));
             return element;
         }
 
         /// <summary>A new item, not yet stored, made from its element; its children are placed under it.</summary>
-        public static DataItem Read(XElement element)
+        /// <param name="raw">The raw data files of the archive by their path.</param>
+        public static DataItem Read(XElement element, IDictionary<string, byte[]> raw)
         {
             var name = (string)element.Attribute("name");
             DataItem item;
@@ -108,10 +133,14 @@ namespace Dionex.BackupRestore.Engine
                 case "reportDefinition": item = new ReportDefinitionItem(name); break;
                 case "viewSettings": item = new DataPresentationLayout(name); break;
                 case "file": item = new AssociatedFile(name); break;
-                default:
-                    var type = typeof(DataItem).Assembly.GetType((string)element.Attribute("class"), true);
-                    item = (DataItem)Activator.CreateInstance(type, name);
+                case "signal":
+                    var facts = element.Attributes().Where(a => !new[] { "name", "id", "raw", "url", "version" }.Contains(a.Name.LocalName)).ToDictionary(a => a.Name.LocalName, a => a.Value);
+                    var lines = Encoding.UTF8.GetString(Raw(element, raw)).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    item = new SignalItem(name, new SignalFile(lines.Select(SignalFile.ParsePoint), name, facts));
                     break;
+                case "spectralField": item = new SpectralFieldItem(name, ReadSpectraFile(Raw(element, raw))); break;
+                case "msRaw": item = new MSRawItem(name, (string)element.Attribute("fileId"), ReadSpectraFile(Raw(element, raw))); break;
+                default: throw new InvalidDataException("Unknown item kind " + element.Name.LocalName);
             }
             foreach (var value in element.Elements("value"))
             {
@@ -151,7 +180,7 @@ namespace Dionex.BackupRestore.Engine
 
             foreach (var childElement in element.Elements().Where(e => e.Attribute("name") != null && e.Attribute("id") != null))
             {
-                var child = Read(childElement);
+                var child = Read(childElement, raw);
                 var list = item.ListFor(child);
                 list.InsertItem(list.Count, child);
                 child.AttachTo(item);
@@ -159,6 +188,53 @@ namespace Dionex.BackupRestore.Engine
                 if (injection != null) ReadCustomValues(injection.CustomFieldValuesInternal, childElement);
             }
             return item;
+        }
+
+        /// <summary>Keeps the MS raw files of the restored items at the file server of the vault they are now stored in.</summary>
+        public static void StoreRawFiles(DataItem item)
+        {
+            var msRaw = item as MSRawItem;
+            if (msRaw != null) RawFileServer.Store(item.DataSource.Name, msRaw.FileId, Bytes(msRaw));
+            var lists = item.ChildLists;
+            if (lists != null) foreach (var child in lists.Lists.SelectMany(l => l.Items).ToList()) StoreRawFiles(child);
+        }
+
+        private static byte[] Bytes(ISerializableBinaryData data)
+        {
+            using (var stream = new MemoryStream())
+            {
+                using (var writer = new BinaryWriter(stream)) data.WriteBinaryDataTo(writer);
+                return stream.ToArray();
+            }
+        }
+
+        private static void AddRaw(XElement element, IDictionary<string, byte[]> raw, byte[] content)
+        {
+            var path = string.Format("raw/{0}.txt", raw.Count + 1);
+            raw.Add(path, content);
+            element.Add(new XAttribute("raw", path));
+        }
+
+        private static byte[] Raw(XElement element, IDictionary<string, byte[]> raw)
+        {
+            byte[] content;
+            if (!raw.TryGetValue((string)element.Attribute("raw") ?? string.Empty, out content)) throw new InvalidDataException("The archive lacks the raw data of " + (string)element.Attribute("name"));
+            return content;
+        }
+
+        /// <summary>A spectra file read from its content (the reader takes a file).</summary>
+        private static SpectraFile ReadSpectraFile(byte[] content)
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(path, content);
+                return new SpectraFile(path);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         private static void Attribute(XElement element, string name, object value)

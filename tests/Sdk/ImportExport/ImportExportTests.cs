@@ -84,6 +84,10 @@ namespace Brimerel.Tests.Sdk.ImportExport
                 Assert.Equal(new[] { "Blank", "Standard 1", "Sample 1", "Sample 2" }, imported.Injections.Select(i => i.Name));
                 Assert.Equal(InjectionType.Blank, imported.Injections[0].InjectionType);
                 Assert.Equal("RA4", imported.Injections[3].Position.Value);
+                var standard = imported.Injections[1];
+                Assert.Equal(new[] { "UV_VIS_1", "UV_VIS_2" }, standard.Signals.Select(s => s.Name));
+                Assert.Equal(Get<IInjection>(factory, s_Calibration + "/Standard%201").Signals[0].DataPoints.Count, standard.Signals[0].DataPoints.Count);
+                Assert.Empty(standard.SpectralFields);
             });
             File.Delete(file);
         }
