@@ -12,7 +12,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
     /// <summary>
     /// Represents a custom Chromeleon 7 collection containing AuditTrailMessages.
     /// </summary>
-    internal class AuditTrailMessageList : AdapterItem<Dionex.Chromeleon.Data.AuditTrailMessageList>, IReadOnlyList<IAuditTrailMessage>
+    internal class AuditTrailMessageList : AdapterItem<Dionex.Chromeleon.Data.AuditTrailMessageList>, Interfaces.Common.Collections.IReadOnlyList<IAuditTrailMessage>
     {
         #region Member Variables
 
