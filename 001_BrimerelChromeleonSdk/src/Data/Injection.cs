@@ -12,9 +12,7 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Evaluation;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types.Collections;
-#if REPORTS
 using Brimerel.Chromeleon.Sdk.Evaluation;
-#endif
 using Brimerel.Chromeleon.Sdk.Properties;
 using Brimerel.Chromeleon.Sdk.Types;
 using Brimerel.Chromeleon.Sdk.Types.Collections;
@@ -304,7 +302,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
             }
         }
 
-#if RAW_DATA
         public IEnumerable<string> GetAvailableChannelNames(
             bool evaluationChannelsOnly, bool onlyMs)
         {
@@ -332,7 +329,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             return ChannelHelpers.GetAvailableChannelNames(acm, context);
         }
-#endif
 
         #region IInjection Members
 
@@ -640,7 +636,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
         /// <see cref="IInjection.IsLocked"/>
         public bool IsLocked => Adaptee.SingleInjectionLocked;
 
-#if INSTRUMENT_METHODS
         /// <see cref="IInjection.InstrumentMethod"/>
         public IInstrumentMethod InstrumentMethod
         {
@@ -666,7 +661,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return null;
             }
         }
-#endif
 
         /// <see cref="IInjection.InstrumentMethodName"/>
         public IStringValue InstrumentMethodName
@@ -870,7 +864,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
         #endregion Members
 
-#if REPORTS
         /// <summary>
         /// Evaluates a formula for the given context with invariant parser localization.
         /// </summary>
@@ -878,9 +871,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
         {
             return Evaluate(formula, context, ParserLocalization.Invariant);
         }
-#endif
 
-#if REPORTS
         /// <summary>
         /// Evaluates a formula for this injection with invariant parser localization.
         /// </summary>
@@ -888,9 +879,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
         {
             return Evaluate(formula, ParserLocalization.Invariant);
         }
-#endif
 
-#if REPORTS
         /// <summary>
         /// Evaluates a formula for this injection.
         /// </summary>
@@ -917,9 +906,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return new ReportValue(value);
             }
         }
-#endif
 
-#if REPORTS
         private Tuple<Dionex.Chromeleon.Data.IChannel, Dionex.Chromeleon.Data.IComponent> GetChannelInfo(string channelName, string peakName)
         {
             Dionex.Chromeleon.Data.IComponent cmComponent = null;
@@ -947,9 +934,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             // signal by channel name alone and evaluates without a component.
             return null;
         }
-#endif
 
-#if REPORTS
         private Dionex.Chromeleon.Data.IComponent GetComponent(Dionex.Chromeleon.Data.IChannel channel, string peakName)
         {
             if (channel == null)
@@ -977,9 +962,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             // first component with that name, and if no name matches, return null.
             return assignedComponent ?? peak.FirstOrDefault();
         }
-#endif
 
-#if REPORTS
         /// <summary>
         /// Evaluates a formula for the channel and peak given by the context.
         /// </summary>
@@ -1070,7 +1053,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 return new ReportValue(value);
             }
         }
-#endif
 
         /// <summary>
         /// <see cref="ISupportCustomFields.GetFieldDefinition(string)"/>

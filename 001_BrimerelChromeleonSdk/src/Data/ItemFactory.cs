@@ -66,11 +66,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
 		public IInstrumentMethod CreateInstrumentMethod(string name, IInstrument instrument, ScriptType scriptType)
 		{
-#if INSTRUMENT_METHODS
 			return new InstrumentMethod(name, instrument, scriptType);
-#else
-			throw NotInBuild.Part(9);
-#endif
 		}
 
 		/// <summary>
@@ -103,6 +99,8 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			if (adaptee is Dionex.Chromeleon.Data.ISpectraLibrary) return new SpectraLibrary((Dionex.Chromeleon.Data.ISpectraLibrary)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.ILibrarySpectrum) return new LibrarySpectrum((Dionex.Chromeleon.Data.ILibrarySpectrum)adaptee);
 			if (adaptee is Dionex.Chromeleon.Data.IReferenceSpectrum) return new ReferenceSpectrum((Dionex.Chromeleon.Data.IReferenceSpectrum)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.IReportDefinition) return new ReportTemplate((Dionex.Chromeleon.Data.IReportDefinition)adaptee);
+			if (adaptee is Dionex.Chromeleon.Data.ElectronicReport) return new ElectronicReport((Dionex.Chromeleon.Data.ElectronicReport)adaptee);
 			return new GenericDataItem(adaptee);
 		}
 	}

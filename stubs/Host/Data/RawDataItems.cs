@@ -22,7 +22,7 @@ namespace Dionex.Chromeleon.Data
         IChromatogram Chromatogram { get; }
     }
 
-    public interface IChromatogram : IDataItem
+    public partial interface IChromatogram : IDataItem
     {
         ISignal Signal { get; }
         ISignalReader SignalReader { get; }
@@ -115,7 +115,7 @@ namespace Dionex.Chromeleon.Data
     }
 
     /// <summary>The chromatogram of a signal (its parent) in an injection.</summary>
-    public class ChromatogramItem : DataItem, IChromatogram
+    public partial class ChromatogramItem : DataItem, IChromatogram
     {
         public ChromatogramItem(string name) : base(name) { }
 
