@@ -16,6 +16,7 @@ namespace Dionex.BackupRestore.Engine
     using Dionex.Chromeleon.Data;
     using Dionex.Chromeleon.Data.Common.RawFileService;
     using Dionex.Chromeleon.RawData;
+    using Dionex.Common.Controls.SpreadsheetControl;
 
     internal static class ItemArchive
     {
@@ -27,7 +28,7 @@ namespace Dionex.BackupRestore.Engine
             { typeof(SubFolder), "folder" }, { typeof(Sequence), "sequence" }, { typeof(Injection), "injection" },
             { typeof(ProcessingMethodItem), "processingMethod" }, { typeof(Procedure), "workflow" }, { typeof(InjectionQueryDataItem), "query" },
             { typeof(ReportDefinitionItem), "reportDefinition" }, { typeof(DataPresentationLayout), "viewSettings" }, { typeof(AssociatedFile), "file" },
-            { typeof(SignalItem), "signal" }, { typeof(SpectralFieldItem), "spectralField" }, { typeof(MSRawItem), "msRaw" }
+            { typeof(ElectronicReport), "electronicReport" }, { typeof(SignalItem), "signal" }, { typeof(SpectralFieldItem), "spectralField" }, { typeof(MSRawItem), "msRaw" }
         };
 
         /// <summary>The number of items in the tree of the item (itself and all its descendants written).</summary>
@@ -98,6 +99,16 @@ namespace Dionex.BackupRestore.Engine
             {
                 element.Add(new XElement("xmlData", query.XmlData));
             }
+            var definition = item as ReportDefinitionItem;
+            if (definition != null)
+            {
+                element.Add(new XElement("print", new XAttribute("toFile", definition.PrintSettings.PrintToFile), new XAttribute("file", definition.PrintSettings.PrintFileName ?? string.Empty)));
+                element.Add(new XElement("export", new XAttribute("location", definition.ExportSettings.Location ?? string.Empty),
+                    definition.ExportSettings.Formats.Where(f => f.Value.Enabled).Select(f => new XAttribute(f.Key, f.Value.Parameters.FileNameFormula ?? string.Empty))));
+                element.Add(WriteSheets(definition.Sheets, false));
+            }
+            var report = item as ElectronicReport;
+            if (report != null) element.Add(WriteSheets(report.Pages, true));
             var signal = item as SignalItem;
             if (signal != null)
             {
@@ -130,7 +141,8 @@ namespace Dionex.BackupRestore.Engine
                 case "processingMethod": item = new ProcessingMethodItem(name, string.Empty); break;
                 case "workflow": item = new Procedure(name, string.Empty); break;
                 case "query": item = new InjectionQueryDataItem(name, (string)element.Element("xmlData")); break;
-                case "reportDefinition": item = new ReportDefinitionItem(name); break;
+                case "reportDefinition": item = ReportDefinitionItem.Read(element); break;
+                case "electronicReport": item = new ElectronicReport(name, ReportDefinitionItem.Read(element).Sheets); break;
                 case "viewSettings": item = new DataPresentationLayout(name); break;
                 case "file": item = new AssociatedFile(name); break;
                 case "signal":
@@ -234,6 +246,31 @@ namespace Dionex.BackupRestore.Engine
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        /// <summary>Sheets in the form of the data folder's report templates; frozen pages keep their values, not their formulas.</summary>
+        private static IEnumerable<XElement> WriteSheets(IEnumerable<Worksheet> sheets, bool frozen)
+        {
+            foreach (var sheet in sheets)
+            {
+                var element = new XElement("sheet", new XAttribute("name", sheet.Name), new XAttribute("protected", sheet.Protected));
+                Attribute(element, "leftHeader", sheet.PageSetup.LeftHeader);
+                Attribute(element, "centerHeader", sheet.PageSetup.CenterHeader);
+                Attribute(element, "rightHeader", sheet.PageSetup.RightHeader);
+                Attribute(element, "leftFooter", sheet.PageSetup.LeftFooter);
+                Attribute(element, "centerFooter", sheet.PageSetup.CenterFooter);
+                Attribute(element, "rightFooter", sheet.PageSetup.RightFooter);
+                foreach (var cell in sheet.Cells)
+                {
+                    var written = new XElement("cell", new XAttribute("address", CellAddress.Format(cell.Key.Item1, cell.Key.Item2)));
+                    Attribute(written, "format", cell.Value.NumberFormat);
+                    if (cell.Value.IsReportFormula && !frozen) written.Add(new XAttribute("formula", cell.Value.Formula.TrimStart('=')));
+                    else if (cell.Value.Value is double) written.Add(new XAttribute("number", cell.Value.Value));
+                    else Attribute(written, "value", cell.Value.Value == null ? null : Convert.ToString(cell.Value.Value, s_Invariant));
+                    element.Add(written);
+                }
+                yield return element;
             }
         }
 
