@@ -1,12 +1,9 @@
 using System;
 using System.Windows.Forms;
-using Dionex.DataInterfaces.Instrument;
 using log4net;
 using Brimerel.Chromeleon.Sdk.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
-using Brimerel.Chromeleon.Sdk.Interfaces.Editors;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
-using Brimerel.Chromeleon.Sdk.Interfaces.Jobs;
 
 namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
 {
