@@ -27,11 +27,16 @@ namespace Dionex.Chromeleon.InstrumentMethodEditor
         }
 
         /// <summary>
-        /// Connects to the instrument and calls <paramref name="finished"/> when the connection has
-        /// completed or failed: on the owner's thread once it has a window, else on the connecting one.
+        /// Connects to the instrument and calls <paramref name="finished"/> on the owner's thread (through
+        /// its message loop) when the connection has completed or failed.
         /// </summary>
         public static void Connect(Control owner, IInstrument instrument, Action<IInstrument> finished)
         {
+            // The result comes back through the owner's window, so it gets one now.
+            if (!owner.IsHandleCreated)
+            {
+                var window = owner.Handle;
+            }
             PropertyChangedEventHandler handler = null;
             handler = (sender, e) =>
             {
@@ -41,8 +46,7 @@ namespace Dionex.Chromeleon.InstrumentMethodEditor
                     return;
                 }
                 instrument.PropertyChanged -= handler;
-                if (owner.IsHandleCreated) owner.BeginInvoke(finished, instrument);
-                else finished(instrument);
+                if (!owner.IsDisposed) owner.BeginInvoke(finished, instrument);
             };
             instrument.PropertyChanged += handler;
             ((IConnectable)instrument).ConnectAsync(s_Demands);

@@ -144,8 +144,13 @@ namespace Dionex.Chromeleon.InstrumentViews
 
         private void OnInstrumentPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (IsHandleCreated) BeginInvoke((Action)RefreshView);
-            else RefreshView();
+            if (IsHandleCreated && !IsDisposed) BeginInvoke((Action)RefreshView);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && m_Instrument != null) m_Instrument.PropertyChanged -= OnInstrumentPropertyChanged;
+            base.Dispose(disposing);
         }
 
         private void Act(InstrumentViewToolbarVisibilityOptions option)
@@ -176,6 +181,7 @@ namespace Dionex.Chromeleon.InstrumentViews
         private void RefreshView()
         {
             var instrument = m_Instrument;
+            if (IsDisposed) return;
             var connected = instrument != null && instrument.Connection == Progress.Completed;
             foreach (ToolStripItem item in m_Toolbar.Items)
             {
