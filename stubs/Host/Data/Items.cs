@@ -55,11 +55,11 @@ namespace Dionex.Chromeleon.Data
     public interface IReportDefinitionList : IItemList<IReportDefinition>, IList<IReportDefinition> { bool ContainsKey(string name); }
     public interface IElectronicReport : IDataItem { }
     public interface IAuditTrail : IDataItem { }
-    public interface ISignal : IDataItem { }
+    public partial interface ISignal : IDataItem { }
     public interface ISignalList : IItemList<ISignal> { void Clear(); }
-    public interface ISpectralField : IDataItem { }
+    public partial interface ISpectralField : IDataItem { }
     public interface ISpectralFieldList : IItemList<ISpectralField> { void Clear(); }
-    public interface IMSRawItem : IDataItem { }
+    public partial interface IMSRawItem : IDataItem { }
     public interface IMSRawItemList : IItemList<IMSRawItem> { }
 
     public interface IElectronicSignature
@@ -173,7 +173,7 @@ namespace Dionex.Chromeleon.Data
         IStringValue Title { get; }
     }
 
-    public interface IProcedure : IParentItem
+    public partial interface IProcedure : IParentItem
     {
         string Description { get; set; }
         bool ShowDescriptionAtLaunch { get; set; }
@@ -251,7 +251,7 @@ namespace Dionex.Chromeleon.Data
         {
             m_Children = new ChildCollection(this, new ItemList<IFolder>(this), new ItemList<ISequence>(this), new ItemList<IProcessingMethod>(this), new ItemList<IInstrumentMethod>(this),
                 new ItemList<IProcedure>(this), new ItemList<IInjectionQueryDataItem>(this), new ReportDefinitionList(this),
-                new DataPresentationLayoutList(this), new AssociatedFileList(this));
+                new DataPresentationLayoutList(this), new AssociatedFileList(this), new ItemList<ISpectraLibrary>(this));
         }
 
         public IChildCollection Children { get { return m_Children; } }
@@ -641,7 +641,7 @@ namespace Dionex.Chromeleon.Data
     }
 
     /// <summary>A workflow (eWorkflow): how a sequence is made for an instrument.</summary>
-    public class Procedure : FolderBase, IProcedure
+    public partial class Procedure : FolderBase, IProcedure
     {
         private static readonly TypeString s_TextType = new TypeString(64, string.Empty, null);
         private string m_Description;
@@ -704,6 +704,10 @@ namespace Dionex.Chromeleon.Data.Common
             new ItemTypeInfo(typeof(ISpectralField), "Spectral Field", "Spectral Fields"),
             new ItemTypeInfo(typeof(IMSRawItem), "MS Raw Data", "MS Raw Data"),
             new ItemTypeInfo(typeof(IComponent), "Component", "Components"),
+            new ItemTypeInfo(typeof(IChromatogram), "Chromatogram", "Chromatograms"),
+            new ItemTypeInfo(typeof(ISpectraLibrary), "Spectra Library", "Spectra Libraries"),
+            new ItemTypeInfo(typeof(ILibrarySpectrum), "Library Spectrum", "Library Spectra"),
+            new ItemTypeInfo(typeof(IReferenceSpectrum), "Reference Spectrum", "Reference Spectra"),
         };
 
         public static readonly ItemTypeCollection KnownTypes = new ItemTypeCollection();
