@@ -77,16 +77,15 @@ namespace Brimerel.Chromeleon.SdkExample
             logon.DoSilentLogon("admin", "admin", logon.AvailableRoles.Single(r => r.Name == "Administrator"));
             {
                 var wizard = dialogs.CreateInstrumentMethodWizardDialog(instrument);
-                // The user names the method, sets the pump's flow and finishes.
+                // The user sets the pump's flow, goes on to the finish page and finishes.
                 Play(form =>
                 {
-                    var grid = (DataGridView)form.Controls.Find("Properties", true)[0];
+                    var grid = (DataGridView)form.Controls.Find("InitialValues", true)[0];
                     var flowRow = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (string)r.Cells[0].Value == "Pump.Flow");
                     if (flowRow == null) return false;
-                    form.Controls.Find("MethodName", true)[0].Text = "Wizard method";
                     flowRow.Cells[1].Value = "1.25";
-                    return Click(form, "Finish");
-                });
+                    return Click(form, "Next");
+                }, form => Click(form, "Finish"));
                 var result = wizard.ShowDialog();
                 var method = wizard.InstrumentMethod;
                 Console.WriteLine("Instrument method wizard: {0}, {1} for {2}", result, method.Name, method.InstrumentUri);

@@ -55,6 +55,7 @@ namespace Brimerel.Chromeleon.SdkExample
                 RawDataExample.Run();
                 InstrumentMethodExample.Run();
                 ReportsExample.Run();
+                ImportExportExample.Run();
                 if (args.Contains("--dialogs")) DialogsExample.Run();
             }
             Console.WriteLine("Scope closed");
