@@ -34,7 +34,8 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ObjectPicker
             { ItemTypeId.Procedure, typeof(IProcedure) }, { ItemTypeId.InjectionQuery, typeof(IInjectionQueryDataItem) },
             { ItemTypeId.ReportDefinition, typeof(IReportDefinition) }, { ItemTypeId.DataPresentationLayout, typeof(IDataPresentationLayout) },
             { ItemTypeId.AssociatedFile, typeof(IAssociatedFile) }, { ItemTypeId.ElectronicReport, typeof(IElectronicReport) },
-            { ItemTypeId.Signal, typeof(ISignal) }, { ItemTypeId.SpectralField, typeof(ISpectralField) }
+            { ItemTypeId.Signal, typeof(ISignal) }, { ItemTypeId.SpectralField, typeof(ISpectralField) },
+            { ItemTypeId.InstrumentMethod, typeof(IInstrumentMethod) }
         };
 
         private readonly List<ItemTypeId> m_Filters = new List<ItemTypeId>();
