@@ -4,6 +4,7 @@ using Dionex.Common.Controls.SpreadsheetControl;
 using Brimerel.Chromeleon.Sdk.Interfaces.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Properties;
+using ValueType = Brimerel.Chromeleon.Sdk.Interfaces.Data.ValueType;
 
 namespace Brimerel.Chromeleon.Sdk.Data
 {
@@ -64,11 +65,11 @@ namespace Brimerel.Chromeleon.Sdk.Data
         }
 
         /// <summary>
-        /// The kind of the cell's value (a boxed <see cref="CellValueType"/>).
+        /// The kind of the cell's value, as the spreadsheet gives it.
         /// </summary>
         public ValueType ValueType
         {
-            get { return SpreadsheetCell.ValueType; }
+            get { return (ValueType)SpreadsheetCell.ValueType; }
         }
 
         public string Formula
