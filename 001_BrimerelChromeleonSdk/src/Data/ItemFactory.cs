@@ -1,7 +1,9 @@
 using System;
 using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Evaluation;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
+using Brimerel.Chromeleon.Sdk.Interfaces.Evaluation;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
 
 namespace Brimerel.Chromeleon.Sdk.Data
@@ -67,6 +69,26 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		public IInstrumentMethod CreateInstrumentMethod(string name, IInstrument instrument, ScriptType scriptType)
 		{
 			return new InstrumentMethod(name, instrument, scriptType);
+		}
+
+		public IEvaluationContext CreateEvaluationContext()
+		{
+			return new EvaluationContext();
+		}
+
+		public IEvaluationContext CreateEvaluationContext(string channelName)
+		{
+			return new EvaluationContext(channelName);
+		}
+
+		public IEvaluationContext CreateEvaluationContext(string channelName, string peakName)
+		{
+			return new EvaluationContext(channelName, peakName);
+		}
+
+		public IEvaluationContext CreateEvaluationContext(string channelName, int peakIndex)
+		{
+			return new EvaluationContext(channelName, peakIndex);
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -54,6 +54,8 @@ namespace Brimerel.Tests.Sdk.Reports
                 Assert.True(unknown.IsError);
                 Assert.Throws<FormulaEvaluationException>(() => unknown.StringValue);
                 Assert.Throws<FormulaEvaluationException>(() => sequence.Evaluate("inj.name").NumericValue);
+                var context = CmSdk.GetItemFactory().CreateEvaluationContext();
+                Assert.Equal("Sample 1", sequence.Injections[2].Evaluate("inj.name", context).StringValue);
             });
         }
 

@@ -2,6 +2,7 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
 {
     using System;
     using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
+    using Brimerel.Chromeleon.Sdk.Interfaces.Evaluation;
     using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
 
     /// <summary>
@@ -38,5 +39,25 @@ namespace Brimerel.Chromeleon.Sdk.Interfaces.Data
         /// Creates an instrument method for the instrument, with an empty script of the type.
         /// </summary>
         IInstrumentMethod CreateInstrumentMethod(string name, IInstrument instrument, ScriptType scriptType);
+
+        /// <summary>
+        /// Creates an evaluation context without channel or peak.
+        /// </summary>
+        IEvaluationContext CreateEvaluationContext();
+
+        /// <summary>
+        /// Creates an evaluation context for the channel.
+        /// </summary>
+        IEvaluationContext CreateEvaluationContext(string channelName);
+
+        /// <summary>
+        /// Creates an evaluation context for the peak of the channel with that name.
+        /// </summary>
+        IEvaluationContext CreateEvaluationContext(string channelName, string peakName);
+
+        /// <summary>
+        /// Creates an evaluation context for the peak of the channel with that index.
+        /// </summary>
+        IEvaluationContext CreateEvaluationContext(string channelName, int peakIndex);
     }
 }
