@@ -28,7 +28,7 @@ namespace Brimerel.Chromeleon.Sdk.Common
 
       if (cmServiceSetup != null)
       {
-        cmServiceSetup.CmServiceRegistration(new ServiceRegistration(builder));
+        cmServiceSetup.CmServiceRegistration(new ServiceResolver.ServiceRegistration(builder));
       }
 
       builder.RegisterType<Instruments.InstrumentAccess>().As<Interfaces.Instruments.IInstrumentAccess>().SingleInstance();
@@ -46,28 +46,5 @@ namespace Brimerel.Chromeleon.Sdk.Common
     }
 
     #endregion
-
-    /// <summary>
-    /// Hands the setup action singleton registrations only.
-    /// </summary>
-    private class ServiceRegistration : ICmServiceRegistration
-    {
-      private readonly ContainerBuilder m_ContainerBuilder;
-
-      public ServiceRegistration(ContainerBuilder containerBuilder)
-      {
-        m_ContainerBuilder = containerBuilder;
-      }
-
-      public void RegisterSingleton<T>(T impl) where T : class
-      {
-        m_ContainerBuilder.RegisterInstance(impl).As<T>().SingleInstance();
-      }
-
-      public void RegisterSingleton<T1, T2, Timpl>() where Timpl : T1, T2
-      {
-        m_ContainerBuilder.RegisterType<Timpl>().As<T1>().As<T2>().SingleInstance();
-      }
-    }
   }
 }

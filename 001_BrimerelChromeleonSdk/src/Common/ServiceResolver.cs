@@ -96,7 +96,7 @@ namespace Brimerel.Chromeleon.Sdk.Common
     /// <summary>
     /// Exposes only singleton registration to setup actions.
     /// </summary>
-    private class ServiceRegistration : ICmServiceRegistration
+    internal class ServiceRegistration : ICmServiceRegistration
     {
       private readonly ContainerBuilder m_ContainerBuilder;
 
