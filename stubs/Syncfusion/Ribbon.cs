@@ -82,7 +82,7 @@ namespace Syncfusion.Windows.Forms.Tools
 	public class ToolStripPanelItem : ToolStripControlHost
 	{
 		public ToolStripPanelItem()
-			: base(new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow, Dock = DockStyle.None, AutoSize = false, CanOverflow = false })
+			: base(new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = DockStyle.None, AutoSize = false, CanOverflow = false, LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow })
 		{
 		}
 

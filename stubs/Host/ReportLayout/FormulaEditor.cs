@@ -506,6 +506,9 @@ namespace Dionex.Chromeleon.UserInterface.CommonControls.ReportFormulaEditor.Edi
 
 		public event EventHandler FormulaChanged;
 
+		/// <summary>The size the designer gave the field.</summary>
+		public override Size GetPreferredSize(Size constrainingSize) => Size;
+
 		private FormulaTextBox Box => (FormulaTextBox)Control;
 
 		public FormulaEditLineModel Model => Box.Model;
