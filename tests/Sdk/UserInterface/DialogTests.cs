@@ -185,14 +185,29 @@ namespace Brimerel.Tests.Sdk.UserInterface
         }
 
         [Fact]
-        public void InstrumentMethodWizardIsRefusedWithoutThePrivilege()
+        public void InstrumentMethodWizardMakesAMethodOnlyWithThePrivilege()
         {
+            IInstrument instrument = null;
             Run("analyst", dialogs =>
             {
-                IInstrument instrument;
                 CmSdk.GetInstrumentAccess().TryFindInstrument(new Uri("ci://localhost/HPLC1"), out instrument);
                 var ex = Assert.Throws<MissingPrivilegeException>(() => dialogs.CreateInstrumentMethodWizardDialog(instrument));
                 Assert.Contains("CreateInstrumentMethod", ex.Message);
+            });
+            Run("admin", dialogs =>
+            {
+                CmSdk.GetInstrumentAccess().TryFindInstrument(new Uri("ci://localhost/HPLC1"), out instrument);
+                var wizard = dialogs.CreateInstrumentMethodWizardDialog(instrument);
+                Play(form =>
+                {
+                    var flow = Find<DataGridView>(form, "InitialValues").Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (string)r.Cells[0].Value == "Pump.Flow");
+                    if (flow == null) return false;
+                    flow.Cells[1].Value = "1.25";
+                    return Click(form, "Next");
+                }, form => Click(form, "Finish"));
+                Assert.Equal(DialogResult.OK, wizard.ShowDialog());
+                Assert.Equal(new Uri("ci://localhost/HPLC1"), wizard.InstrumentMethod.InstrumentUri);
+                Assert.Contains("Pump.Flow = 1.25", wizard.InstrumentMethod.Script.Stages.SelectMany(stage => stage.TimeSteps).SelectMany(time => time.Steps).Select(step => step.DisplayName));
             });
         }
 
