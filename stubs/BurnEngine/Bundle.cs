@@ -12,7 +12,6 @@ namespace BurnEngine
     internal sealed class BundlePackage
     {
         internal string Id;
-        internal string DisplayName;
         internal Version Version;
         internal string InstallCondition;
         internal bool Permanent;
@@ -60,7 +59,6 @@ namespace BurnEngine
                 bundle.Packages.Add(new BundlePackage
                 {
                     Id = (string)package.Attribute("Package"),
-                    DisplayName = (string)package.Attribute("DisplayName"),
                     Version = Burn.ParseVersionOrZero((string)package.Attribute("Version")),
                     InstallCondition = (string)package.Attribute("InstallCondition"),
                     Permanent = IsYes((string)package.Attribute("Permanent")),

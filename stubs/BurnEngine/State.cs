@@ -12,10 +12,8 @@ namespace BurnEngine
     internal sealed class InstalledBundle
     {
         internal string Id;
-        internal string UpgradeCode;
         internal Version Version;
         internal string Tag;
-        internal string DisplayName;
         internal bool PerMachine;
     }
 
@@ -68,10 +66,8 @@ namespace BurnEngine
                 .Select(item => new InstalledBundle
                 {
                     Id = (string)item.Attribute("Id"),
-                    UpgradeCode = (string)item.Attribute("UpgradeCode"),
                     Version = Burn.ParseVersionOrZero((string)item.Attribute("Version")),
                     Tag = (string)item.Attribute("Tag") ?? string.Empty,
-                    DisplayName = (string)item.Attribute("DisplayName"),
                     PerMachine = Bundle.IsYes((string)item.Attribute("PerMachine")),
                 }).ToList();
         }
@@ -154,13 +150,6 @@ namespace BurnEngine
         internal void UninstallPackage(string packageId)
         {
             PackageElement(packageId)?.Remove();
-            Save();
-        }
-
-        internal void RemoveDependent(string packageId, string bundleId)
-        {
-            var element = PackageElement(packageId);
-            if (element != null) RemoveDependent(element, bundleId, false);
             Save();
         }
 

@@ -183,7 +183,7 @@ namespace BurnEngine
 
             private bool ParseComparison()
             {
-                object left = ParseOperand(out bool leftIsVariable);
+                object left = ParseOperand();
                 SkipSpace();
                 bool ignoreCase = false;
                 int start = m_Position;
@@ -193,7 +193,7 @@ namespace BurnEngine
                     if (string.Compare(m_Text, m_Position, op, 0, op.Length, StringComparison.Ordinal) == 0)
                     {
                         m_Position += op.Length;
-                        object right = ParseOperand(out bool rightIsVariable);
+                        object right = ParseOperand();
                         return Compare(left, op, right, ignoreCase);
                     }
                 }
@@ -253,9 +253,8 @@ namespace BurnEngine
                 return long.TryParse(value as string, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out number);
             }
 
-            private object ParseOperand(out bool isVariable)
+            private object ParseOperand()
             {
-                isVariable = false;
                 SkipSpace();
                 if (m_Position >= m_Text.Length) throw new FormatException("Missing operand in condition: " + m_Text);
                 char c = m_Text[m_Position];
@@ -273,7 +272,6 @@ namespace BurnEngine
                 if (token.Length == 0) throw new FormatException($"Unexpected character '{c}' in condition: {m_Text}");
                 if (long.TryParse(token, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out long number)) return number;
                 if ((token[0] == 'v' || token[0] == 'V') && token.Length > 1 && char.IsDigit(token[1]) && ParseVersion(token) != null) return ParseVersion(token);
-                isVariable = true;
                 return m_Variables.Get(token);
             }
         }
