@@ -8,7 +8,7 @@ namespace Brimerel.Tests.Bootstrapper
     [Collection("Burn")]
     public class CommandLineTests
     {
-        private readonly TestEngine m_Engine = TestEngine.Start();
+        private readonly global::BurnEngine.Variables m_Variables = TestEngine.Start().Variables;
 
         private static CommandLine Parse(params string[] args)
         {
@@ -24,7 +24,7 @@ namespace Brimerel.Tests.Bootstrapper
 
             Assert.Empty(commandLine.Errors);
             Assert.Equal(new[] { "Wake-Up=yes", "Calibrate=no" }, commandLine.ConfigurationTasks.Select(task => task.ToString()));
-            Assert.Equal("Wake-Up=yes,Calibrate=no", m_Engine.Variables["BaPostInstallationTasks"]);
+            Assert.Equal("Wake-Up=yes,Calibrate=no", m_Variables.Get("BaPostInstallationTasks"));
         }
 
         [Fact]
@@ -44,8 +44,8 @@ namespace Brimerel.Tests.Bootstrapper
         {
             var commandLine = Parse(@"InstallFolder=C:\Apps", "WixBundleName=Other");
 
-            Assert.Equal(@"C:\Apps", m_Engine.Variables["InstallFolder"]);
-            Assert.False(m_Engine.Variables.ContainsKey("WixBundleName"));
+            Assert.Equal(@"C:\Apps", m_Variables.Get("InstallFolder"));
+            Assert.Null(m_Variables.Get("WixBundleName"));
             Assert.Contains("WixBundleName=Other", Assert.Single(commandLine.Errors).Message);
         }
 
@@ -83,11 +83,11 @@ namespace Brimerel.Tests.Bootstrapper
 
                 Assert.Empty(commandLine.Errors);
                 Assert.Equal(new[] { "tools", "unknown" }, commandLine.ResponseFile.Components.Select(component => component.Name));
-                Assert.Equal("D:\\Data", m_Engine.Variables["InstallFolder"]);
-                Assert.Equal("Wake-Up=yes", m_Engine.Variables["BaPostInstallationTasks"]);
+                Assert.Equal("D:\\Data", m_Variables.Get("InstallFolder"));
+                Assert.Equal("Wake-Up=yes", m_Variables.Get("BaPostInstallationTasks"));
                 // The property that may not be overridden and the unknown component are refused.
                 Assert.Equal(2, commandLine.ResponseFile.Errors.Count);
-                Assert.False(m_Engine.Variables.ContainsKey("WixBundleName"));
+                Assert.Null(m_Variables.Get("WixBundleName"));
             }
             finally
             {
