@@ -1,9 +1,9 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Brimerel.Tests.BurnEngine;
 using Xunit;
 
 namespace Brimerel.Tests.BaExtension
@@ -19,45 +19,16 @@ namespace Brimerel.Tests.BaExtension
         private const string FirewallBlocker = "We cannot determine the current status of the Windows Firewall";
         private const string QueueBlocker = "There are sequences or sequence queue operations running";
 
-        private readonly string m_Bundle = Path.Combine(Path.GetTempPath(), "be" + Guid.NewGuid().ToString("N").Substring(0, 8));
-
-        public ExtensionRuns()
-        {
-            Directory.CreateDirectory(m_Bundle);
-            foreach (string file in Directory.GetFiles(Path.Combine(RepositoryRoot, "examples", "SampleBundle")).Where(item => !item.EndsWith(".log") && !item.EndsWith("State.xml")))
-                File.Copy(file, Path.Combine(m_Bundle, Path.GetFileName(file)));
-        }
+        private readonly string m_Bundle = SampleBundleRuns.CopySampleBundle();
 
         public void Dispose()
         {
             Directory.Delete(m_Bundle, true);
         }
 
-        private static string RepositoryRoot
-        {
-            get
-            {
-                string folder = Path.GetDirectoryName(typeof(ExtensionRuns).Assembly.Location);
-                while (!File.Exists(Path.Combine(folder, "Brimerel.sln"))) folder = Path.GetDirectoryName(folder);
-                return folder;
-            }
-        }
-
-        /// <summary>Runs the engine unattended with a log file of its own; returns the log's text.</summary>
         private string Run(params string[] arguments)
         {
-            string log = Path.Combine(m_Bundle, "run" + Guid.NewGuid().ToString("N") + ".log");
-            string engine = Path.Combine(RepositoryRoot, "stubs", "BurnEngine", "bin", "Debug", "BurnEngine.exe");
-            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { engine, m_Bundle, "-quiet", "-log", log }.Concat(arguments).Select(item => "\"" + item + "\"")))
-            {
-                UseShellExecute = false,
-                WorkingDirectory = RepositoryRoot,
-            };
-            start.EnvironmentVariables.Remove("BURNENGINE_STATEFOLDER");
-            start.EnvironmentVariables.Remove("BURNENGINE_MACHINEFOLDER");
-            using (var process = Process.Start(start))
-                Assert.True(process.WaitForExit(120000), "the engine did not finish");
-            return File.ReadAllText(log);
+            return SampleBundleRuns.Run(m_Bundle, arguments);
         }
 
         /// <summary>The host's status file in its plainest form, with the given number of running queues.</summary>

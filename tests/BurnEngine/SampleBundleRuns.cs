@@ -15,15 +15,16 @@ namespace Brimerel.Tests.BurnEngine
     /// </summary>
     public sealed class SampleBundleRuns : IDisposable
     {
-        // Short: the application refuses an install folder path past its length limit.
-        private readonly string m_Bundle = Path.Combine(Path.GetTempPath(), "sb" + Guid.NewGuid().ToString("N").Substring(0, 8));
+        private readonly string m_Bundle = CopySampleBundle();
 
-        public SampleBundleRuns()
+        /// <summary>A copy of the sample bundle without its runs' files; the folder's path is short: the application refuses an install folder path past its length limit.</summary>
+        internal static string CopySampleBundle()
         {
-            string sample = Path.Combine(RepositoryRoot, "examples", "SampleBundle");
-            Directory.CreateDirectory(m_Bundle);
-            foreach (string file in Directory.GetFiles(sample).Where(item => !item.EndsWith(".log") && !item.EndsWith("State.xml")))
-                File.Copy(file, Path.Combine(m_Bundle, Path.GetFileName(file)));
+            string bundle = Path.Combine(Path.GetTempPath(), "sb" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(bundle);
+            foreach (string file in Directory.GetFiles(Path.Combine(RepositoryRoot, "examples", "SampleBundle")).Where(item => !item.EndsWith(".log") && !item.EndsWith("State.xml")))
+                File.Copy(file, Path.Combine(bundle, Path.GetFileName(file)));
+            return bundle;
         }
 
         public void Dispose()
@@ -41,8 +42,8 @@ namespace Brimerel.Tests.BurnEngine
             }
         }
 
-        /// <summary>Runs the engine with a log file of its own; returns the log's text.</summary>
-        private string Run(string bundle, params string[] arguments)
+        /// <summary>Runs the engine unattended with a log file of its own; returns the log's text.</summary>
+        internal static string Run(string bundle, params string[] arguments)
         {
             string log = Path.Combine(bundle, "run" + Guid.NewGuid().ToString("N") + ".log");
             var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(RepositoryRoot, "stubs", "BurnEngine", "bin", "Debug", "BurnEngine.exe"), bundle, "-quiet", "-log", log }.Concat(arguments).Select(item => "\"" + item + "\"")))
@@ -52,6 +53,7 @@ namespace Brimerel.Tests.BurnEngine
                 WorkingDirectory = RepositoryRoot,
             };
             start.EnvironmentVariables.Remove("BURNENGINE_STATEFOLDER");
+            start.EnvironmentVariables.Remove("BURNENGINE_MACHINEFOLDER");
             using (var process = Process.Start(start))
                 Assert.True(process.WaitForExit(120000), "the engine did not finish");
             return File.ReadAllText(log);
