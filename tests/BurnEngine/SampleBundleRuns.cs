@@ -93,6 +93,16 @@ namespace Brimerel.Tests.BurnEngine
         }
 
         [Fact]
+        public void HelpWritesTheOverridablePropertiesAndSwitchesAndInstallsNothing()
+        {
+            string log = Run(m_Bundle, "/?");
+
+            Assert.Contains("\t\tInstallFolder", log);
+            Assert.Contains(" /ib, /ignoreblockers", log);
+            Assert.Empty(InstalledPackages(m_Bundle));
+        }
+
+        [Fact]
         public void ResponseFilePicksComponentsPropertiesAndConfigurationTask()
         {
             string log = Run(m_Bundle, "/ib", "/rf:" + Path.Combine(m_Bundle, "Response.xml"));
