@@ -67,9 +67,6 @@ namespace Brimerel.Chromeleon.Sdk.Common
 		}
 
 		/// <summary>
-		/// Indicates if an SDK security scope is open
-		/// </summary>
-		/// <summary>
 		/// The licence that the scope's licence client holds; null while it holds none.
 		/// </summary>
 		internal static ILicenseInfo CurrentLicenseInfo
@@ -81,6 +78,9 @@ namespace Brimerel.Chromeleon.Sdk.Common
 			}
 		}
 
+		/// <summary>
+		/// Indicates if an SDK security scope is open
+		/// </summary>
 		internal static bool HasCurrentScope
 		{
 			get

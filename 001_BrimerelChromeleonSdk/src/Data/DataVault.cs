@@ -26,7 +26,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// Wraps a data vault (data source) as an SDK parent item, enforcing read-only locking,
     /// privilege checks and lazy adaptation of global custom fields.
     /// </summary>
-    internal partial class DataVault : ParentItem<Dionex.Chromeleon.Data.IDataSource>, IDataVault
+    internal class DataVault : ParentItem<Dionex.Chromeleon.Data.IDataSource>, IDataVault
     {
         private FieldDefinitionCollection m_GlobalCustomFieldCollectionAdapter;
 

@@ -25,7 +25,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// <summary>
     /// Represents one injection from a sequence.
     /// </summary>
-    internal partial class Injection : ParentItem<Dionex.Chromeleon.Data.IInjection>, IInjection, ISupportCustomFields
+    internal class Injection : ParentItem<Dionex.Chromeleon.Data.IInjection>, IInjection, ISupportCustomFields
     {
         #region Constructors
 

@@ -45,7 +45,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// <summary>
     /// A Chromeleon <see cref="ISequence">Sequence</see>.
     /// </summary>
-    internal partial class Sequence : ParentItem<Dionex.Chromeleon.Data.ISequence>, ISequence
+    internal class Sequence : ParentItem<Dionex.Chromeleon.Data.ISequence>, ISequence
     {
         static readonly ILog s_Logger = LogManager.GetLogger(typeof(Sequence));
 

@@ -29,7 +29,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// SDK wrapper around a stored workflow procedure; property setters go through SetPropertyValue
     /// and sequence creation checks privileges before doing anything else.
     /// </summary>
-    internal partial class Workflow : ParentItem<IProcedure>, IWorkflow
+    internal class Workflow : ParentItem<IProcedure>, IWorkflow
     {
         private IInstrumentAccessHelper m_InstrumentCreation;
 

@@ -1,6 +1,6 @@
 // Stand-in for the host's data layer (Dionex.Chromeleon.Data, Dionex.Chromeleon.Common.InjectionQuery):
 // the data vault servers of this machine, read from the plain data folder shipped beside the stand-in
-// (Content/DataVaults.xml, or the file that BRIMEREL_DATAVAULTS names), item lookup by URL, and the
+// (DataVaults/DataVaults.xml, or the file that BRIMEREL_DATAVAULTS names), item lookup by URL, and the
 // injection query that searches a data vault's injections.
 namespace Dionex.Chromeleon.Data
 {

@@ -81,9 +81,6 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			return GetEnumerator();
 		}
 
-        /// <summary>
-        /// Gets the element at the requested index
-        /// </summary>
 		/// <summary>
 		/// Gets the position of the item in the list, or -1
 		/// </summary>
@@ -110,6 +107,9 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 			return IndexOf(item) >= 0;
 		}
 
+        /// <summary>
+        /// Gets the element at the requested index
+        /// </summary>
 		public TItemAdapter this[int index] => (index < 0 || index >= Adaptee.Count) ? null : GetItemAdapter(Adaptee[index]);
 
 		public int Count => Adaptee.Count;
