@@ -1,5 +1,6 @@
 // Example of the SDK: opens the scope, checks values against a numeric type, converts between units,
-// logs on (with --logon-form through the logon form, under Xvfb), checks privileges, uses a token and asks for a licence.
+// logs on (with --logon-form through the logon form, under Xvfb), checks privileges, uses a token and asks for a licence,
+// works on the data vaults; the other sections are in the files beside this one.
 using System;
 using System.Collections.Generic;
 using System.Linq;

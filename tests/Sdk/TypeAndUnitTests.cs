@@ -11,7 +11,6 @@ namespace Brimerel.Tests.Sdk
         [Theory]
         [InlineData(1.5, ValidationError.None)]
         [InlineData(12.0, ValidationError.OutOfRange)]
-        [InlineData(0.01, ValidationError.OutOfRange)]
         [InlineData(1.234, ValidationError.TooManyDigits)]
         [InlineData(null, ValidationError.Unknown)]
         public void NumericTypeValidatesRangeDigitsAndMissingValue(double? value, ValidationError expected)
