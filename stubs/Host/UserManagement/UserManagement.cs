@@ -183,9 +183,6 @@ namespace Dionex.Chromeleon.Common.UserManagement.Logon
 
         public static UserManagementApplicationType ApplicationType { get; set; }
 
-        /// <summary>The text given with the last logoff.</summary>
-        public static string LastLogoffInformation { get; private set; }
-
         public static bool IsUserModeEnabled
         {
             get { Load(); return s_UserMode; }
@@ -293,7 +290,6 @@ namespace Dionex.Chromeleon.Common.UserManagement.Logon
                     throw new NotLoggedOnException("No user is logged on.");
                 }
                 s_LoggedOn = null;
-                LastLogoffInformation = additionalInformation;
             }
         }
 
