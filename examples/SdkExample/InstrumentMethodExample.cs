@@ -12,6 +12,7 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodData;
 using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
+using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
 
 namespace Brimerel.Chromeleon.SdkExample
@@ -80,6 +81,18 @@ namespace Brimerel.Chromeleon.SdkExample
             factory.TryGetItem(method.Url, out stored);
             Console.WriteLine("Stored as {0}: {1} stages", stored.Url, stored.Script.Stages.Count());
 
+            // An online-control method checked and run on the instrument (under control); a separation method is not run.
+            var prime = factory.CreateInstrumentMethod("Prime", instrument, ScriptType.OnlineControl);
+            prime.Script.Stages.GetOrInsertStage(OnlineControlStage.ImmediateCommands).TimeSteps[0].Steps.Add(prime.Script.ElementFactory.CreateStep("Pump.Flow", "0.8"));
+            Console.WriteLine("Check Prime: {0}", Describe(instrument.CheckMethod(prime, MethodCheckOption.SemanticCheck)));
+            Console.WriteLine("Run Prime without control: {0}", Describe(instrument.ExecuteMethod(prime, false)));
+            instrument.TakeControl();
+            Console.WriteLine("Run Prime: {0}", Describe(instrument.ExecuteMethod(prime, false)));
+            string primed;
+            instrument.TryGetPropertyValue("Pump.Flow", PropertyValueFormatOption.None, out primed);
+            Console.WriteLine("Pump.Flow = {0}; run Gradient: {1}", primed, Describe(instrument.ExecuteMethod(stored, false)));
+            instrument.ReleaseControl();
+
             logon.DoSilentLogon("analyst", "analyst", logon.AvailableRoles.Single(r => r.Name == "Analyst"));
             try
             {
@@ -95,6 +108,12 @@ namespace Brimerel.Chromeleon.SdkExample
         private static string Describe(IValidationResult result)
         {
             return result.IsValid ? "valid" : "refused: " + result.ErrorMessage;
+        }
+
+        private static string Describe(IReadyCheckResults results)
+        {
+            var items = results.Items.ToList();
+            return items.Count == 0 ? "done" : string.Join("; ", items.Select(i => i.Level + " " + i.Message));
         }
 
         private static void PrintScript(IScript script)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Brimerel.Chromeleon.Sdk.Common;
+using Brimerel.Chromeleon.Sdk.Interfaces.Data.InstrumentMethodScript;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Common;
 using Brimerel.Chromeleon.Sdk.Interfaces.Instruments.Queue;
@@ -138,6 +139,27 @@ namespace Brimerel.Tests.Sdk.Instruments
                     instrument.TryGetPropertyValue("Pump.Motor", PropertyValueFormatOption.None, out motor);
                     Assert.Equal("On", motor);
                 });
+            }
+        }
+
+        [Fact]
+        public void ChecksAndRunsOnlineControlMethodsOnly()
+        {
+            using (new CmSdkScope())
+            {
+                CmSdk.Logon.DoSilentLogon("admin", "admin", CmSdk.Logon.AvailableRoles.Single(r => r.Name == "Administrator"));
+                Controlled(instrument =>
+                {
+                    var factory = CmSdk.GetItemFactory();
+                    var method = factory.CreateInstrumentMethod("Prime", instrument, ScriptType.OnlineControl);
+                    method.Script.Stages.GetOrInsertStage(OnlineControlStage.ImmediateCommands).TimeSteps[0].Steps.Add(method.Script.ElementFactory.CreateStep("Pump.Flow", "0.8"));
+                    Assert.Empty(instrument.CheckMethod(method, MethodCheckOption.SemanticCheck).Items);
+                    Assert.Empty(instrument.ExecuteMethod(method, false).Items);
+                    Assert.Equal(0.8, ((INumericProperty)instrument.RootSymbol.FindChild("Pump.Flow")).OnlineValue);
+                    var separation = factory.CreateInstrumentMethod("Gradient", instrument, ScriptType.SeparationMethod);
+                    Assert.True(Has(instrument.ExecuteMethod(separation, false), AuditLevel.Warning));
+                });
+                CmSdk.Logon.DoLogoff();
             }
         }
 
