@@ -140,6 +140,7 @@ namespace Dionex.Chromeleon.InstrumentViews
             {
                 item.Available = (m_ToolbarVisibility & (InstrumentViewToolbarVisibilityOptions)item.Tag) != 0;
             }
+            m_Toolbar.PerformLayout();
         }
 
         private void OnInstrumentPropertyChanged(object sender, PropertyChangedEventArgs e)
