@@ -706,8 +706,6 @@ namespace Dionex.Chromeleon.Instruments.Client
     /// <summary>A queue entry: a sequence and its run state.</summary>
     public class SequenceQueueUiItem : ISequenceQueueUiItem
     {
-        private int m_Suspended;
-
         public SequenceQueueUiItem(Uri sequenceUri) { SequenceUri = sequenceUri; }
 
         public Uri SequenceUri { get; }
@@ -716,10 +714,9 @@ namespace Dionex.Chromeleon.Instruments.Client
         public bool Equilibrate { get; set; }
         public bool IsRunning => RunState == SequenceQueueItemState.Running || RunState == SequenceQueueItemState.Paused;
         public DateTimeOffset? StartTime { get; set; }
-        public bool UpdatesSuspended => m_Suspended > 0;
-
-        public void SuspendServerUpdates() => Interlocked.Increment(ref m_Suspended);
-        public void ResumeServerUpdates() => Interlocked.Decrement(ref m_Suspended);
+        // The stand-in's server sends no item updates to hold back.
+        public void SuspendServerUpdates() { }
+        public void ResumeServerUpdates() { }
 
         public ISequenceQueueUiItem Synthesize(DateTimeOffset? startTime) =>
             new SequenceQueueUiItem(SequenceUri) { RunState = RunState, Equilibrate = Equilibrate, StartTime = startTime };

@@ -104,13 +104,11 @@ namespace Dionex.Chromeleon.Data.Common.RawFileService
             DataSourceName = dataSourceName;
             FileId = fileId;
             Hash = hash;
-            FileType = fileType;
         }
 
         public string DataSourceName { get; private set; }
         public string FileId { get; private set; }
         public string Hash { get; private set; }
-        public FileTypeEx FileType { get; private set; }
     }
 
     public interface IFileInformation
