@@ -419,7 +419,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 					{
 						// The command runs as a throwaway online control method, placed as the
 						// only step added to the first time step of the Execute stage.
-						IMethod method = MethodFactory.CreateMethod(this.Adaptee.SymbolTable, MethodType.OnlineControl);
+						IMethod method = MethodFactory.CreateMethod(this.Adaptee.SymbolTable, MethodType.OnlineControlMethod);
 						IStageNode stage = method.GetStage(OnlineControlStage.Execute.ToString(), true, SyntaxNodeEditContext.None);
 
 						ITimeStepNode timeStep = stage.Children[0] as ITimeStepNode;
@@ -491,7 +491,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 				{
 					try
 					{
-						IMethod method = MethodFactory.CreateMethod(this.Adaptee.SymbolTable, MethodType.OnlineControl);
+						IMethod method = MethodFactory.CreateMethod(this.Adaptee.SymbolTable, MethodType.OnlineControlMethod);
 						IStageNode stage = method.GetStage(OnlineControlStage.Execute.ToString(), true, SyntaxNodeEditContext.None);
 
 						ITimeStepNode timeStep = stage.Children[0] as ITimeStepNode;

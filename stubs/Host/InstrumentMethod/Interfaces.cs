@@ -13,6 +13,7 @@ namespace Dionex.Chromeleon.InstrumentMethod.Interfaces
     {
         SeparationMethod,
         OnlineControl,
+        OnlineControlMethod = OnlineControl,
     }
 
     /// <summary>The stages of an online-control method, in the order in which they run.</summary>
