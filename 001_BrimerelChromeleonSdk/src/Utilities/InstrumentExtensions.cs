@@ -455,10 +455,6 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
             }
         }
 
-        /// <summary>Gets the SDK wrapper for the adaptee.</summary>
-        /// <param name="auditLevel">The adaptee.</param>
-        /// <returns>The SDK wrapper.</returns>
-        /// <exception cref="ArgumentOutOfRangeException"><paramref name="auditLevel"/> is unknown.</exception>
         /// <summary>
         /// The reverse of the mapping below; Unknown is the host's None.
         /// </summary>
@@ -495,6 +491,10 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
             }
         }
 
+        /// <summary>Gets the SDK wrapper for the adaptee.</summary>
+        /// <param name="auditLevel">The adaptee.</param>
+        /// <returns>The SDK wrapper.</returns>
+        /// <exception cref="ArgumentOutOfRangeException"><paramref name="auditLevel"/> is unknown.</exception>
         internal static AuditLevel GetSdkWrapper(this Dionex.Chromeleon.Common.Symbols.Interfaces.AuditLevel auditLevel)
         {
             // Unlike the other converters, this one is internal and is not reachable by toolkit
