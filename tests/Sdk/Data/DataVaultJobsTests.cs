@@ -6,6 +6,7 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
 using Xunit;
+using static Brimerel.Tests.Sdk.LoggedOn;
 
 namespace Brimerel.Tests.Sdk.Data
 {
@@ -13,31 +14,6 @@ namespace Brimerel.Tests.Sdk.Data
     [Collection(SdkScopeCollection.Name)]
     public class DataVaultJobsTests
     {
-        private static T Run<T>(string user, Func<IItemFactory, T> job)
-        {
-            Dionex.Chromeleon.Data.DataSourceManager.Reset();
-            using (new CmSdkScope())
-            {
-                var logon = CmSdk.Logon;
-                logon.DoSilentLogon(user, user, logon.AvailableRoles.Single(r => r.Name == (user == "admin" ? "Administrator" : "Analyst")));
-                try
-                {
-                    return job(CmSdk.GetItemFactory());
-                }
-                finally
-                {
-                    logon.DoLogoff();
-                }
-            }
-        }
-
-        private static T Get<T>(IItemFactory factory, string url) where T : IDataItem
-        {
-            T item;
-            Assert.True(factory.TryGetItem(new Uri(url), out item), url);
-            return item;
-        }
-
         [Fact]
         public void ListsDataVaultsAndBrowsesFolders()
         {

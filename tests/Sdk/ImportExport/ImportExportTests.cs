@@ -7,6 +7,7 @@ using Brimerel.Chromeleon.Sdk.Interfaces.Data;
 using Brimerel.Chromeleon.Sdk.Interfaces.Types;
 using Brimerel.Chromeleon.Sdk.Interfaces.UserManagement;
 using Xunit;
+using static Brimerel.Tests.Sdk.LoggedOn;
 
 namespace Brimerel.Tests.Sdk.ImportExport
 {
@@ -15,31 +16,6 @@ namespace Brimerel.Tests.Sdk.ImportExport
     public class ImportExportTests
     {
         private static readonly Uri s_Calibration = new Uri("chrom://localhost/ChromeleonLocal/Data/Calibration");
-
-        private static void Run(string user, Action<IItemFactory> job)
-        {
-            Dionex.Chromeleon.Data.DataSourceManager.Reset();
-            using (new CmSdkScope())
-            {
-                var logon = CmSdk.Logon;
-                logon.DoSilentLogon(user, user, logon.AvailableRoles.Single(r => r.Name == (user == "admin" ? "Administrator" : "Analyst")));
-                try
-                {
-                    job(CmSdk.GetItemFactory());
-                }
-                finally
-                {
-                    logon.DoLogoff();
-                }
-            }
-        }
-
-        private static T Get<T>(IItemFactory factory, string url) where T : IDataItem
-        {
-            T item;
-            Assert.True(factory.TryGetItem(new Uri(url), out item), url);
-            return item;
-        }
 
         private static void Export(Uri item, string file)
         {

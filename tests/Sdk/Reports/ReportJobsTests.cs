@@ -20,23 +20,8 @@ namespace Brimerel.Tests.Sdk.Reports
 
         private static void Run(string user, Action<ISequence> job)
         {
-            Dionex.Chromeleon.Data.DataSourceManager.Reset();
             Directory.CreateDirectory(s_Folder);
-            using (new CmSdkScope())
-            {
-                var logon = CmSdk.Logon;
-                logon.DoSilentLogon(user, user, logon.AvailableRoles.Single(r => r.Name == (user == "admin" ? "Administrator" : "Analyst")));
-                try
-                {
-                    ISequence sequence;
-                    Assert.True(CmSdk.GetItemFactory().TryGetItem(new Uri("chrom://localhost/ChromeleonLocal/Data/Calibration"), out sequence));
-                    job(sequence);
-                }
-                finally
-                {
-                    logon.DoLogoff();
-                }
-            }
+            LoggedOn.Run(user, factory => job(LoggedOn.Get<ISequence>(factory, "chrom://localhost/ChromeleonLocal/Data/Calibration")));
         }
 
         [Fact]

@@ -22,20 +22,7 @@ namespace Brimerel.Tests.Sdk.UserInterface
     {
         private static void Run(string user, Action<IUserInterfaceFactory> job)
         {
-            Dionex.Chromeleon.Data.DataSourceManager.Reset();
-            using (new CmSdkScope())
-            {
-                var logon = CmSdk.Logon;
-                logon.DoSilentLogon(user, user, logon.AvailableRoles.Single(r => r.Name == (user == "admin" ? "Administrator" : "Analyst")));
-                try
-                {
-                    job(CmSdk.GetUserInterfaceFactory());
-                }
-                finally
-                {
-                    logon.DoLogoff();
-                }
-            }
+            LoggedOn.Run(user, factory => job(CmSdk.GetUserInterfaceFactory()));
         }
 
         /// <summary>Plays the user at the next forms that open: tries each step on the open form until it is done.</summary>
