@@ -6,8 +6,8 @@ using Brimerel.Chromeleon.Sdk.Utilities;
 namespace Brimerel.Chromeleon.Sdk.Types
 {
     /// <summary>
-    /// Turns a platform parse result into SDK form; Success is true only for the Success error
-    /// code.
+    /// Turns a platform parse result into SDK form; Success is true only when the error is
+    /// ValidationError.None.
     /// </summary>
     internal class ValidationResult : IValidationResult
     {
