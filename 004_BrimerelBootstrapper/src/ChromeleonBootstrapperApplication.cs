@@ -6,6 +6,7 @@ using Brimerel.Bootstrapper.CommandLineParsing;
 using Brimerel.Bootstrapper.Models;
 using Brimerel.Bootstrapper.Utilities;
 using Brimerel.Bootstrapper.ViewModels;
+using Brimerel.Bootstrapper.ViewModels.Pages;
 using Brimerel.Bootstrapper.Views;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
@@ -95,10 +96,11 @@ namespace Brimerel.Bootstrapper
             {
                 using (var viewModel = new FullUiViewModel())
                 {
+                    // The window makes itself the view model's view.
                     var window = new BootstrapperWindow(viewModel);
-                    viewModel.BaView = window;
                     // Captures this thread's dispatcher as the view model's UI context.
                     viewModel.Context.InvokeIfRequired(window.Show);
+                    viewModel.GoToPage(Page.Preparation);
                     Burn.Detect();
                     Dispatcher.Run();
                 }

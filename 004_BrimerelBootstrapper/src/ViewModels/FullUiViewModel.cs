@@ -1,3 +1,4 @@
+using System.Threading;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Brimerel.Bootstrapper.Models;
 using Brimerel.Bootstrapper.ViewModels.Pages;
@@ -75,7 +76,7 @@ namespace Brimerel.Bootstrapper.ViewModels
 
             if (Burn.Result.IsRestartRequested && !Burn.IsRestartSuppressed)
             {
-                GoToPage(Page.RebootPrompt);
+                PromptRestart();
                 return;
             }
 
@@ -98,7 +99,29 @@ namespace Brimerel.Bootstrapper.ViewModels
         {
             base.OnInstallationQualificationComplete(eventArgs);
 
-            GoToPage(Burn.Result.IsRestartRequested && !Burn.IsRestartSuppressed ? Page.RebootPrompt : Page.Finished);
+            if (Burn.Result.IsRestartRequested && !Burn.IsRestartSuppressed)
+            {
+                PromptRestart();
+            }
+            else
+            {
+                GoToPage(Page.Finished);
+            }
+        }
+
+        /// <summary>
+        /// Shows the restart prompt and, once the user has confirmed the restart, ends the user
+        /// interface, so that the engine is ended and OnShutdown hands it the restart. The wait
+        /// runs off the calling thread, which may be the engine's or the user interface's.
+        /// </summary>
+        private void PromptRestart()
+        {
+            GoToPage(Page.RebootPrompt);
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                WaitForRestartNowConfirmation();
+                Shutdown();
+            });
         }
     }
 }

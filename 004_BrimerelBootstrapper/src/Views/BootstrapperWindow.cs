@@ -2,26 +2,23 @@ namespace Brimerel.Bootstrapper.Views
 {
     using System;
     using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Data;
     using System.Windows.Interop;
     using Brimerel.Bootstrapper.Interfaces;
     using Brimerel.Bootstrapper.ViewModels;
 
     /// <summary>
-    /// A plain window showing the current page of the full user interface.
+    /// The window of the full user interface: it shows the current page through the page views
+    /// of its resources (BootstrapperWindow.xaml).
     /// </summary>
-    internal sealed class BootstrapperWindow : Window, IView
+    internal sealed partial class BootstrapperWindow : Window, IView
     {
         internal BootstrapperWindow(CommonUiViewModel viewModel)
         {
+            // The view model attaches its window handlers first: InitializeComponent raises
+            // Initialized, which applies the font and width of UiResources.
+            viewModel.BaView = this;
             DataContext = viewModel;
-            Width = 600;
-            Height = 450;
-            SetBinding(TitleProperty, new Binding("WindowTitle"));
-            var page = new ContentControl();
-            page.SetBinding(ContentControl.ContentProperty, new Binding("CurrentPage"));
-            Content = page;
+            InitializeComponent();
         }
 
         public IntPtr Handle

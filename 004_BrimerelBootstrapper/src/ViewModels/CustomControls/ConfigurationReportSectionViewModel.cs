@@ -16,5 +16,10 @@ namespace Brimerel.Bootstrapper.ViewModels.CustomControls
         {
             get { return ChromeleonBa.ConfigurationModel.Result; }
         }
+
+        public override System.Uri Link
+        {
+            get { return ChromeleonBa.ConfigurationModel.LogFileUri; }
+        }
     }
 }

@@ -26,5 +26,10 @@ namespace Brimerel.Bootstrapper.ViewModels.CustomControls
         {
             get { return ChromeleonBa.InstallationQualificationModel.Result; }
         }
+
+        public override System.Uri Link
+        {
+            get { return ChromeleonBa.InstallationQualificationModel.ReportUrl; }
+        }
     }
 }

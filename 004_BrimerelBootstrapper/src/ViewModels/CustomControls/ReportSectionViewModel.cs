@@ -16,6 +16,15 @@ namespace Brimerel.Bootstrapper.ViewModels.CustomControls
 
         public abstract IBurnResult Result { get; }
 
+        /// <summary>
+        /// The file that the section's step wrote, opened through the page's OpenLinkCommand; null
+        /// when there is none.
+        /// </summary>
+        public virtual System.Uri Link
+        {
+            get { return null; }
+        }
+
         protected FinishedViewModel FinishedViewModel { get; private set; }
     }
 }

@@ -36,6 +36,14 @@ namespace Brimerel.Bootstrapper.ViewModels.Pages
             }
         }
 
+        /// <summary>
+        /// The licence terms that the bundle configuration names, opened through StartProcessCommand.
+        /// </summary>
+        public string LicenseTermsFile
+        {
+            get { return Burn.BundleConfiguration.LicenseTermsFile; }
+        }
+
         public bool IsEulaAccepted
         {
             get { return m_IsEulaAccepted; }
