@@ -271,10 +271,9 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 
 				foreach (var id in list.GetPrivilegeIds(operation))
 				{
-					// Every privilege is checked against this collection's parent and not the
-					// item's old parent. A failing check stops the operation before any event is
-					// raised.
-					Parent.CheckPrivilege(id);
+					// Every privilege is checked against the item's current parent. A failing
+					// check stops the operation before any event is raised.
+					affectedItem.Parent.CheckPrivilege(id);
 				}
 			}
 		}
