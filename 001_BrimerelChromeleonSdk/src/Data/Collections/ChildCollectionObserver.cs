@@ -47,6 +47,8 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 		public int IndexOf(TItemAdapter item)
 		{
 			int index = ChildCollection.IndexOf(item);
+			if (index < 0)
+				return -1;
 			// Converts the shared-collection index to a slice index; for example, with 3 items
 			// before this type and a shared index of 5, the result is 2.
 			return index - ChildCollection.CountBeforeCollection(typeof(TItemAdaptee));
