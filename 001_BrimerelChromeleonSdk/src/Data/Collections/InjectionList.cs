@@ -37,9 +37,9 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
 				{
 					Parent.CheckPrivilege("AddNewInjection");
 					// Extra privilege is needed only when a finished or interrupted injection sits
-					// strictly after position e.Index; inserting after every completed injection
+					// at or after position e.Index; inserting after every completed injection
 					// needs just AddNewInjection.
-					if (this.Any(inj => IndexOf(inj) > e.Index && (inj.Status == InjectionStatus.Finished || inj.Status == InjectionStatus.Interrupted)))
+					if (this.Any(inj => IndexOf(inj) >= e.Index && (inj.Status == InjectionStatus.Finished || inj.Status == InjectionStatus.Interrupted)))
 						Parent.CheckPrivilege("InsertInjectionBetweenFinished");
 				}
 				else if (e.ListChangingType == ListChangingType.ItemDeleting)
