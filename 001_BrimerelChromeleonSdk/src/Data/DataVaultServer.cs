@@ -51,17 +51,22 @@ namespace Brimerel.Chromeleon.Sdk.Data
         {
             get
             {
-                // IsAlive is checked first, but the target can still be collected before Target is
-                // read, so callers can receive null.
-                if (m_DataSourcesAdapter == null ||
-                    !m_DataSourcesAdapter.IsAlive)
+                // The target is read into a local so it stays strongly held until it is returned.
+                IReadOnlyList<IDataVault> dataVaults = null;
+                if (m_DataSourcesAdapter != null &&
+                    m_DataSourcesAdapter.IsAlive)
                 {
-                    m_DataSourcesAdapter =
-                        new WeakReference<IReadOnlyList<IDataVault>>(
-                            new ReadOnlyItemList<IDataSourceList, IDataSource, IDataVault>(Adaptee.DataSources));
+                    dataVaults = m_DataSourcesAdapter.Target;
                 }
 
-                return m_DataSourcesAdapter.Target;
+                if (dataVaults == null)
+                {
+                    dataVaults = new ReadOnlyItemList<IDataSourceList, IDataSource, IDataVault>(Adaptee.DataSources);
+                    m_DataSourcesAdapter =
+                        new WeakReference<IReadOnlyList<IDataVault>>(dataVaults);
+                }
+
+                return dataVaults;
             }
         }
         
