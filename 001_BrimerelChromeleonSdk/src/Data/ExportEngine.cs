@@ -49,10 +49,12 @@ namespace Brimerel.Chromeleon.Sdk.Data
 	            // run still reaches the cancelled handler.
 	            cancellationToken.Register(() => backupEngine.Cancel());
 	            var compressionPassword = string.Empty;
-	            // A token that is already cancelled skips the start, and the task then never
-	            // completes.
+	            // A token that is already cancelled skips the start, and the task then completes
+	            // as a cancelled export does.
 	            if(!cancellationToken.IsCancellationRequested)
 	                backupEngine.Start(exportItems, targetFile, compressionPassword, description, exportOptions.GetAdaptee(), true);
+	            else
+	                tcs.TrySetResult(true);
 	        }
 	        catch (Exception ex)
 	        {
