@@ -118,10 +118,14 @@ namespace Brimerel.Chromeleon.Sdk.Data
 				// engine; if the token is already cancelled the callback runs at once.
 				cancellationToken.Register(() => restoreEngine.Cancel());
 				// If cancellation was already requested the restore never starts and no event
-				// fires, so the returned task never completes.
+				// fires, so the returned task is completed here as a cancelled restore is.
 				if (!cancellationToken.IsCancellationRequested)
 				{
 					restoreEngine.Start(destinationUrl, overwriteOptions, true, null);
+				}
+				else
+				{
+					tcs.TrySetResult(true);
 				}
 			}
 			catch (Exception ex)
@@ -222,11 +226,13 @@ namespace Brimerel.Chromeleon.Sdk.Data
 						case TaskState.Cancelled:
 							tcs.SetCanceled();
 							break;
+						// Error completes the task with the collected result; its error messages
+						// are in the result.
+						case TaskState.Error:
+							tcs.TrySetResult(importResult);
+							break;
 						case TaskState.NotStarted:
 						case TaskState.Working:
-						// Error does not complete the task, so an import that ends in Error leaves
-						// the returned task pending; its messages are still in the result.
-						case TaskState.Error:
 							break;
 						default:
 							s_Logger.WarnFormat("Unknown import task state: '{0}'", args.State);
