@@ -920,8 +920,8 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             // This path is reached only when the injection has MS data. AdapteeProcessingMethod
             // returns null when the processing method name is empty or not in the parent sequence,
-            // and this call does not guard against that.
-            cmComponent = AdapteeProcessingMethod.TryGetMSPeakComponent(peakName);
+            // and then no MS component is looked up.
+            cmComponent = AdapteeProcessingMethod?.TryGetMSPeakComponent(peakName);
             if (cmComponent != null)
             {
                 var acmMsChromatogram = Dionex.Chromeleon.Data.ComponentTraces.CreateComponentMassTraces(cmComponent);
