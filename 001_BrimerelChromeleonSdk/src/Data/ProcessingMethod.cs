@@ -83,7 +83,6 @@ namespace Brimerel.Chromeleon.Sdk.Data
       //the parent adapter is removed first(before the child child)
       //to prevent a re-creation due to the parent still having a reference.
       //Otherwise the child event handler might be destroyed ,but not the parent event handler.
-      m_ComponentListAdapter = null;
       // The notification handler is unhooked from the cached adapter before the reference is
       // dropped. Otherwise the old adapter would still raise change events for Description.
       if (m_DescriptionAdapter != null)
@@ -132,7 +131,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             m_ComponentListAdapter,
             () => Components);
 
-          HookChildPropertyNotification<IComponentList>(
+          HookChildListNotification<ComponentList, IComponentList>(
             m_ComponentListAdapter,
             () => Components);
           
