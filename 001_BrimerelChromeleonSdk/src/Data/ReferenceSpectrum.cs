@@ -21,8 +21,8 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		}
 
 		/// <summary>
-		/// Drops the cached axis and data point adapters so the next access rebuilds them from the
-		/// current adaptee instead of returning wrappers built on a previous one.
+		/// Drops the cached axis, data point and metadata adapters so the next access rebuilds them
+		/// from the current adaptee instead of returning wrappers built on a previous one.
 		/// </summary>
 		protected override void ResetAdapters()
 		{
@@ -30,6 +30,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			m_ScanAxisAdapter = null;
 			m_SignalAxisAdapter = null;
 			m_DataPointListAdapter = null;
+			m_AdditionalMetadata = null;
 		}
 
 		#region Lists
@@ -89,9 +90,8 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			{
 				if (m_AdditionalMetadata == null)
 				{
-					// Wrapped once on first read and then cached. ResetAdapters does not clear
-					// this field, so after a reset this keeps returning the wrapper built on the
-					// earlier adaptee's metadata.
+					// Wrapped once on first read and then cached. ResetAdapters clears this
+					// field, so after a reset the next read wraps the current adaptee's metadata.
 					m_AdditionalMetadata = new Sdk.RawData.Collections.AdditionalMetadata(Adaptee.AdditionalMetadata);
 				}
 				return m_AdditionalMetadata;
