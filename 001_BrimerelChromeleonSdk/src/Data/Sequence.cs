@@ -1514,10 +1514,10 @@ namespace Brimerel.Chromeleon.Sdk.Data
             // cleared.
             if (availablePositions.Count > 0)
             {
-                // The list is rebuilt only when the counts differ or when none of the current
-                // names is among the available positions. Equal counts with at least one shared
-                // name leave the list untouched.
-                if (legalValues.Count != availablePositions.Count || !legalValues.Any(item => availablePositions.Contains(item.Name)))
+                // The list is rebuilt only when the counts differ or when any of the current
+                // names is not among the available positions. Equal counts with every name
+                // shared leave the list untouched.
+                if (legalValues.Count != availablePositions.Count || !legalValues.All(item => availablePositions.Contains(item.Name)))
                 {
                     legalValues.Clear();
                     foreach (var availablePosition in availablePositions)
