@@ -151,9 +151,9 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Collections
     {
       lock (m_CachedList)
       {
-        // The enumerator is taken under the lock but used after it is released; a later
-        // UpdateCache changes the list, and the List enumerator then throws on its next move.
-        return m_CachedList.GetEnumerator();
+        // The enumerator runs over a copy taken under the lock, so a later UpdateCache does not
+        // affect it.
+        return new List<IAuditTrailMessage>(m_CachedList).GetEnumerator();
       }
     }
 
@@ -164,7 +164,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Collections
     {
       lock (m_CachedList)
       {
-        return m_CachedList.GetEnumerator();
+        return new List<IAuditTrailMessage>(m_CachedList).GetEnumerator();
       }
     }
 
