@@ -163,12 +163,13 @@ namespace Brimerel.Chromeleon.Sdk.Types.Collections
         else
         {
           // A name that has left the value collection has its cached adapter unhooked and evicted,
-          // and that stale adapter is still returned to the caller.
+          // and null is returned to the caller.
           if (CachedAdapters.TryGetValue(name, out item))
           {
             this.UnHookPropertyNotification(item);
           }
           CachedAdapters.Remove(name);
+          item = null;
         }
         return item;
       }
