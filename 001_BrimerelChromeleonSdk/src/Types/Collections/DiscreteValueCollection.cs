@@ -32,7 +32,7 @@ namespace Brimerel.Chromeleon.Sdk.Types.Collections {
           // Added items are appended at the end of the cache, whatever position they hold in the
           // wrapped list.
           var item = CreateItemAdapter(e.DiscreteValue);
-          CachedList.Add(item);
+          m_CachedList?.Add(item);
           break;
         }
         case DiscreteValueCollectionChangedType.ItemRemoved: //remove
