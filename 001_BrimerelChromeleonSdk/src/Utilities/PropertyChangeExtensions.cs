@@ -72,8 +72,8 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
 				var memberExpression = lambda.Body is UnaryExpression ? (lambda.Body as UnaryExpression).Operand as MemberExpression : lambda.Body as MemberExpression;
 				var propertyInfo = memberExpression.Member as PropertyInfo;
 				// The match is case sensitive, unlike CheckProperty, and a null PropertyName
-				// throws here.
-				if (e.PropertyName.Equals(propertyInfo.Name))
+				// means all properties changed, so it always matches.
+				if (e.PropertyName == null || e.PropertyName.Equals(propertyInfo.Name))
 					handler(objectThatNotifies);
 			};
 		}
