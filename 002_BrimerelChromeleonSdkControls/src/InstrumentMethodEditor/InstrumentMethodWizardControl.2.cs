@@ -59,10 +59,12 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         public void StartWizard(Uri instrumentUri, InstrumentMethodWizardFinishOption finishOptions)
         {
             CmSdk.CurrentScope.GetService<Brimerel.Chromeleon.Sdk.Interfaces.Instruments.IInstrumentAccess>();
+            m_InstrumentMethod = null;
             if (instrumentUri == null)
             {
-                // On this path finishOptions is not applied, and Options.FinishOptions keeps its
-                // current value.
+                // Must be set before StartSelectInstrument so that the wizard starts with the
+                // chosen finish page.
+                m_WizardControl.Options.FinishOptions = FinishOptionToCm(finishOptions);
                 m_WizardControl.StartSelectInstrument();
             }
             else
@@ -95,7 +97,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
                 if (WizardState != WizardState.Finished)
                     return null;
 
-                // The wrapper is created once and cached, so later reads return the same instance.
+                // The wrapper is created once per wizard run and cached, so later reads return the same instance.
                 if (m_InstrumentMethod == null && m_WizardControl.DataItem != null)
                     m_InstrumentMethod = new Brimerel.Chromeleon.Sdk.Data.InstrumentMethod(m_WizardControl.DataItem);
 
