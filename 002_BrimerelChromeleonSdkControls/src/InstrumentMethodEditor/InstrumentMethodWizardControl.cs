@@ -115,10 +115,10 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
     {
       var instrumentAccess = CmSdk.CurrentScope.GetService<IInstrumentAccess>();
 
-      // A null URI returns before the finish options are assigned, so the instrument selector path
-      // runs with whatever options the inner wizard already holds.
+      // A null URI assigns the finish options and then starts with the instrument selector path.
       if (instrumentUri == null)
       {
+        m_WizardControl.Options.FinishOptions = FinishOptionToCm(finishOptions);
         m_WizardControl.StartSelectInstrument();
         return;
       }
@@ -148,9 +148,9 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
       {
         if (WizardState == SdkControls.InstrumentMethodEditor.WizardState.Finished)
         {
-          // The wrapper is built once, on the first read after the state reaches Finished, and the
-          // same object is returned afterwards; it stays null while the inner wizard has no data
-          // item.
+          // The wrapper is built on the first read after the state reaches Finished, and the
+          // same object is returned until the state changes again; it stays null while the inner
+          // wizard has no data item.
           if (m_InstrumentMethod == null && m_WizardControl.DataItem != null)
           {
             m_InstrumentMethod = new Brimerel.Chromeleon.Sdk.Data.InstrumentMethod(m_WizardControl.DataItem);
@@ -201,6 +201,7 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
     /// </summary>
     private void OnCmWizardStateChanged(object sender, EventArgs e)
     {
+      m_InstrumentMethod = null;
       RaiseWizardStateChanged();
     }
 
