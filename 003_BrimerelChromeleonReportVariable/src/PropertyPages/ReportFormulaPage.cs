@@ -405,8 +405,8 @@ namespace Brimerel.Chromeleon.ReportVariablesView.PropertyPages
 				// variable's default.
 				if (VariableInteractor.InvariantReportFormula != m_TextBoxFormula.Model.CultureInvariantText)
 				{
-					VariableInteractor.ChangeReportFormula(m_TextBoxFormula.Model.Text);
-					VariableInteractor.ReportVariableObjectInteractor.SingleCellObjectInteractor.ReportLayout.Sheet.Cells.Formatting.NumberFormat.ChangeCellNumberFormat(GetDefaultNumberFormat(), false);
+					VariableInteractor.ChangeReportFormula(m_TextBoxFormula.Model.CultureInvariantText);
+					VariableInteractor.ReportVariableObjectInteractor.SingleCellObjectInteractor.ReportLayout.Sheet.Cells.Formatting.NumberFormat.ChangeCellNumberFormat(GetDefaultNumberFormat().ToInvariantFormat(), false);
 				}
 			}
 			catch
