@@ -344,7 +344,7 @@ namespace Brimerel.Bootstrapper.Blocking
                 // Blocks completely and cannot be ignored because we do not know if the user provided or could provide the correct response file at it is
                 // very difficult to impossible to get the LogonUIWatcher to add arguments to Burn when rebooting after install in the full non-interactive
                 // host plan. CheckRestartDetected will take care of suppressing an immediate prompt to restart after "silent install".
-                ChromeleonBa.Burn.Blockers.Add(new Blocker(BlockerSeverity.Error, Resources.BlockerRestartSystemPending));
+                ChromeleonBa.Burn.Blockers.Add(new Blocker(BlockerSeverity.Fatal, Resources.BlockerRestartSystemPending));
             }
             else if (ChromeleonBa.Burn.IsRestartPending)
             {
