@@ -34,6 +34,12 @@ namespace Brimerel.Bootstrapper.Converters
         {
             try
             {
+                // An unchecked choice leaves the source as it is.
+                if (value is bool && !(bool)value)
+                {
+                    return Binding.DoNothing;
+                }
+
                 // Parses the parameter case-insensitively into Result. A null or unknown name
                 // gives Ignore.
                 return (parameter == null) ? Result.Ignore : Enum.Parse(typeof(Result), parameter.ToString(), true);
