@@ -78,7 +78,7 @@ namespace Brimerel.Bootstrapper.Utilities {
       if (m_Disposed) return;
 
 
-      if (m_Mutex != null && HasMutex) {
+      if (disposing && m_Mutex != null && HasMutex) {
         // ReleaseMutex throws unless called on the thread that acquired it.
         m_Mutex.ReleaseMutex();
         m_Mutex.Close();
