@@ -289,7 +289,7 @@ namespace Brimerel.Bootstrapper.ViewModels.CustomControls
         /// </param>
         private void OnInstallationQualificationBegin(object sender, EventArgs eventArgs)
         {
-            this.CommonUiViewModel.Context.BeginInvokeIfRequired(() => this.ProgressValue = 0);
+            this.CommonUiViewModel.Context.BeginInvokeIfRequired(() => this.ProgressValue = InstallationQualificationBeginProgressValue);
         }
 
         /// <summary>
