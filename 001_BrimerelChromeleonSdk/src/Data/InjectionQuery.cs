@@ -59,17 +59,20 @@ namespace Brimerel.Chromeleon.Sdk.Data
           throw new SdkException(Resources.InternalError);
         }
 
-        // The observer is rebuilt only when none exists or the last one has been collected. While
-        // the caller holds the list, repeated reads return the same instance.
-        if (m_AssociatedFiles == null || !m_AssociatedFiles.IsAlive)
+        // The observer is rebuilt only when none exists or the last one has been collected, and is
+        // held in a local until it is returned. While the caller holds the list, repeated reads
+        // return the same instance.
+        var associatedFiles = m_AssociatedFiles?.Target;
+        if (associatedFiles == null)
         {
+          associatedFiles = new ChildCollectionObserver<IAssociatedFileList,
+            IAssociatedFile, Interfaces.Data.IAssociatedFile>(Adaptee.AssociatedFiles, Adaptee, childCollection);
           m_AssociatedFiles = new
             WeakReference<ChildCollectionObserver<IAssociatedFileList, IAssociatedFile,
-            Interfaces.Data.IAssociatedFile>>(new ChildCollectionObserver<IAssociatedFileList,
-            IAssociatedFile, Interfaces.Data.IAssociatedFile>(Adaptee.AssociatedFiles, Adaptee, childCollection));
+            Interfaces.Data.IAssociatedFile>>(associatedFiles);
         }
 
-        return m_AssociatedFiles.Target;
+        return associatedFiles;
       }
     }
 
@@ -83,16 +86,17 @@ namespace Brimerel.Chromeleon.Sdk.Data
           throw new SdkException(Resources.InternalError);
         }
 
-        if (m_DataPresentationLayouts == null || !m_DataPresentationLayouts.IsAlive)
+        var dataPresentationLayouts = m_DataPresentationLayouts?.Target;
+        if (dataPresentationLayouts == null)
         {
+          dataPresentationLayouts = new ChildCollectionObserver<IDataPresentationLayoutList, IDataPresentationLayout,
+            Interfaces.Data.IDataPresentationLayout>(Adaptee.DataPresentationLayouts, Adaptee, childCollection);
           m_DataPresentationLayouts = new
             WeakReference<ChildCollectionObserver<IDataPresentationLayoutList,
-            IDataPresentationLayout, Interfaces.Data.IDataPresentationLayout>>(
-            new ChildCollectionObserver<IDataPresentationLayoutList, IDataPresentationLayout,
-            Interfaces.Data.IDataPresentationLayout>(Adaptee.DataPresentationLayouts, Adaptee, childCollection));
+            IDataPresentationLayout, Interfaces.Data.IDataPresentationLayout>>(dataPresentationLayouts);
         }
 
-        return m_DataPresentationLayouts.Target;
+        return dataPresentationLayouts;
       }
     }
 
@@ -106,15 +110,17 @@ namespace Brimerel.Chromeleon.Sdk.Data
           throw new SdkException(Resources.InternalError);
         }
 
-        if (m_ReportTemplates == null || !m_ReportTemplates.IsAlive)
+        var reportTemplates = m_ReportTemplates?.Target;
+        if (reportTemplates == null)
         {
+          reportTemplates = new ChildCollectionObserver<IReportDefinitionList, IReportDefinition,
+            IReportTemplate>(Adaptee.ReportDefinitions, Adaptee, childCollection);
           m_ReportTemplates = new
             WeakReference<ChildCollectionObserver<IReportDefinitionList, IReportDefinition,
-            IReportTemplate>>(new ChildCollectionObserver<IReportDefinitionList, IReportDefinition,
-            IReportTemplate>(Adaptee.ReportDefinitions, Adaptee, childCollection));
+            IReportTemplate>>(reportTemplates);
         }
 
-        return m_ReportTemplates.Target;
+        return reportTemplates;
       }
     }
 

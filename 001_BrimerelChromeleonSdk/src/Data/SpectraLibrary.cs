@@ -65,15 +65,18 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 }
 
                 // Rebuilds the observer when none exists or the previous one was collected, and
-                // hooks its notifications so list changes reach OnChildListChanging.
-                if (m_Spectra == null || !m_Spectra.IsAlive)
+                // hooks its notifications so list changes reach OnChildListChanging. The observer
+                // is held in a local until it is hooked and returned.
+                var spectra = m_Spectra?.Target;
+                if (spectra == null)
                 {
-                    m_Spectra = new Brimerel.Chromeleon.Sdk.Common.WeakReference<ChildCollectionObserver<Dionex.Chromeleon.Data.ILibrarySpectraList, Dionex.Chromeleon.Data.ILibrarySpectrum, ILibrarySpectrum>>(new ChildCollectionObserver<Dionex.Chromeleon.Data.ILibrarySpectraList, Dionex.Chromeleon.Data.ILibrarySpectrum, ILibrarySpectrum>(Adaptee.Spectra, Adaptee, childCollection));
+                    spectra = new ChildCollectionObserver<Dionex.Chromeleon.Data.ILibrarySpectraList, Dionex.Chromeleon.Data.ILibrarySpectrum, ILibrarySpectrum>(Adaptee.Spectra, Adaptee, childCollection);
+                    m_Spectra = new Brimerel.Chromeleon.Sdk.Common.WeakReference<ChildCollectionObserver<Dionex.Chromeleon.Data.ILibrarySpectraList, Dionex.Chromeleon.Data.ILibrarySpectrum, ILibrarySpectrum>>(spectra);
 
-                    this.HookChildListNotification(m_Spectra.Target, () => Spectra);
+                    this.HookChildListNotification(spectra, () => Spectra);
                 }
 
-                return m_Spectra.Target;
+                return spectra;
             }
         }
 
@@ -89,9 +92,10 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
             if (m_Spectra == null || !m_Spectra.IsAlive)
             {
-                m_Spectra = new Brimerel.Chromeleon.Sdk.Common.WeakReference<ChildCollectionObserver<Dionex.Chromeleon.Data.ILibrarySpectraList, Dionex.Chromeleon.Data.ILibrarySpectrum, ILibrarySpectrum>>(new ChildCollectionObserver<Dionex.Chromeleon.Data.ILibrarySpectraList, Dionex.Chromeleon.Data.ILibrarySpectrum, ILibrarySpectrum>(Adaptee.Spectra, Adaptee, childCollection));
+                var spectra = new ChildCollectionObserver<Dionex.Chromeleon.Data.ILibrarySpectraList, Dionex.Chromeleon.Data.ILibrarySpectrum, ILibrarySpectrum>(Adaptee.Spectra, Adaptee, childCollection);
+                m_Spectra = new Brimerel.Chromeleon.Sdk.Common.WeakReference<ChildCollectionObserver<Dionex.Chromeleon.Data.ILibrarySpectraList, Dionex.Chromeleon.Data.ILibrarySpectrum, ILibrarySpectrum>>(spectra);
 
-                this.HookChildListNotification(m_Spectra.Target, () => Spectra);
+                this.HookChildListNotification(spectra, () => Spectra);
             }
         }
 
