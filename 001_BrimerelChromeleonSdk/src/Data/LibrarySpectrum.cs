@@ -48,11 +48,12 @@ namespace Brimerel.Chromeleon.Sdk.Data
     {
       base.ResetAdapters();
 
-      // Clearing these makes the axes and point list rebuild from the current adaptee on next
-      // access.
+      // Clearing these makes the axes, point list and metadata rebuild from the current adaptee on
+      // next access.
       m_ScanAxisAdapter = null;
       m_SignalAxisAdapter = null;
       m_DataPointListAdapter = null;
+      m_AdditionalMetadata = null;
     }
 
     #endregion Protected Methods
