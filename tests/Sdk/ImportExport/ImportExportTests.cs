@@ -88,6 +88,25 @@ namespace Brimerel.Tests.Sdk.ImportExport
         }
 
         [Fact]
+        public void AnAlreadyCancelledTokenEndsExportAndImportAtOnce()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "cancelled-test.cmbx");
+            File.Delete(file);
+            Run("admin", factory =>
+            {
+                var cancelled = new CancellationToken(true);
+                Assert.True(CmSdk.GetExportEngine().ExportToCmbxAsync(new[] { s_Calibration }, file, "test", CmbxExportOptions.None, CmbxContainerFormat.V1, new Progress<double>(), cancelled).Wait(TimeSpan.FromSeconds(30)));
+                Assert.False(File.Exists(file));
+                Export(s_Calibration, file);
+                var sequence = Get<ISequence>(factory, s_Calibration.ToString());
+                sequence.Description = "Changed";
+                Assert.True(CmSdk.GetImportEngine().ImportCmbxAsync(new Uri("chrom://localhost/ChromeleonLocal/Data"), new FileInfo(file), true, new Progress<double>(), cancelled).Wait(TimeSpan.FromSeconds(30)));
+                Assert.Equal("Changed", Get<ISequence>(factory, s_Calibration.ToString()).Description);
+            });
+            File.Delete(file);
+        }
+
+        [Fact]
         public void ListsTheImporterAddIns()
         {
             Run("analyst", factory =>
@@ -111,6 +130,20 @@ namespace Brimerel.Tests.Sdk.ImportExport
                 var sequence = Get<ISequence>(factory, "chrom://localhost/ChromeleonLocal/Data/Other");
                 Assert.Equal(new[] { InjectionType.Blank, InjectionType.Unknown }, sequence.Injections.Select(i => i.InjectionType).ToArray());
                 Assert.Equal(2.5, sequence.Injections[1].InjectionVolume.Value);
+            });
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void AFailedImportEndsWithItsError()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "no-names.txt");
+            File.WriteAllLines(file, new[] { "Type\tVolume", "Blank\t10" });
+            Run("admin", factory =>
+            {
+                var import = CmSdk.GetImportEngine().ImportNonChromeleonDataAsync(new Uri("chrom://localhost/ChromeleonLocal/Data"), new FileInfo(file), "NoNames");
+                Assert.True(import.Wait(TimeSpan.FromSeconds(30)));
+                Assert.Contains("no Name column", Assert.Single(import.Result.Errors));
             });
             File.Delete(file);
         }
