@@ -2,7 +2,7 @@
 // Dionex.Chromeleon.Functionality.DataItemUtilities): the sample data records the formula engine's categories
 // evaluate, made from the data vault server's sequences, injections and queries, and the channel, signal,
 // chromatogram and peak lookups of an injection. Signals, chromatograms and peaks are the raw-data part
-// (issue 8, stubs/Host/RawData and Data/RawDataItems.cs): here they get what formula evaluation reads.
+// (stubs/Host/RawData and Data/RawDataItems.cs): here they get what formula evaluation reads.
 using System;
 using System.Collections.Generic;
 using System.Linq;
