@@ -83,9 +83,9 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
         }
 
         private static EditorToolStripContent SdkToolStripContent(
-            CmEditorToolStripContent sdkContent)
+            CmEditorToolStripContent cmContent)
         {
-            switch(sdkContent)
+            switch(cmContent)
             {
             case Dionex.Chromeleon.InstrumentMethodEditor.Editor.EditorToolStripContent.InstrumentSelector:
                 return EditorToolStripContent.InstrumentSelector;

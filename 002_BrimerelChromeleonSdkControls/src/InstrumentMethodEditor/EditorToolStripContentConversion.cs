@@ -31,9 +31,9 @@ namespace Brimerel.Chromeleon.SdkControls.InstrumentMethodEditor
       }
     }
 
-    private static EditorToolStripContent SdkToolStripContent(Cm.EditorToolStripContent sdkContent)
+    private static EditorToolStripContent SdkToolStripContent(Cm.EditorToolStripContent cmContent)
     {
-      switch (sdkContent)
+      switch (cmContent)
       {
         case Cm.EditorToolStripContent.InstrumentSelector: return EditorToolStripContent.InstrumentSelector;
         case Cm.EditorToolStripContent.ReadyCheck: return EditorToolStripContent.ReadyCheck;
