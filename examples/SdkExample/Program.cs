@@ -43,10 +43,10 @@ namespace Brimerel.Chromeleon.SdkExample
                 Convert(converter, "°C", "°F", 40.0);
                 Convert(converter, "bar", "psi", 100.0);
                 Convert(converter, "bar", "ml", 1.0);
-                double result2;
-                if (converter.TryConvert(Unit.Hour, Unit.Second, 1.5, out result2))
+                double seconds;
+                if (converter.TryConvert(Unit.Hour, Unit.Second, 1.5, out seconds))
                 {
-                    Console.WriteLine("  1.5 Hour = {0} Second", result2);
+                    Console.WriteLine("  1.5 Hour = {0} Second", seconds);
                 }
 
                 LogOn(CmSdk.Logon, args.Contains("--logon-form"));
