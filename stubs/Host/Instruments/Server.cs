@@ -172,7 +172,7 @@ namespace Dionex.Chromeleon.Instruments.Server
             foreach (var child in element.Elements())
             {
                 var name = (string)child.Attribute("Name");
-                var level = (AuditLevel?)(child.Attribute("Level") == null ? (AuditLevel?)null : (AuditLevel)Enum.Parse(typeof(AuditLevel), (string)child.Attribute("Level"))) ?? AuditLevel.Normal;
+                var level = (child.Attribute("Level") == null ? (AuditLevel?)null : (AuditLevel)Enum.Parse(typeof(AuditLevel), (string)child.Attribute("Level"))) ?? AuditLevel.Normal;
                 switch (child.Name.LocalName)
                 {
                     case "Device":
