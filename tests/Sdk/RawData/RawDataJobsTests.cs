@@ -76,7 +76,7 @@ namespace Brimerel.Tests.Sdk.RawData
                 Assert.Equal(11, spectrum.Count);
                 Assert.Equal("nm", spectrum.ScanAxis.Unit);
                 Assert.Equal(Brimerel.Chromeleon.Sdk.Interfaces.RawData.DetectorType.UV, field.Metadata.DetectorType);
-                Assert.Equal(new[] { 1.8, 3.2 }, ((ISpectralField)field).GetSpectra(new[] { 1, 3 }).Select(s => s.RetentionTime));
+                Assert.Equal(new[] { 1.8, 3.2 }, field.GetSpectra(new[] { 1, 3 }).Select(s => s.RetentionTime));
 
                 var library = Get<ISpectraLibrary>(factory, "chrom://localhost/ChromeleonLocal/UV%20Library");
                 Assert.Equal("Caffeine assay UV spectra", library.Title);
