@@ -47,9 +47,9 @@ namespace Brimerel.Bootstrapper.Utilities {
       {
          // A name that already carries a scope prefix such as Local\ is used unchanged; otherwise
          // Global\ makes the lock shared across user sessions.
-         var _MutexName = name.Contains(@"\") ? name : @"Global\" + name;
+         var mutexName = name.Contains(@"\") ? name : @"Global\" + name;
          try {
-            m_Mutex    = new Mutex(false, _MutexName);
+            m_Mutex    = new Mutex(false, mutexName);
             // A zero timeout never blocks: false means another process holds the lock.
             HasMutex   = m_Mutex.WaitOne(0, false);
          }
