@@ -179,7 +179,7 @@ namespace Brimerel.Bootstrapper.Blocking
             var radioButtonGroups = ChromeleonBa.Burn.Manifest.SelectionGroups.Where(selectionGroup => selectionGroup.Mode == SelectionGroupMode.RadioButton).ToArray();
             // Stays true only if the authored radio groups are consistent. The runtime check below
             // is meaningful only then.
-            bool test = true;
+            bool isAuthoringConsistent = true;
 
             // detect multiple selection
             foreach (var radioButtonGroup in radioButtonGroups)
@@ -190,7 +190,7 @@ namespace Brimerel.Bootstrapper.Blocking
                 var selectedItems = items.Where(item => item.RequestState == RequestState.Present).ToArray();
                 if (selectedItems.Length > 1)
                 {
-                    test = false;
+                    isAuthoringConsistent = false;
                     var selectedNames = new StringBuilder();
 
                     foreach (var selectedItem in selectedItems)
@@ -211,14 +211,14 @@ namespace Brimerel.Bootstrapper.Blocking
                 // detect multiple none in one radio button group
                 if (items.Count(item => item.IsNone) > 1)
                 {
-                    test = false;
+                    isAuthoringConsistent = false;
                     ChromeleonBa.Burn.Blockers.Add(new Blocker(BlockerSeverity.Fatal, LocalizationHelper.FormatLocalized(Resources.BlockerSelectableItemMoreThanOneSingleNone, radioButtonGroup.DisplayName)));
                 }
             }
 
             // With broken authoring, a runtime multiple selection would only repeat the same
             // fault.
-            if (!test)
+            if (!isAuthoringConsistent)
             {
                 return;
             }
