@@ -653,7 +653,7 @@ namespace Brimerel.Bootstrapper.Models
         private LaunchAction DeterminePlanAction()
         {
             // True whenever a response file was given on the command line.
-            bool isInteractiveMode = HasResponseFile;
+            bool hasResponseFile = HasResponseFile;
 
             if (IsRunAsRelatedBundle)
             {
@@ -670,9 +670,9 @@ namespace Brimerel.Bootstrapper.Models
                 switch (Command.Action)
                 {
                     case LaunchAction.Install:
-                        return (!isInteractiveMode && Display.Full != Command.Display) ? LaunchAction.Repair : LaunchAction.Modify;
+                        return (!hasResponseFile && Display.Full != Command.Display) ? LaunchAction.Repair : LaunchAction.Modify;
                     case LaunchAction.Repair:
-                        return isInteractiveMode ? LaunchAction.Modify : LaunchAction.Repair;
+                        return hasResponseFile ? LaunchAction.Modify : LaunchAction.Repair;
                     case LaunchAction.Modify:
                     default:
                         return Command.Action;
@@ -690,7 +690,7 @@ namespace Brimerel.Bootstrapper.Models
                         return LaunchAction.Uninstall;
                     case LaunchAction.Cache:
                     default:
-                        return isInteractiveMode ? LaunchAction.Install : Command.Action;
+                        return hasResponseFile ? LaunchAction.Install : Command.Action;
                 }
             }
         }
@@ -714,22 +714,22 @@ namespace Brimerel.Bootstrapper.Models
 
             try
             {
-                var test = fileName;
+                var filePath = fileName;
 
                 // Maybe it can be found as an absolute path.
-                if (!File.Exists(test))
+                if (!File.Exists(filePath))
                 {
                     // Maybe it's stored next to the Bootstrapper Application dll.
-                    test = Path.Combine(ManagedBootstrapperSourceFolder, fileName);
+                    filePath = Path.Combine(ManagedBootstrapperSourceFolder, fileName);
                 }
 
-                if (!File.Exists(test))
+                if (!File.Exists(filePath))
                 {
                     // Perhaps it's located next to the executable bundle.
-                    test = Path.Combine(BundleSourceFolder, fileName);
+                    filePath = Path.Combine(BundleSourceFolder, fileName);
                 }
 
-                return File.Exists(test) ? test : string.Empty;
+                return File.Exists(filePath) ? filePath : string.Empty;
             }
             catch (Exception exception)
             {
