@@ -2753,15 +2753,15 @@ namespace Brimerel.Bootstrapper.ViewModels
 
             // Select None if all other items are deselected
             // ReSharper disable once InvertIf
-            var item2 = itemList.FirstOrDefault(item => item.IsNone);
+            var noneItem = itemList.FirstOrDefault(item => item.IsNone);
             // Runs after the default selection above, so None is chosen only when the group has no
             // item with a Present default. Example: items A and B, both with default Absent, and
             // nothing selected gives None.
-            if (item2 != null)
+            if (noneItem != null)
             {
                if (itemList.Where(item => !item.IsNone).All(item => !item.IsSelected))
                {
-                  item2.IsSelected = true;
+                  noneItem.IsSelected = true;
                }
             }
          }
