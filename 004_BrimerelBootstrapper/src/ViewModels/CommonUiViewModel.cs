@@ -51,7 +51,7 @@ namespace Brimerel.Bootstrapper.ViewModels
         /// </summary>
         private readonly ManualResetEvent m_DetectBeginEvent = new ManualResetEvent(false);
         private readonly AutoResetEvent m_ExecutedFilesInUseEvent = new AutoResetEvent(false);
-        private readonly ManualResetEvent m_ViewLoadedEventEvent = new ManualResetEvent(false);
+        private readonly ManualResetEvent m_ViewLoadedEvent = new ManualResetEvent(false);
         private readonly AutoResetEvent m_SourceResolvedEvent = new AutoResetEvent(false);
         private readonly ManualResetEvent m_RestartNowEvent = new ManualResetEvent(false);
 
@@ -471,7 +471,7 @@ namespace Brimerel.Bootstrapper.ViewModels
             // The engine thread stops here until OnViewLoaded sets this event. Detection therefore
             // never reports progress to a window that is not shown yet. The event is manual-reset,
             // so once set, any later detect pass goes straight through.
-            m_ViewLoadedEventEvent.WaitOne();
+            m_ViewLoadedEvent.WaitOne();
             Logger.Log(LogLevel.Standard, @"[ViewModel] View loaded");
 
             Context.InvokeIfRequired(() =>
@@ -751,7 +751,7 @@ namespace Brimerel.Bootstrapper.ViewModels
         {
             // Setting this releases the engine thread waiting in OnDetectBegin.
             Burn.CloseSplashScreen();
-            m_ViewLoadedEventEvent.Set();
+            m_ViewLoadedEvent.Set();
         }
 
         private void OnViewMouseLeftButtonDown(object sender, MouseButtonEventArgs eventArgs)
@@ -888,7 +888,7 @@ namespace Brimerel.Bootstrapper.ViewModels
             if (disposing)
             {
                 m_DetectBeginEvent.Dispose();
-                m_ViewLoadedEventEvent.Dispose();
+                m_ViewLoadedEvent.Dispose();
                 m_RestartNowEvent.Dispose();
                 m_ExecutedFilesInUseEvent.Dispose();
                 m_SourceResolvedEvent.Dispose();
