@@ -8,7 +8,7 @@ namespace Brimerel.Bootstrapper.ViewModels.Pages
     /// </summary>
     public sealed class InstallationQualificationViewModel : PageViewModel
     {
-        private ProgressItemViewModel m_ProgressViewModel;
+        private ProgressItemViewModel m_ProgressItemViewModel;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="InstallationQualificationViewModel" /> class.
@@ -44,8 +44,8 @@ namespace Brimerel.Bootstrapper.ViewModels.Pages
             {
                 // The item starts with an empty description and stays indeterminate until
                 // something updates it.
-                return m_ProgressViewModel
-                    ?? (m_ProgressViewModel = new ProgressItemViewModel(this.CommonUiViewModel) { Description = string.Empty, IsIndeterminate = true });
+                return m_ProgressItemViewModel
+                    ?? (m_ProgressItemViewModel = new ProgressItemViewModel(this.CommonUiViewModel) { Description = string.Empty, IsIndeterminate = true });
             }
         }
 
