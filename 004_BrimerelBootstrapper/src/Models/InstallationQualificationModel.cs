@@ -124,14 +124,14 @@ namespace Brimerel.Bootstrapper.Models
 			Logger.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Standard, string.Format("[InstallationQualification] TypeName: {0}", installationQualificationTypeName));
 			try
 			{
-				object obj = CreateDynamicInstance(installationQualificationAssembly, installationQualificationTypeName, new object[0]);
+				object instance = CreateDynamicInstance(installationQualificationAssembly, installationQualificationTypeName, new object[0]);
 				// The instance is bound late, so the type only needs a public Progress event
 				// taking this handler type. A binding failure throws here and lands in the catch
 				// below.
 				var progressChangedEventHandler = new ProgressChangedEventHandler(OnStepProgress);
-				dynamic val = obj;
-				val.Progress += progressChangedEventHandler;
-				return obj;
+				dynamic dynamicInstance = instance;
+				dynamicInstance.Progress += progressChangedEventHandler;
+				return instance;
 			}
 			catch (Exception ex)
 			{
