@@ -518,7 +518,7 @@ namespace Brimerel.Bootstrapper.Models
       {
         // Keep the old instance, because assigning null below makes the next read of ThisPackage
         // create a new one.
-        var thisPackage = ThisPackage;
+        var previousPackage = ThisPackage;
 
         switch (phase)
         {
@@ -528,12 +528,12 @@ namespace Brimerel.Bootstrapper.Models
             // attempt counters, files-in-use and rollback flags, and the related MSI list.
             ThisPackage = null;
 
-            ThisPackage.Action = thisPackage.Action;
-            ThisPackage.HasTargetMsi = thisPackage.HasTargetMsi;
-            ThisPackage.DetectedState = thisPackage.DetectedState;
-            ThisPackage.PlannedState = thisPackage.PlannedState;
-            ThisPackage.RelatedOperation = thisPackage.RelatedOperation;
-            ThisPackage.RollbackAction = thisPackage.RollbackAction;
+            ThisPackage.Action = previousPackage.Action;
+            ThisPackage.HasTargetMsi = previousPackage.HasTargetMsi;
+            ThisPackage.DetectedState = previousPackage.DetectedState;
+            ThisPackage.PlannedState = previousPackage.PlannedState;
+            ThisPackage.RelatedOperation = previousPackage.RelatedOperation;
+            ThisPackage.RollbackAction = previousPackage.RollbackAction;
 
             break;
           
@@ -552,9 +552,9 @@ namespace Brimerel.Bootstrapper.Models
             // recomputed by planning.
             ThisPackage = null;
 
-            ThisPackage.HasTargetMsi = thisPackage.HasTargetMsi;
-            ThisPackage.DetectedState = thisPackage.DetectedState;
-            ThisPackage.RelatedOperation = thisPackage.RelatedOperation;
+            ThisPackage.HasTargetMsi = previousPackage.HasTargetMsi;
+            ThisPackage.DetectedState = previousPackage.DetectedState;
+            ThisPackage.RelatedOperation = previousPackage.RelatedOperation;
 
             break;
         }
