@@ -525,7 +525,7 @@ namespace Brimerel.Bootstrapper.ViewModels
             }, applicationCollection, package.DisplayName);
 
             GoToPage(Page.FilesInUse);
-            // The engine thread blocks until SetExcecutedFilesInUse is called from the page.
+            // The engine thread blocks until SetExecutedFilesInUse is called from the page.
             // Because the event is auto-reset, each signal releases exactly one wait. A signal
             // sent before this point is consumed by the next prompt.
             m_ExecutedFilesInUseEvent.WaitOne();
@@ -1031,7 +1031,7 @@ namespace Brimerel.Bootstrapper.ViewModels
             m_IsReplanningRequiredEvent.Reset();
         }
 
-        internal void SetExcecutedFilesInUse()
+        internal void SetExecutedFilesInUse()
         {
             Logger.Log(LogLevel.Standard, @"[ViewModel] File in use event set");
             m_ExecutedFilesInUseEvent.Set();

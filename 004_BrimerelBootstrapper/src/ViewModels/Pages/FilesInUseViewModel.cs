@@ -171,7 +171,7 @@ namespace Brimerel.Bootstrapper.ViewModels.Pages
             // The result is set before signalling, so by the time the common view model is told,
             // the result already reads Cancel.
             this.ExecuteFilesInUseResult = Result.Cancel;
-            this.CommonUiViewModel.SetExcecutedFilesInUse();
+            this.CommonUiViewModel.SetExecutedFilesInUse();
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace Brimerel.Bootstrapper.ViewModels.Pages
         private void Continue()
         {
             // Continue leaves ExecuteFilesInUseResult unchanged.
-            this.CommonUiViewModel.SetExcecutedFilesInUse();
+            this.CommonUiViewModel.SetExecutedFilesInUse();
         }
 
         /// <summary>
