@@ -177,9 +177,9 @@ namespace Brimerel.Bootstrapper.BootstrapperApplicationData
         {
             get
             {
-                string boostrapperApplicationExtensionAssemblyFilePath = RawBootstrapperApplicationExtensionAssembly.Format();
-                if (!string.IsNullOrWhiteSpace(boostrapperApplicationExtensionAssemblyFilePath))
-                    return ChromeleonBa.Burn.GetAbsoluteFilePath(boostrapperApplicationExtensionAssemblyFilePath);
+                string bootstrapperApplicationExtensionAssemblyFilePath = RawBootstrapperApplicationExtensionAssembly.Format();
+                if (!string.IsNullOrWhiteSpace(bootstrapperApplicationExtensionAssemblyFilePath))
+                    return ChromeleonBa.Burn.GetAbsoluteFilePath(bootstrapperApplicationExtensionAssemblyFilePath);
                 return string.Empty;
             }
         }
