@@ -171,21 +171,21 @@ namespace Brimerel.Bootstrapper.Models
             // which has the same value as Canceled.
             if (!IsSuccessStatus(returnCode))
                 if (!IsCanceledStatus(returnCode))
-                    return IsRestartRequested ? (int) FailureRebootRequired : Failure;
+                    return IsRestartRequested ? FailureRebootRequired : Failure;
                 else
-                    return IsRestartRequested ? (int) CancelRebootRequired : Skipped;
+                    return IsRestartRequested ? CancelRebootRequired : Skipped;
 
             // ReturnCode is a success here, so only IsCanceledByUser can make this true.
             if (IsCanceled)
-                return IsRestartRequested ? (int) CancelRebootRequired : Skipped;
+                return IsRestartRequested ? CancelRebootRequired : Skipped;
             // This wins over IsIncomplete and gives the same code whether or not a restart was
             // requested.
             if (IsRestartInTheMiddle)
                 return IncompleteRebootRequired;
             if (IsIncomplete)
-                return IsRestartRequested ? SuccessIncompleteRebootRequired : (int) SuccessIncomplete;
+                return IsRestartRequested ? SuccessIncompleteRebootRequired : SuccessIncomplete;
 
-            return IsRestartRequested ? (int) SuccessRebootRequired : (int) Success;
+            return IsRestartRequested ? SuccessRebootRequired : Success;
         }
 
         /// <summary>
