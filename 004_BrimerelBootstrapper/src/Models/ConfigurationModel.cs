@@ -285,8 +285,7 @@ namespace Brimerel.Bootstrapper.Models
                     // If the root holds some other type, "as" yields null, and AddErrors accepts
                     // that. Malformed XML throws instead, and the catch below returns an empty
                     // sequence.
-                    var results = serializer.Deserialize(stream) as List<string>;
-                    return results;
+                    return serializer.Deserialize(stream) as List<string>;
                 }
             }
             catch (Exception exception)
