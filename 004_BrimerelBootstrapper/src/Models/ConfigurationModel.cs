@@ -225,7 +225,7 @@ namespace Brimerel.Bootstrapper.Models
                 // Any failure to load, construct or bind the plug-in sets the fixed code 1603 with
                 // the localized message, and null is returned.
                 Result.SetError(
-                    1603,
+                    Constants.ERROR_INSTALL_FAILURE,
                     LocalizationHelper.FormatLocalized(Resources.ConfigurationInvocationError, new object[] { exception.Message })
                     );
                 return null;

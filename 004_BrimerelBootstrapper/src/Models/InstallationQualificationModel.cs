@@ -136,7 +136,7 @@ namespace Brimerel.Bootstrapper.Models
 			catch (Exception ex)
 			{
 				Logger.LogError("[InstallationQualification] Error creating class instance", ex);
-				Result.SetError(1603, LocalizationHelper.FormatLocalized(Properties.Resources.InstallationQualificationInvocationError, new object[]
+				Result.SetError(Constants.ERROR_INSTALL_FAILURE, LocalizationHelper.FormatLocalized(Properties.Resources.InstallationQualificationInvocationError, new object[]
 				{
 					ex.Message
 				}));
