@@ -690,7 +690,7 @@ namespace Brimerel.Bootstrapper.ViewModels
             catch (PathTooLongException ex)
             {
                 Logger.LogError(@"[ResolveSource] Container: " + payload.ContainerId + @", Package: " + payload.PackageId + @", Payload: " + payload.PayloadId, ex);
-                Burn.SetFatalError(1603, LocalizationHelper.FormatLocalized(Resources.ResolveSourcePathTooLongError, ex.Message));
+                Burn.SetFatalError(Constants.ERROR_INSTALL_FAILURE, LocalizationHelper.FormatLocalized(Resources.ResolveSourcePathTooLongError, ex.Message));
                 eventArgs.Result = Result.Error;
             }
         }
@@ -743,7 +743,7 @@ namespace Brimerel.Bootstrapper.ViewModels
             catch (Exception ex)
             {
                 Logger.LogError(@"[ViewModel]", ex);
-                Burn.SetFatalError(1603, ex.Message);
+                Burn.SetFatalError(Constants.ERROR_INSTALL_FAILURE, ex.Message);
             }
         }
 
@@ -795,7 +795,7 @@ namespace Brimerel.Bootstrapper.ViewModels
             // fatal so the run does not report success.
             eventArgs.Handled = true;
             Logger.LogError("[Dispatcher]", eventArgs.Exception);
-            Burn.SetFatalError(1603, eventArgs.Exception.Message);
+            Burn.SetFatalError(Constants.ERROR_INSTALL_FAILURE, eventArgs.Exception.Message);
         }
 
         #endregion

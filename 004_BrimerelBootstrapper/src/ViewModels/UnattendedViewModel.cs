@@ -213,7 +213,7 @@ namespace Brimerel.Bootstrapper.ViewModels
                 Logger.LogError(string.Format("[ResolveSource] Container: {0}, Package: {1}, Payload: {2}", payload.ContainerId, payload.PackageId, payload.PayloadId), ex);
                 // A path that is too long ends the run with a fatal error, code 1603, and the
                 // message names the failing path.
-                Burn.SetFatalError(1603, LocalizationHelper.FormatLocalized(Properties.Resources.ResolveSourcePathTooLongError, ex.Message));
+                Burn.SetFatalError(Constants.ERROR_INSTALL_FAILURE, LocalizationHelper.FormatLocalized(Properties.Resources.ResolveSourcePathTooLongError, ex.Message));
                 eventArgs.Result = Result.Error;
             }
         }
@@ -235,7 +235,7 @@ namespace Brimerel.Bootstrapper.ViewModels
             finally
             {
                 // GIVE UP! do a hard exit after an unhandled exception.
-                System.Environment.Exit(1603);
+                System.Environment.Exit(Constants.ERROR_INSTALL_FAILURE);
             }
         }
 
