@@ -376,7 +376,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
       // If the wait runs out, the task is cancelled and then awaited again so its result or
       // exception still surfaces. Both timeout and later failures reach the caller as
       // AggregateException from Wait.
-      if (!task.Wait(TimeSpan.FromSeconds(8000)))
+      if (!task.Wait(TimeSpan.FromSeconds(QueueControl.QueueOperationTimeoutSeconds)))
       {
         // try cancel it in case it hangs forever, or wait until it completes or throws exception
         source.Cancel();
@@ -395,7 +395,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Queue
       var source = new CancellationTokenSource();
       var task = SetEquilibrateAsync(equilibrate, source.Token);
       // Same timeout-then-cancel handling as SetStartTime.
-      if (!task.Wait(TimeSpan.FromSeconds(8000)))
+      if (!task.Wait(TimeSpan.FromSeconds(QueueControl.QueueOperationTimeoutSeconds)))
       {
         source.Cancel();
         task.Wait();
