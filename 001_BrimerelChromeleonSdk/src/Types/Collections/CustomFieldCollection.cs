@@ -204,7 +204,7 @@ namespace Brimerel.Chromeleon.Sdk.Types.Collections
         }
         if (item != null)
         {
-          yield return (ICustomField)item;
+          yield return item;
         }
       }
     }
