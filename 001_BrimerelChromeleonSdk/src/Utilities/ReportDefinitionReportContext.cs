@@ -67,16 +67,14 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
                 case "instmeth": // Instrument Methods
                     // A new injection context is built for every query, so nothing is cached
                     // between lookups.
-                    InjectionReportContext injectionContext = new InjectionReportContext(m_Injection);
-                    return injectionContext.GetValue(identifier, arguments);
+                    return new InjectionReportContext(m_Injection).GetValue(identifier, arguments);
                 case "cf":
                     return new ReportValue(new CustomFormulasReportObject(m_Injection.Parent as ISequence, null, this));
 
                 case "qnt":
                 case "procmeth": // Processing method
                 case "precond":  // Precondition
-                    InjectionReportContext injectionContext2 = new InjectionReportContext(m_Injection);
-                    return injectionContext2.GetValue(identifier, arguments);
+                    return new InjectionReportContext(m_Injection).GetValue(identifier, arguments);
                 case "det":
                     IProcessingMethod procmeth = GetProcessingMethod();
                     if (procmeth == null)
