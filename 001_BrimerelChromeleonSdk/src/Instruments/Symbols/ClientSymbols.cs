@@ -200,8 +200,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Symbols
         /// <returns>The CM adaptee.</returns>
         public T GetSymbolAdaptee<T>(ISymbol cmSymbol) where T : class, CmSymbols.ISymbol
         {
-            var adapatee = GetSymbolAdaptee(cmSymbol);
-            return adapatee as T;
+            return GetSymbolAdaptee(cmSymbol) as T;
         }
 
         #endregion Public methods.
