@@ -14,7 +14,7 @@ namespace Brimerel.Chromeleon.Sdk.Common
   using log4net.Config;
   using log4net.Core;
   using log4net.Repository;
-  using Service = Brimerel.Chromeleon.Sdk.Properties.Resources;
+  using Resources = Brimerel.Chromeleon.Sdk.Properties.Resources;
 
   /// <summary>
   /// This class is the uniform entrance for all Chromeleon SDK applications. It sets up and disposes all the required infrastructure, e.g, the services, logging and loading of all required modules. Because of this the object that is returned must be used as a scope. Be sure that there are no Chromeleon types used outside of the scope, like the client server connection (user identity context).
@@ -195,7 +195,7 @@ namespace Brimerel.Chromeleon.Sdk.Common
         var builder = bootstrap.GetMethod("PrepareService").Invoke(null, parameter) as Autofac.ContainerBuilder;
 
         // A result that is not a ContainerBuilder is reported as InvalidOperationException.
-        return builder == null ? throw new InvalidOperationException(Service.InternalError) : (IServiceResolver)new ServiceResolver(builder, m_SdkServiceRegistrationAction, s_TypesWithThreadLocalScope);
+        return builder == null ? throw new InvalidOperationException(Resources.InternalError) : (IServiceResolver)new ServiceResolver(builder, m_SdkServiceRegistrationAction, s_TypesWithThreadLocalScope);
       }
       catch (Exception ex)
       {
@@ -393,7 +393,7 @@ namespace Brimerel.Chromeleon.Sdk.Common
 
       if ((peKind & PortableExecutableKinds.Required32Bit) != PortableExecutableKinds.Required32Bit)
       {
-        throw new Interfaces.Common.SdkException(Service.WrongArchitecture);
+        throw new Interfaces.Common.SdkException(Resources.WrongArchitecture);
       }
     }
 
@@ -425,7 +425,7 @@ namespace Brimerel.Chromeleon.Sdk.Common
             String chromeleonInstallationPath = GetKeyValue(ChromeleonSubKey, InstDirKey);
             if (string.IsNullOrEmpty(chromeleonInstallationPath))
             {
-              throw new Interfaces.Common.SdkException(Service.InvalidChromeleonRegistry);
+              throw new Interfaces.Common.SdkException(Resources.InvalidChromeleonRegistry);
             }
 
             ChromeleonBinPath = Path.Combine(chromeleonInstallationPath, "bin");
@@ -436,13 +436,13 @@ namespace Brimerel.Chromeleon.Sdk.Common
       catch (Interfaces.Common.SdkException)
       {
         // The event log is used because logging may not be configured yet.
-        WriteApplicationEventLog(Service.InvalidChromeleonRegistry, EventLogEntryType.Error);
+        WriteApplicationEventLog(Resources.InvalidChromeleonRegistry, EventLogEntryType.Error);
         throw;
       }
       catch (Exception ex)
       {
         WriteApplicationEventLog(ex.Message, EventLogEntryType.Error);
-        throw new Interfaces.Common.SdkException(Service.InvalidChromeleonRegistry, ex);
+        throw new Interfaces.Common.SdkException(Resources.InvalidChromeleonRegistry, ex);
       }
     }
 
@@ -485,8 +485,8 @@ namespace Brimerel.Chromeleon.Sdk.Common
       // the exception is thrown.
       if (!File.Exists(configFilePath))
       {
-        WriteApplicationEventLog(Service.LoggingInitializationFailed, EventLogEntryType.Error);
-        throw new Interfaces.Common.SdkException(Service.LoggingInitializationFailed);
+        WriteApplicationEventLog(Resources.LoggingInitializationFailed, EventLogEntryType.Error);
+        throw new Interfaces.Common.SdkException(Resources.LoggingInitializationFailed);
       }
       XmlConfigurator.Configure(repository, new FileInfo(configFilePath));
     }
