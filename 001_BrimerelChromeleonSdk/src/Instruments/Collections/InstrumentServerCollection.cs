@@ -58,12 +58,12 @@ namespace Brimerel.Chromeleon.Sdk.Instruments.Collections
         {
             // Only the concrete InstrumentAccess type owns the server cache, so any other
             // implementation is treated as an internal error.
-            var isa = Brimerel.Chromeleon.Sdk.Common.CmSdk.GetInstrumentAccess() as Brimerel.Chromeleon.Sdk.Instruments.InstrumentAccess;
-            if( isa == null )
+            var instrumentAccess = Brimerel.Chromeleon.Sdk.Common.CmSdk.GetInstrumentAccess() as Brimerel.Chromeleon.Sdk.Instruments.InstrumentAccess;
+            if( instrumentAccess == null )
             {
                 throw new SdkException( Resources.InternalError );
             }
-            return isa.GetInstrumentServerFromCache( adaptee );
+            return instrumentAccess.GetInstrumentServerFromCache( adaptee );
         }
     }
 }
