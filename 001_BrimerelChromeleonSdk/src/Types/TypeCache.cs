@@ -55,8 +55,8 @@ namespace Brimerel.Chromeleon.Sdk.Types
             }
             else if (type is Dionex.Chromeleon.Common.DataTypes.ITypeDateTimeOffset)
             {
-                var dboType = value as Interfaces.Types.ITypeDateTimeOffset;
-                if (dboType == null)
+                var dateTimeOffsetType = value as Interfaces.Types.ITypeDateTimeOffset;
+                if (dateTimeOffsetType == null)
                 {
                     value = new TypeDateTimeOffset((Dionex.Chromeleon.Common.DataTypes.ITypeDateTimeOffset)type);
                     typeHasChanged = true;
