@@ -844,21 +844,21 @@ namespace Brimerel.Chromeleon.Sdk.Data
                         throw new InvalidOperationException();
                     }
 
-                    var folderOwnerSample = seq.GetAdaptee() as Dionex.Chromeleon.Data.ISampleParent;
-                    if (folderOwnerSample == null)
+                    var sampleParent = seq.GetAdaptee() as Dionex.Chromeleon.Data.ISampleParent;
+                    if (sampleParent == null)
                     {
                         throw new SdkException(Resources.InternalError);
                     }
 
-                    var xmlStringsSample = Adaptee as Dionex.Chromeleon.Data.Injection;
-                    if (xmlStringsSample == null)
+                    var injectionAdaptee = Adaptee as Dionex.Chromeleon.Data.Injection;
+                    if (injectionAdaptee == null)
                     {
                         throw new SdkException(Resources.InternalError);
                     }
 
                     // adjustValue is passed through unchanged; the overload with only a sequence
                     // uses false.
-                    xmlStringsSample.ApplySampleParentDefaults(folderOwnerSample, adjustValue);
+                    injectionAdaptee.ApplySampleParentDefaults(sampleParent, adjustValue);
                 });
         }
 
