@@ -556,29 +556,29 @@ namespace Brimerel.Chromeleon.Sdk.Data
         {
             get
             {
-                Dionex.Chromeleon.Data.IElectronicReport currentAdeptee = null;
+                Dionex.Chromeleon.Data.IElectronicReport currentAdaptee = null;
 
                 // Only the first electronic report is considered. A sequence is expected to have
                 // at most one.
                 if (Adaptee.ElectronicReports.Count > 0)
                 {
-                    currentAdeptee = Adaptee.ElectronicReports[0];
+                    currentAdaptee = Adaptee.ElectronicReports[0];
                 }
 
                 // The cached wrapper is dropped when the report is gone and replaced when a
                 // different report, by Id, has taken its place. Otherwise the same wrapper is
                 // returned.
-                if (currentAdeptee == null)
+                if (currentAdaptee == null)
                 {
                     m_ElectronicReportAdapter = null;
                 }
                 else if (m_ElectronicReportAdapter == null)
                 {
-                    m_ElectronicReportAdapter = currentAdeptee.GetSdkWrapper() as IElectronicReport;
+                    m_ElectronicReportAdapter = currentAdaptee.GetSdkWrapper() as IElectronicReport;
                 }
-                else if (!currentAdeptee.Id.Equals(m_ElectronicReportAdapter.Id))
+                else if (!currentAdaptee.Id.Equals(m_ElectronicReportAdapter.Id))
                 {
-                    m_ElectronicReportAdapter = currentAdeptee.GetSdkWrapper() as IElectronicReport;
+                    m_ElectronicReportAdapter = currentAdaptee.GetSdkWrapper() as IElectronicReport;
                 }
 
                 return m_ElectronicReportAdapter;
@@ -1021,13 +1021,13 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 {
                     foreach (IInstrumentMethod mItem in methods.Values)
                     {
-                        InstrumentMethod sdkMehtod = mItem as InstrumentMethod;
-                        if (sdkMehtod == null)
+                        InstrumentMethod sdkMethod = mItem as InstrumentMethod;
+                        if (sdkMethod == null)
                         {
                             throw new SdkException(Resources.InternalError);
                         }
 
-                        var methodInjectDevice = sdkMehtod.Adaptee.Method.GetInjectDevice();
+                        var methodInjectDevice = sdkMethod.Adaptee.Method.GetInjectDevice();
                         if (methodInjectDevice != null)
                         {
                             
