@@ -31,7 +31,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     /// </summary>
     internal class Workflow : ParentItem<IProcedure>, IWorkflow
     {
-        private IInstrumentAccessHelper m_InstrumentCreation;
+        private IInstrumentAccessHelper m_InstrumentAccess;
 
         #region Constructors and Destructor
 
@@ -104,23 +104,23 @@ namespace Brimerel.Chromeleon.Sdk.Data
             CheckPrivilege("CreateSequenceViaEWorkflow");
 
             // Default used if the state matches none of the cases below.
-            var privieDescriptorId = "RunEWorkflowInDevelopment";
+            var privilegeId = "RunEWorkflowInDevelopment";
             switch (Adaptee.State)
             {
                 case Dionex.Chromeleon.Data.ProcedureState.InDevelopment:
-                    privieDescriptorId = "RunEWorkflowInDevelopment";
+                    privilegeId = "RunEWorkflowInDevelopment";
                     break;
                 case Dionex.Chromeleon.Data.ProcedureState.ReadyForUse:
-                    privieDescriptorId = "RunEWorkflowReadyForUse";
+                    privilegeId = "RunEWorkflowReadyForUse";
                     break;
                 case Dionex.Chromeleon.Data.ProcedureState.Active:
-                    privieDescriptorId = "ExecuteEWorkflow";
+                    privilegeId = "ExecuteEWorkflow";
                     break;
                 case Dionex.Chromeleon.Data.ProcedureState.Retired:
-                    privieDescriptorId = "RunEWorkflowRetired";
+                    privilegeId = "RunEWorkflowRetired";
                     break;
             }
-            CheckPrivilege(privieDescriptorId);
+            CheckPrivilege(privilegeId);
 
             //check if any rack or position has been provided - if not all richt positions will be added
             if (creationContext.RackPositions == null)
@@ -245,12 +245,12 @@ namespace Brimerel.Chromeleon.Sdk.Data
         {
             get
             {
-                if (m_InstrumentCreation == null)
+                if (m_InstrumentAccess == null)
                 {
-                    m_InstrumentCreation = CmSdk.GetInstrumentAccess() as IInstrumentAccessHelper;
+                    m_InstrumentAccess = CmSdk.GetInstrumentAccess() as IInstrumentAccessHelper;
                 }
 
-                return m_InstrumentCreation;
+                return m_InstrumentAccess;
             }
         }
 
@@ -388,20 +388,20 @@ namespace Brimerel.Chromeleon.Sdk.Data
         {
             // Adds the workflow-specific privilege for the operation to the base ones; operations
             // not listed keep just the base set.
-            var allowedOperations = new List<string>(base.OnGetPrivilegeIds(operation));
+            var privilegeIds = new List<string>(base.OnGetPrivilegeIds(operation));
             switch (operation)
             {
                 case PrivilegedOperation.Delete:
-                    allowedOperations.Add("DeleteEWorkflow");
+                    privilegeIds.Add("DeleteEWorkflow");
                     break;
                 case PrivilegedOperation.Rename:
-                    allowedOperations.Add("RenameEWorkflow");
+                    privilegeIds.Add("RenameEWorkflow");
                     break;
                 case PrivilegedOperation.Modify:
-                    allowedOperations.Add("ModifyEWorkflow");
+                    privilegeIds.Add("ModifyEWorkflow");
                     break;
             }
-            return allowedOperations;
+            return privilegeIds;
         }
 
         #endregion
