@@ -180,7 +180,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 
       // Select is lazy: each injection is wrapped only as the caller enumerates. Items that are
       // not SDK injection wrappers come through as null rather than throwing.
-      return chromInjections.Select(internaInjection => internaInjection.GetSdkWrapper() as Interfaces.Data.IInjection);
+      return chromInjections.Select(internalInjection => internalInjection.GetSdkWrapper() as Interfaces.Data.IInjection);
     }
 
     public string DefaultChannel
