@@ -93,8 +93,8 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodData
 					if (block is PlugInDataBlock)
 					{
 						// This block is flagged as 'PlugInBinaryDataBlock' which is previously created
-						var blockAdapeeInstance = (block as PlugInDataBlock).Adaptee;
-						DataBlockHandler.UpdateCombinedDataBlock(this.Adaptee, blockAdapeeInstance, binaryData);
+						var blockAdapteeInstance = (block as PlugInDataBlock).Adaptee;
+						DataBlockHandler.UpdateCombinedDataBlock(this.Adaptee, blockAdapteeInstance, binaryData);
 						return block;
 					}
 					// For a legacy block the binary instance is kept and only the formattable
@@ -191,11 +191,11 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodData
 				}
 			}
 
-			IMethodDataBlock adapeeInstanceToBeRemoved = block is PlugInDataBlock ? (block as PlugInDataBlock).Adaptee : (block as AdapterItem<IMethodDataBlock>).Adaptee;
+			IMethodDataBlock adapteeInstanceToBeRemoved = block is PlugInDataBlock ? (block as PlugInDataBlock).Adaptee : (block as AdapterItem<IMethodDataBlock>).Adaptee;
 			// Remove the binary datablock
-			this.Adaptee.MethodData.RemoveData(adapeeInstanceToBeRemoved);
+			this.Adaptee.MethodData.RemoveData(adapteeInstanceToBeRemoved);
 			// Remove the data block from mapper object
-            m_ObjectMapper.RemoveItem(adapeeInstanceToBeRemoved);
+            m_ObjectMapper.RemoveItem(adapteeInstanceToBeRemoved);
 			return true;
 		}
 
