@@ -196,7 +196,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
     {
       DataPresentationContextHelper helper = new DataPresentationContextHelper(InternalReportDefinition.Environment.Context);
 
-      Dionex.Chromeleon.Data.IInjection injectionAdapter = GetItemAdaptee(injection);
+      Dionex.Chromeleon.Data.IInjection injectionAdaptee = GetItemAdaptee(injection);
       // The sample list comes from the template's parent: all injections of a sequence, or the
       // executed results of an injection query. With any other parent only the current sample and
       // channel are set.
@@ -218,7 +218,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
         helper.CurrentSampleList = injections;
       }
       
-      helper.CurrentSample = injectionAdapter;
+      helper.CurrentSample = injectionAdaptee;
       helper.CurrentChannelName = channel;
 
       // FormulaOne calls are wrapped in its side-by-side activation context. This covers the
