@@ -49,12 +49,12 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             // underlying collection is touched.
             CheckElementBelongsToThisScript(item);
 
-            var sdkItem = Context.ElementMapper.GetAdaptee(item);
+            var cmItem = Context.ElementMapper.GetAdaptee(item);
             // SDK indexes are translated to underlying indexes because the two lists need not line
             // up one to one.
             var cmIndex = AdapterList.GetAdapteeInsertIndex(index);
 
-            PerfomScriptAction(() => Adaptee.Insert(cmIndex, sdkItem));
+            PerfomScriptAction(() => Adaptee.Insert(cmIndex, cmItem));
         }
 
         protected bool IsValidInsertIndex(int index)
