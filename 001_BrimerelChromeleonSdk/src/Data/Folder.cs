@@ -28,8 +28,8 @@ namespace Brimerel.Chromeleon.Sdk.Data
         public Folder(string name)
         {
             CheckPrivilege("CreateFolder");
-            var sdkFolder = new Dionex.Chromeleon.Data.SubFolder(name);
-            Initialize(sdkFolder);
+            var newFolder = new Dionex.Chromeleon.Data.SubFolder(name);
+            Initialize(newFolder);
         }
 
         protected override void NotifyPropertyChanging(string info)
