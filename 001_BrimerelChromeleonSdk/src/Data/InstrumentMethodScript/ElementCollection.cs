@@ -54,7 +54,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             // up one to one.
             var cmIndex = AdapterList.GetAdapteeInsertIndex(index);
 
-            PerfomScriptAction(() => Adaptee.Insert(cmIndex, cmItem));
+            PerformScriptAction(() => Adaptee.Insert(cmIndex, cmItem));
         }
 
         protected bool IsValidInsertIndex(int index)
@@ -75,7 +75,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             // Translated the same way as inserts before removing from the underlying collection.
             var adapteeIndex = AdapterList.GetAdapteeIndex(index);
 
-            PerfomScriptAction(() => Adaptee.RemoveAt(adapteeIndex));
+            PerformScriptAction(() => Adaptee.RemoveAt(adapteeIndex));
             return true;
         }
 
@@ -84,7 +84,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             CheckElementBelongsToThisScript(el);
 
             var newEl = Context.ElementMapper.GetAdaptee(el);
-            PerfomScriptAction(() => Adaptee.Add(newEl));
+            PerformScriptAction(() => Adaptee.Add(newEl));
         }
         #endregion
 

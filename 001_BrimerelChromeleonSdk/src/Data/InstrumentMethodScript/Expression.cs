@@ -50,7 +50,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             var cmOptions = GetCmParseOption(parseOptions);
             // Unlike TrySet, a parse failure comes back as an exception through the expression
             // action wrapper.
-            PerfomExpressionAction(() => Adaptee.Parse(expression, cmOptions));
+            PerformExpressionAction(() => Adaptee.Parse(expression, cmOptions));
         }
 
         public string ToString(ExpressionFormatOptions formatOptions)
@@ -71,7 +71,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
                 {
                     // An ArgumentException from the setter is rethrown as a ScriptException with
                     // the same message and the original kept as the inner exception.
-                    PerfomExpressionAction(() => Adaptee.ValueAsConstantDouble = value);
+                    PerformExpressionAction(() => Adaptee.ValueAsConstantDouble = value);
                 }
                 catch (ArgumentException e)
                 {
@@ -92,7 +92,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
                 {
                     // Rethrown like the numeric setter, so callers catch one exception type for
                     // both.
-                    PerfomExpressionAction(() => Adaptee.ValueAsConstantString = value );
+                    PerformExpressionAction(() => Adaptee.ValueAsConstantString = value );
                 }
                 catch( ArgumentException e)
                 {

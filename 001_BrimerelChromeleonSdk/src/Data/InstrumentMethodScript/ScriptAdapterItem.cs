@@ -21,14 +21,14 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 		/// <summary>
 		/// Script edits are run through the context rather than directly on the adaptee.
 		/// </summary>
-		public void PerfomScriptAction(Action action)
+		public void PerformScriptAction(Action action)
 		{
-            this.Context.PerfomScriptAction(action);
+            this.Context.PerformScriptAction(action);
 		}
 
-        public void PerfomExpressionAction(Action action)
+        public void PerformExpressionAction(Action action)
         {
-            this.Context.PerfomExpressionAction(action);
+            this.Context.PerformExpressionAction(action);
         }
 
 	    public override string ToString()

@@ -118,7 +118,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
          get { return SyntaxNodeEditContext.None; }
       }
 
-      public void PerfomScriptAction(System.Action action)
+      public void PerformScriptAction(System.Action action)
       {
          // The privilege check runs before the action, so a denied user changes nothing; whatever
          // it throws passes through unwrapped.
@@ -135,7 +135,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
          }
       }
 
-      public void PerfomExpressionAction(System.Action action)
+      public void PerformExpressionAction(System.Action action)
       {
          PrivilegeCheckCallback();
          try

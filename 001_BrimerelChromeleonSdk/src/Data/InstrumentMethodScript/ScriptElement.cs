@@ -44,7 +44,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 
 		public void Remove()
 		{
-			PerfomScriptAction(() => Adaptee.Remove());
+			PerformScriptAction(() => Adaptee.Remove());
 		}
 
 		public string DisplayName

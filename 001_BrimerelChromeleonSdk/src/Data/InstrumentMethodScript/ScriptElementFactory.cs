@@ -81,7 +81,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 
          Dionex.Chromeleon.Common.DataTypes.MethodTime cmTime = ScriptHelpers.CmMethodTime(time);
          ITimeStepNode cmTimeStep = null;
-         Context.PerfomScriptAction(() => cmTimeStep = Context.CmMethod.CreateTimeStep(cmTime));
+         Context.PerformScriptAction(() => cmTimeStep = Context.CmMethod.CreateTimeStep(cmTime));
 
          return Context.ElementMapper.GetAdapter<ITimeStep>(cmTimeStep);
       }
@@ -89,13 +89,13 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
       public IStep CreateCommentStep(string comment)
       {
          ICommentNode cmNode = null;
-         Context.PerfomScriptAction(() => cmNode = Context.CmMethod.CreateComment());
+         Context.PerformScriptAction(() => cmNode = Context.CmMethod.CreateComment());
 
          // A null or empty comment leaves the new node with its default text and costs no second
          // privilege check.
          if (!string.IsNullOrEmpty(comment))
          {
-            Context.PerfomScriptAction(() => cmNode.Comment = comment);
+            Context.PerformScriptAction(() => cmNode.Comment = comment);
          }
 
          return Context.ElementMapper.GetAdapter<IStep>(cmNode);
@@ -183,7 +183,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
       private ISymbolStepNode CreateCmSymbolStep(string symbolPath)
       {
          ISymbolStepNode cmStep = null;
-         Context.PerfomScriptAction(() => cmStep = Context.CmMethod.CreateSymbolStep(symbolPath));
+         Context.PerformScriptAction(() => cmStep = Context.CmMethod.CreateSymbolStep(symbolPath));
          return cmStep;
       }
 
@@ -192,7 +192,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
          // The SDK symbol is translated to the model's own symbol before the step is created.
          var cmSymbol = Context.Symbols.GetSymbolAdaptee(symbol);
          ISymbolStepNode cmStep = null;
-         Context.PerfomScriptAction(() => cmStep = Context.CmMethod.CreateSymbolStep(cmSymbol));
+         Context.PerformScriptAction(() => cmStep = Context.CmMethod.CreateSymbolStep(cmSymbol));
          return cmStep;
       }
 
@@ -225,7 +225,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
       private void SetExpression(IValueExpression cmExpression, string expression)
       {
          // errors in expressions should raise an ExpressionException
-         Context.PerfomExpressionAction(() => cmExpression.Parse(expression, Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionParseOptions.Standard));
+         Context.PerformExpressionAction(() => cmExpression.Parse(expression, Dionex.Chromeleon.Common.Symbols.Expressions.ExpressionParseOptions.Standard));
       }
 
       private void CheckResolvedSymbolPath(ISymbolStepNode node)

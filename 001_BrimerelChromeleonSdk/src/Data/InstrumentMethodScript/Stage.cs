@@ -17,7 +17,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
          get { return new MethodTime(StageAdaptee.Time); }
          // Setting the time checks privileges first and turns a semantic error from the model into
          // a ScriptException.
-         set { PerfomScriptAction(() => StageAdaptee.Time = ScriptHelpers.CmMethodTime(value)); }
+         set { PerformScriptAction(() => StageAdaptee.Time = ScriptHelpers.CmMethodTime(value)); }
       }
 
       public MethodTime Duration

@@ -53,7 +53,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
 
         /// <summary>
         /// Asks the method to find the stage or create it, passing true as the create flag; the
-        /// edit goes through PerfomScriptAction so it obeys the script's edit rules.
+        /// edit goes through PerformScriptAction so it obeys the script's edit rules.
         /// </summary>
         public IStage GetOrInsertStage(string name)
         {
@@ -63,7 +63,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             }
 
             ICmSyntaxNode cmStage = null;
-            PerfomScriptAction(() => cmStage = Context.CmMethod.GetStage(name, true, Context.EditContext));
+            PerformScriptAction(() => cmStage = Context.CmMethod.GetStage(name, true, Context.EditContext));
             return Context.ElementMapper.GetAdapter<IStage>(cmStage);
         }
 

@@ -94,7 +94,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
         public void Clear()
         {
             // Runs the whole removal as a single script action.
-            PerfomScriptAction(RemoveAll);
+            PerformScriptAction(RemoveAll);
         }
 
         public bool Contains(IStep item)
@@ -146,7 +146,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             if (AdapterList.Contains(item))
             {
                 var cmItem = Context.ElementMapper.GetAdaptee(item);
-                Context.PerfomScriptAction(()=>cmItem.Remove());
+                Context.PerformScriptAction(()=>cmItem.Remove());
                 return true;
             }
             return false;

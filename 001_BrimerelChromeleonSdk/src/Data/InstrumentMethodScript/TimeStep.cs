@@ -25,7 +25,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             {
                 // The SDK time is converted to the method's own time type inside the script
                 // action, so the change obeys the edit rules.
-                PerfomScriptAction(() => TimeStepAdaptee.Time = ScriptHelpers.CmMethodTime(value));
+                PerformScriptAction(() => TimeStepAdaptee.Time = ScriptHelpers.CmMethodTime(value));
             }
         }
 

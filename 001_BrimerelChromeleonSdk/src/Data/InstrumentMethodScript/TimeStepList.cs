@@ -88,7 +88,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.InstrumentMethodScript
             // true and the call runs as one script action.
             var cmTime = ScriptHelpers.CmMethodTime(time);
             ICmTimeStepNode cmNode = null;
-            PerfomScriptAction(()=> cmNode = Stage.StageAdaptee.GetOrCreateTimeStepNode(cmTime, true, Context.EditContext));
+            PerformScriptAction(()=> cmNode = Stage.StageAdaptee.GetOrCreateTimeStepNode(cmTime, true, Context.EditContext));
             return Context.ElementMapper.GetAdapter<ITimeStep>(cmNode);
         }
 
