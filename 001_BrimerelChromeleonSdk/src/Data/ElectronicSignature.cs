@@ -17,7 +17,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		/// <summary>
 		/// Gets the status for the object
 		/// </summary>
-		public SignatureStatus Status => ((Dionex.Chromeleon.Data.IElectronicSignature)Adaptee).Status.GetSdkWrapper();
+		public SignatureStatus Status => Adaptee.Status.GetSdkWrapper();
 
 	    /// <summary>
 		/// Gets the log entry of the submit operation. If not submitted it returns null
@@ -28,10 +28,10 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			{
 				// The underlying entry is checked on every read, so once it becomes non-null the
 				// wrapper is built then and kept.
-				if (null == ((Dionex.Chromeleon.Data.IElectronicSignature)Adaptee).SubmitLogEntry)
+				if (null == Adaptee.SubmitLogEntry)
 					return null;
 				if (null == m_SubmitLogEntryAdapter)
-					m_SubmitLogEntryAdapter = new TransactionLogEntry(((Dionex.Chromeleon.Data.IElectronicSignature)Adaptee).SubmitLogEntry);
+					m_SubmitLogEntryAdapter = new TransactionLogEntry(Adaptee.SubmitLogEntry);
 				return m_SubmitLogEntryAdapter;
 			}
 		}
@@ -43,10 +43,10 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		{
 			get
 			{
-				if (null == ((Dionex.Chromeleon.Data.IElectronicSignature)Adaptee).ReviewLogEntry)
+				if (null == Adaptee.ReviewLogEntry)
 					return null;
 				if (null == m_ReviewLogEntryAdapter)
-					m_ReviewLogEntryAdapter = new TransactionLogEntry(((Dionex.Chromeleon.Data.IElectronicSignature)Adaptee).ReviewLogEntry);
+					m_ReviewLogEntryAdapter = new TransactionLogEntry(Adaptee.ReviewLogEntry);
 				return m_ReviewLogEntryAdapter;
 			}
 		}
@@ -58,10 +58,10 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		{
 			get
 			{
-				if (null == ((Dionex.Chromeleon.Data.IElectronicSignature)Adaptee).ApproveLogEntry)
+				if (null == Adaptee.ApproveLogEntry)
 					return null;
 				if (null == m_ApproveLogEntryAdapter)
-					m_ApproveLogEntryAdapter = new TransactionLogEntry(((Dionex.Chromeleon.Data.IElectronicSignature)Adaptee).ApproveLogEntry);
+					m_ApproveLogEntryAdapter = new TransactionLogEntry(Adaptee.ApproveLogEntry);
 				return m_ApproveLogEntryAdapter;
 			}
 		}
@@ -73,7 +73,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
 		public IEnumerable<System.Exception> Verify()
 		{
 			// Each integrity problem found comes back as an exception in the sequence, not thrown.
-			return ((Dionex.Chromeleon.Data.IElectronicSignature)Adaptee).Verify();
+			return Adaptee.Verify();
 		}
 
 		private TransactionLogEntry m_SubmitLogEntryAdapter;
