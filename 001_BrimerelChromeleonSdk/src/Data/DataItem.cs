@@ -79,9 +79,8 @@ namespace Brimerel.Chromeleon.Sdk.Data
 			// ParentPropertyName stays in line with IDataItem.
 			var p = Expression.Parameter(typeof(IDataItem), "di");
 
-			s_ParentPropertyName   = ((Expression<Func<IDataItem, object>>)  
-				Expression.Lambda<Func<IDataItem, object>>(
-					Expression.Property(p, typeof(IDataItem).GetMethod("get_Parent")), p)).GetPropertyName();
+			s_ParentPropertyName   = Expression.Lambda<Func<IDataItem, object>>(
+				Expression.Property(p, typeof(IDataItem).GetMethod("get_Parent")), p).GetPropertyName();
 		}
 
 		#endregion Constructor(s)
