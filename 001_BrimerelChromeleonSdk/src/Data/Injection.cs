@@ -986,9 +986,8 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 // instead of evaluating against an empty context.
                 if (Adaptee.HasMsData() && string.IsNullOrEmpty(context.PeakName))
                 {
-                    var acmResultErr = new ReportValue(
+                    return new ReportValue(
                         ReportUtilities.Error(Resources.MSFormulaMissingPeakName));
-                    return acmResultErr;
                 }
 
                 var tuple = GetChannelInfo(context.ChannelName, context.PeakName);
