@@ -478,8 +478,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
             {
                 // Only report templates are kept from the mixed children. The query is lazy and
                 // re-reads Children each time it is enumerated.
-                IEnumerable<IReportTemplate> reportTemplates = Children.Cast<IDataItem>().Where(d => d is IReportTemplate).Select(d => d as IReportTemplate);
-                return reportTemplates;
+                return Children.Cast<IDataItem>().Where(d => d is IReportTemplate).Select(d => d as IReportTemplate);
             }
         }
 
@@ -1267,8 +1266,7 @@ namespace Brimerel.Chromeleon.Sdk.Data
                 {
                     result = result.ReportObjectValue.GetDefaultValue();
                 }
-                IReportValue sdkResult = new Brimerel.Chromeleon.Sdk.Evaluation.ReportValue(result);
-                return sdkResult;
+                return new Brimerel.Chromeleon.Sdk.Evaluation.ReportValue(result);
             }
         }
 
