@@ -77,7 +77,7 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 			QueueControl.PropertyChanged += OnQueueControlPropertyChanged;
 			OnlineAuditTrail.Modified += OnOnlineAuditTrailModified;
 
-			m_Connection = Connection;
+			UpdateConnection();
 		}
 
 		internal Dionex.Chromeleon.Instruments.Server.IWcfInstrument WcfInstrument

@@ -76,6 +76,12 @@ namespace Brimerel.Tests.Sdk.Instruments
                 Assert.False(instrument.Controlled);
                 Assert.Throws<InstrumentException>(() => instrument.ReleaseControl());
             }
+
+            // A wrapper made for an instrument that is already connected starts with its connection.
+            using (new CmSdkScope())
+            {
+                Assert.Equal(Progress.Completed, CmSdk.GetInstrumentAccess().FindServer("localhost").Instruments.Single(i => i.Name == "HPLC1").Connection);
+            }
         }
 
         [Fact]
