@@ -206,12 +206,12 @@ namespace Brimerel.Chromeleon.Sdk.Utilities
                 }
             }
 
-            // Falls back to SampleType.Unknown (a sample) when there is no injection. The channel is still
-            // dereferenced below without a null check.
+            // Falls back to SampleType.Unknown (a sample) when there is no injection. A null channel
+            // maps to an empty channel name, as in the det branch.
             SampleType sampleType = m_Injection != null ? (SampleType)(int)m_Injection.Type.Value.Value : SampleType.Unknown;
             IProcessingMethod procmeth = GetProcessingMethod();
 
-            return new ReportValue(new MsDetectionParameterReportObject(procmeth, m_Chromatogram, m_BaseContext.Peak, component, componentName, massSpectrumPointType, m_Channel.ChannelName, sampleType));
+            return new ReportValue(new MsDetectionParameterReportObject(procmeth, m_Chromatogram, m_BaseContext.Peak, component, componentName, massSpectrumPointType, m_Channel == null ? String.Empty : m_Channel.ChannelName, sampleType));
         }
 
         #endregion // private methods
