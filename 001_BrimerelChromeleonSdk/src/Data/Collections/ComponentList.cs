@@ -170,7 +170,7 @@ namespace Brimerel.Chromeleon.Sdk.Data.Collections
         {
             // Reads the field, not CachedList, so it returns null when the cache has never been
             // built. It also returns null when no wrapper holds this adaptee.
-            return m_CachedList.FirstOrDefault((c) => ((c as IAdapterItem<Dionex.Chromeleon.Data.IComponent>).Adaptee == adaptee));
+            return m_CachedList?.FirstOrDefault((c) => ((c as IAdapterItem<Dionex.Chromeleon.Data.IComponent>).Adaptee == adaptee));
         }
 
         #region IDataInterface members
