@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 
 using Dionex.Chromeleon.Instruments.Client;
@@ -68,7 +69,8 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 					if (m_InstrumentCollection == null)
 					{
 						// The instruments of all servers in one list, kept in step with the servers'
-						// lists.
+						// lists. A change of an instrument's own properties (ItemChanged) leaves the
+						// list as it is: the host raises those on its threads, also while no scope is open.
 						var all = new SafeBindingList<Dionex.Chromeleon.Instruments.Client.IInstrument>();
 						Action refill = () =>
 						{
@@ -79,7 +81,13 @@ namespace Brimerel.Chromeleon.Sdk.Instruments
 						refill();
 						foreach (var server in InstrumentClient.Servers.SafeToList(true))
 						{
-							server.Instruments.ListChanged += (sender, args) => refill();
+							server.Instruments.ListChanged += (sender, args) =>
+							{
+								if (args.ListChangedType != ListChangedType.ItemChanged)
+								{
+									refill();
+								}
+							};
 						}
 						m_InstrumentCollection = new InstrumentCollection(all);
 					}

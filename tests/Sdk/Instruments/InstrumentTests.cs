@@ -80,8 +80,13 @@ namespace Brimerel.Tests.Sdk.Instruments
             // A wrapper made for an instrument that is already connected starts with its connection.
             using (new CmSdkScope())
             {
-                Assert.Equal(Progress.Completed, CmSdk.GetInstrumentAccess().FindServer("localhost").Instruments.Single(i => i.Name == "HPLC1").Connection);
+                Assert.Equal(Progress.Completed, CmSdk.GetInstrumentAccess().Instruments.Single(i => i.Name == "HPLC1").Connection);
             }
+
+            // The host changes an instrument while no scope is open: the lists of the closed scopes stay as they are.
+            var host = (Dionex.Chromeleon.Instruments.Client.Instrument)Dionex.Chromeleon.Instruments.Client.InstrumentClient.Servers.Single().Instruments.Single(i => i.Name == "HPLC1");
+            host.TakeControl();
+            host.ReleaseControl();
         }
 
         [Fact]
